@@ -1,0 +1,7 @@
+namespace TorreLor.Client.Forms
+{
+	/// <summary>
+	/// isFlick tells subscribers whether the unread indicator should flash.
+	/// </summary>
+	public delegate void MessageCountChangeHandler(bool isFlick);
+}
