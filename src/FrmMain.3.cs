@@ -12,17 +12,12 @@ using TorreLor.Message;
 using TorreLor.Client.Util;
 using Newtonsoft.Json.Linq;
 using TorreLor.Dapper;
-using ChromiumFX;
 using TorreLor.Utils;
 using TorreLor.Client.model.fileperms;
 using Newtonsoft.Json;
 using Chromium.Remote;
 using System.Threading.Tasks;
-using TorreLor.Client.Util.Report;
-using TorreLor.Utils.Utils;
-using TorreLor.Client.model.member;
 using TorreLor.Client.Forms;
-using TorreLor.Client.model.criterion;
 using TorreLor.Client.Common.ProcessManager;
 using Newtonsoft.Json.Linq;
 using TorreLor.Utils;
@@ -34,7 +29,6 @@ using TorreLor.Client.model.project;
 using TorreLor.Client.model.fileinfo;
 using TorreLor.Client.model.custemplate;
 using System.Diagnostics;
-using TorreLor.Client.compress;
 using TorreLor.Client.model.filetrans;
 
 namespace TorreLor.Client

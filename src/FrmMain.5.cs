@@ -9,16 +9,12 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using TorreLor.Client.action;
 using TorreLor.Client.Common;
 using TorreLor.Client.Forms;
 using TorreLor.Client.Module;
-using TorreLor.Client.Module.File;
-using TorreLor.Client.Module.jobs;
 using TorreLor.Client.Module.project;
 using TorreLor.Client.Module.Popup;
 using TorreLor.Client.Properties;
-using TorreLor.Client.Service;
 using TorreLor.Client.UC;
 using TorreLor.Client.Util;
 using TorreLor.Dapper;
@@ -27,10 +23,8 @@ using TorreLor.Model;
 using TorreLor.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ChromiumWebBrowser;
 using TorreLor.Client.model.project;
 using TorreLor.Client.model.fileperms;
-using TorreLor.Client.model.work;
 
 namespace TorreLor.Client
 {

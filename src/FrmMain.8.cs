@@ -20,7 +20,6 @@ using TorreLor.Dapper;
 using TorreLor.Utils;
 using ToolUtils = TorreLor.Client.Util.ToolUtils;
 using System.Reflection;
-using TorreLor.UtilsEx;
 using Newtonsoft.Json.Linq;
 using TorreLor.Message;
 using TorreLor.Client.Module.login;

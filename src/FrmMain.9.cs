@@ -1,11 +1,6 @@
 using Alphaleonis.Win32.Filesystem;
-using ChromiumWebBrowser;
 using TorreLor.Client.Common;
-using TorreLor.Client.Model;
-using TorreLor.Client.Notice;
 using TorreLor.Client.Util;
-using TorreLor.Client.Util.OfficePlugin.PowerPoint;
-using TorreLor.Client.Util.OfficePlugin.Word;
 using TorreLor.Dapper;
 using TorreLor.Dapper.SQL;
 using TorreLor.Message;

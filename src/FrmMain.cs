@@ -10,7 +10,6 @@ using Chromium;
 using Chromium.Event;
 using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
-using TorreLor.Client.Broswer;
 using TorreLor.Client.Common;
 using TorreLor.Client.Common.store;
 using TorreLor.Client.Forms;

@@ -10,23 +10,10 @@ using TorreLor.Utils;
 using System.Reflection;
 using System.Windows.Forms;
 using TorreLor.Client.Util;
-using TorreLor.Client.Util.Win32;
 using TorreLor.Client.Common;
 using System.Diagnostics;
-using TorreLor.Client.Net.Win32;
-using TorreLor.Client.Net;
-using TorreLor.Client.SearchSpecial;
-using TorreLor.Client.HelpTip;
-using TorreLor.Client.Tip;
-using TorreLor.Client.Notice;
-using TorreLor.Client.Util.OfficePlugin.PowerPoint;
-using TorreLor.Client.Util.OfficePlugin.Word;
 using Newtonsoft.Json;
-using TorreLor.Client.Model;
-using TorreLor.Client.Extention;
 using TorreLor.Message;
-using TorreLor.Dapper.Utils;
-using ChromiumWebBrowser;
 
 namespace TorreLor.Client
 {

@@ -11,7 +11,6 @@ using TorreLor.Dapper;
 using TorreLor.Dapper.SQL;
 using TorreLor.Model;
 using TorreLor.Utils;
-using ServerCommunication;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

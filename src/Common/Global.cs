@@ -1,4 +1,3 @@
-using TorreLor.Client.Dao;
 using TorreLor.Client.Forms;
 using TorreLor.Client.Util;
 using TorreLor.Utils;
@@ -15,9 +14,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Dynamic;
 using TorreLor.Client.Common.store;
-using TorreLor.Client.Model;
 using TorreLor.Model;
-using TorreLor.Client.Service;
 using Alphaleonis.Win32;
 
 namespace TorreLor.Client.Common

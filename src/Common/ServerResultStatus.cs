@@ -1,6 +1,4 @@
-using TorreLor.Client.Common.Api;
 using TorreLor.Client.Forms;
-using TorreLor.Client.WebResp;
 using TorreLor.Utils;
 using TorreLor.Client.Common;
 

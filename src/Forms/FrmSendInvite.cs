@@ -11,7 +11,6 @@ using TorreLor.Client.model.project;
 using TorreLor.Client.model.projectitem;
 using TorreLor.Client.Properties;
 using TorreLor.Client.UC;
-using TorreLor.Client.UserProject;
 using TorreLor.Client.Util;
 using TorreLor.Dapper;
 using TorreLor.Model;

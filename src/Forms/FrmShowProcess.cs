@@ -2,7 +2,6 @@ using TorreLor.Client.Common;
 using TorreLor.Client.Common.store;
 using TorreLor.Client.model.fileinfo;
 using TorreLor.Client.model.fileversion;
-using TorreLor.Client.model.folder;
 using TorreLor.Client.Util;
 using TorreLor.Client.UC;
 using System;

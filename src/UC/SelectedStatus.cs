@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using TorreLor.Client.Properties;
-using TorreLor.Client.Util.Image;
 
 namespace TorreLor.Client.UC
 {

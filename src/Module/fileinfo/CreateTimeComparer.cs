@@ -1,5 +1,4 @@
 using TorreLor.Client.model.fileinfo;
-using TorreLor.Client.View;
 using TorreLor.Model;
 using System;
 using System.Runtime.InteropServices;

@@ -1,5 +1,4 @@
 using TorreLor.Client.Common;
-using TorreLor.Client.CustomizeControl;
 using TorreLor.Client.UC;
 using TorreLor.Client.Util;
 using TorreLor.Dapper;
@@ -12,27 +11,12 @@ using System.Reflection;
 using System.Windows.Forms;
 using TorreLor.Client.Module.msginfo;
 using TorreLor.Client.model.msginfo;
-using TorreLor.Client.Module.action;
-using TorreLor.Client.model.staff;
-using TorreLor.Client.Module.personal;
-using TorreLor.Client.Module.contact;
-using TorreLor.Client.model.projitem;
-using TorreLor.Client.model.projitemuser;
-using TorreLor.Client.model.operainfo;
-using TorreLor.Client.model.projinfo;
 using TorreLor.Client.model.fileinfo;
-using TorreLor.Client.Module.oper;
-using TorreLor.Client.model.menu;
-using TorreLor.Client.Module.syncdata;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using TorreLor.Client.model.datapre;
 using Newtonsoft.Json.Linq;
-using TorreLor.Client.model.region;
-using OCS.Dal;
-using TorreLor.Client.Module.Message;
 
 namespace TorreLor.Client.Module.msginfo
 {

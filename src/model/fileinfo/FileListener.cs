@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using TorreLor.Client.Common;
 using TorreLor.Client.Common.ProcessManager;
 using TorreLor.Client.Forms;
-using TorreLor.Client.Model;
 using TorreLor.Client.Util;
 using TorreLor.Utils;
 using System;

@@ -1,9 +1,7 @@
 using TorreLor.Client.Common;
-using TorreLor.Client.Module.Loggers;
 using TorreLor.Client.UC;
 using TorreLor.Client.Util;
 using Alphaleonis.Win32.Filesystem;
-using RdChromium;
 using System;
 using System.Windows.Forms;
 using TorreLor.Utils;

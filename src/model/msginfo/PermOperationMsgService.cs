@@ -1,10 +1,7 @@
 namespace TorreLor.Client.model.msginfo
 {
     using Newtonsoft.Json;
-    using TorreLor.Client.Base;
     using TorreLor.Client.Common;
-    using TorreLor.Client.Module.file;
-    using TorreLor.Client.Module.simple;
     using TorreLor.Client.Util;
     using TorreLor.Dapper;
     using TorreLor.Model;

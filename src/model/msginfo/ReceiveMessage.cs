@@ -6,10 +6,8 @@ using TorreLor.Client.Util;
 using TorreLor.Client.Common;
 using System.Linq;
 using System.Collections.Generic;
-using TorreLor.Client.Util.LocalCacheOperation;
 using Newtonsoft.Json;
 using System.Text;
-using TorreLor.Message.ObjectModel;
 using TorreLor.Utils;
 using System.Reflection;
 

@@ -1,0 +1,35 @@
+using System;
+using System.Windows.Forms;
+using TorreLor.Client.Common;
+
+namespace TorreLor.Client
+{
+    /// <summary>
+    /// The start. The login program that signs the user in is not part of this client; it hands
+    /// over the user id, login name and token, which are taken here from the command line.
+    /// </summary>
+    static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+            if (args.Length < 3)
+            {
+                Console.Error.WriteLine("usage: Syverio-Dms-Client.exe <userId> <loginName> <token>");
+                return;
+            }
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            FrmMain main = FrmMain.GetInstance();
+            main.main_userId = args[0];
+            main.main_loginName = args[1];
+            ConstOperation.ParaTokenValue = args[2];
+            ConstOperation.ServiceTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            Global.LoginUserId = args[0];
+
+            Global.initAllLocalDirs();
+            Application.Run(main);
+        }
+    }
+}
