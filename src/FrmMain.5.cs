@@ -283,7 +283,7 @@ namespace TorreLor.Client
             }
         }
         //监听主窗体消息--重写 wndProc 函数
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             // Another process sends WM_COPYDATA; a payload starting with show_shell brings this
             // window to the front.
@@ -363,7 +363,7 @@ namespace TorreLor.Client
         /// 主要处理来自Windows的消息
         /// </summary>
         /// <param name="m">Windows消息</param>
-        protected override void DefWndProc(ref Message m)
+        protected override void DefWndProc(ref System.Windows.Forms.Message m)
         {
             switch (m.Msg)
             {
