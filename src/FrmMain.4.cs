@@ -591,7 +591,7 @@ namespace TorreLor.Client
             if (tempstr.StartsWith(DmsKeys.ReceiveMessage.ToString()))
             {
                 ReceiveMessage.PersonalDB = this.PersonalDB;
-                ReceiveMessage.GetMessageFromMq(tempstr, loginDate);
+                ReceiveMessage.GetMessageFromMq(tempstr.Replace(DmsKeys.ReceiveMessage.ToString(), ""), loginDate);
             }
             else if (tempstr.StartsWith(DmsKeys.LoadHomeMessage.ToString()))
             {
