@@ -1,0 +1,323 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace TorreLor.Client
+{
+    public partial class FrmMain : Form
+    {
+        private void InitializeComponent()
+        {
+            this.components = new Container();
+            this.tableLayoutPanel1 = new TableLayoutPanel();
+            this.tableLayoutPanel2 = new TableLayoutPanel();
+            this.tableLayoutPanel3 = new TableLayoutPanel();
+            this.panel1 = new Panel();
+            this.panel3 = new Panel();
+            this.panel_center = new Panel();
+            this.panel_more = new Panel();
+            this.panel_drop = new TorreLor.Client.UC.ExMyPanel();
+            this.exLoginTextBox1 = new TorreLor.Client.UC.ExLoginTextBox();
+            this.pb_img = new PictureBox();
+            this.lb_name = new Label();
+            this.pb_elangs = new PictureBox();
+            this.picBoxCheckTreasure = new PictureBox();
+            this.pbApp = new PictureBox();
+            this.pb_network = new PictureBox();
+            this.pb_updown = new PictureBox();
+            this.pb_audit = new PictureBox();
+            this.pb_lockwin = new PictureBox();
+            this.pb_more = new PictureBox();
+            this.pb_refresh = new PictureBox();
+            this.pb_min = new PictureBox();
+            this.pb_max = new PictureBox();
+            this.pb_close = new PictureBox();
+            this.pictureBox1 = new PictureBox();
+            this.pictureBox6 = new PictureBox();
+            this.pb_loading = new PictureBox();
+            this.lb_load_info = new Label();
+            this.lb_load_prompt = new Label();
+            this.label1 = new Label();
+            this.label2 = new Label();
+            this.label3 = new Label();
+            this.label4 = new Label();
+            this.label5 = new Label();
+            this.label6 = new Label();
+            this.label7 = new Label();
+            this.icon_tuopan = new NotifyIcon(this.components);
+            this.cms_contextmenu = new ContextMenuStrip(this.components);
+            this.tsm_show = new ToolStripMenuItem();
+            this.tsm_exit = new ToolStripMenuItem();
+            this.toolTip1 = new ToolTip(this.components);
+            this.timer_update = new System.Windows.Forms.Timer(this.components);
+            this.bw_downmsgimg = new BackgroundWorker();
+            this.bw_chrome_load = new BackgroundWorker();
+            this.bw_initSystem = new BackgroundWorker();
+            this.bw_memory_clear = new BackgroundWorker();
+            this.folder_downfile = new FolderBrowserDialog();
+            this.upLoadFolder = new FolderBrowserDialog();
+            this.msg_selectimg = new OpenFileDialog();
+            this.file_upload = new OpenFileDialog();
+            this.tableLayoutPanel1.SuspendLayout();
+            this.tableLayoutPanel2.SuspendLayout();
+            this.tableLayoutPanel3.SuspendLayout();
+            this.panel1.SuspendLayout();
+            this.panel3.SuspendLayout();
+            this.panel_more.SuspendLayout();
+            this.cms_contextmenu.SuspendLayout();
+            this.SuspendLayout();
+            Color barColor = Color.FromArgb(44, 167, 239);
+            // title bar: panel1 (logo, name) | tableLayoutPanel2 (search box) | panel3 (title-bar pictures)
+            this.tableLayoutPanel1.Name = "tableLayoutPanel1";
+            this.tableLayoutPanel1.Dock = DockStyle.Top;
+            this.tableLayoutPanel1.Height = 48;
+            this.tableLayoutPanel1.BackColor = barColor;
+            this.tableLayoutPanel1.ColumnCount = 3;
+            this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 250F));
+            this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 450F));
+            this.tableLayoutPanel1.RowCount = 1;
+            this.tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+            this.tableLayoutPanel1.Controls.Add(this.panel1, 0, 0);
+            this.tableLayoutPanel1.Controls.Add(this.tableLayoutPanel2, 1, 0);
+            this.tableLayoutPanel1.Controls.Add(this.panel3, 2, 0);
+            this.panel1.Name = "panel1";
+            this.panel1.Dock = DockStyle.Fill;
+            this.panel1.Margin = Padding.Empty;
+            this.pb_img.Name = "pb_img";
+            this.pb_img.Location = new Point(10, 9);
+            this.pb_img.Size = new Size(30, 30);
+            this.pb_img.SizeMode = PictureBoxSizeMode.Zoom;
+            this.lb_name.Name = "lb_name";
+            this.lb_name.AutoSize = true;
+            this.lb_name.Location = new Point(46, 16);
+            this.lb_name.ForeColor = Color.White;
+            this.lb_name.Text = "示例云协作";
+            this.panel1.Controls.Add(this.pb_img);
+            this.panel1.Controls.Add(this.lb_name);
+            this.tableLayoutPanel2.Name = "tableLayoutPanel2";
+            this.tableLayoutPanel2.Dock = DockStyle.Fill;
+            this.tableLayoutPanel2.Margin = Padding.Empty;
+            this.tableLayoutPanel2.ColumnCount = 1;
+            this.tableLayoutPanel2.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            this.tableLayoutPanel2.RowCount = 1;
+            this.tableLayoutPanel2.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+            this.tableLayoutPanel2.Controls.Add(this.exLoginTextBox1, 0, 0);
+            this.exLoginTextBox1.Name = "exLoginTextBox1";
+            this.exLoginTextBox1.Anchor = AnchorStyles.Left | AnchorStyles.Right;
+            this.exLoginTextBox1.Size = new Size(300, 24);
+            this.exLoginTextBox1.BackColor = Color.White;
+            this.exLoginTextBox1.TabIndex = 0;
+            this.panel3.Name = "panel3";
+            this.panel3.Dock = DockStyle.Fill;
+            this.panel3.Margin = Padding.Empty;
+            PictureBox[] bar = { this.pb_elangs, this.picBoxCheckTreasure, this.pbApp, this.pb_network, this.pb_updown, this.pb_audit,
+                this.pb_lockwin, this.pb_more, this.pb_refresh, this.pb_min, this.pb_max, this.pb_close };
+            string[] barNames = { "pb_elangs", "picBoxCheckTreasure", "pbApp", "pb_network", "pb_updown", "pb_audit",
+                "pb_lockwin", "pb_more", "pb_refresh", "pb_min", "pb_max", "pb_close" };
+            for (int i = 0; i < bar.Length; i++)
+            {
+                bar[i].Name = barNames[i];
+                bar[i].Location = new Point(8 + 36 * i, 9);
+                bar[i].Size = new Size(30, 30);
+                bar[i].SizeMode = PictureBoxSizeMode.Zoom;
+                // the code itself swaps these .\image\<state>\<state>_<name>.png paths on hover / press / leave
+                if (i > 3) bar[i].ImageLocation = ".\\image\\normal\\normal_" + barNames[i].Substring(3) + ".png";
+                this.panel3.Controls.Add(bar[i]);
+            }
+            // left toolbar
+            this.tableLayoutPanel3.Name = "tableLayoutPanel3";
+            this.tableLayoutPanel3.Dock = DockStyle.Left;
+            this.tableLayoutPanel3.Width = 40;
+            this.tableLayoutPanel3.BackColor = Color.FromArgb(240, 242, 245);
+            this.tableLayoutPanel3.ColumnCount = 1;
+            this.tableLayoutPanel3.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            this.tableLayoutPanel3.RowCount = 3;
+            this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Absolute, 40F));
+            this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Absolute, 40F));
+            this.tableLayoutPanel3.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+            this.pictureBox1.Name = "pictureBox1";
+            this.pictureBox1.Size = new Size(30, 30);
+            this.pictureBox1.SizeMode = PictureBoxSizeMode.Zoom;
+            this.pictureBox6.Name = "pictureBox6";
+            this.pictureBox6.Size = new Size(30, 30);
+            this.pictureBox6.SizeMode = PictureBoxSizeMode.Zoom;
+            this.tableLayoutPanel3.Controls.Add(this.pictureBox1, 0, 0);
+            this.tableLayoutPanel3.Controls.Add(this.pictureBox6, 0, 1);
+            // browser host (LoadChrome puts ChromWeb here)
+            this.panel_center.Name = "panel_center";
+            this.panel_center.Dock = DockStyle.Fill;
+            this.panel_center.BackColor = Color.White;
+            // drop overlay, sized by Main_SizeChanged / ChangeFileInfoSize, shown by DropFiles_
+            this.panel_drop.Name = "panel_drop";
+            this.panel_drop.AllowDrop = true;
+            this.panel_drop.Location = new Point(250, 48);
+            this.panel_drop.Size = new Size(500, 460);
+            this.panel_drop.BackColor = Color.FromArgb(220, 240, 255);
+            this.panel_drop.Visible = false;
+            // "more" drop-down menu; pb_more_Click moves it under pb_more and toggles it
+            this.panel_more.Name = "panel_more";
+            this.panel_more.Location = new Point(0, 48);
+            this.panel_more.Size = new Size(120, 212);
+            this.panel_more.BackColor = Color.White;
+            this.panel_more.Visible = false;
+            Label[] menu = { this.label1, this.label2, this.label3, this.label4, this.label5, this.label6, this.label7 };
+            string[] tags = { "SystemSetting", "ChangePassword", "About", "SystemHelp", "Feedback", "CheckOut", "Exit" };
+            string[] texts = { "系统设置", "修改密码", "关于", "帮助", "意见反馈", "注销", "退出" };
+            for (int i = 0; i < menu.Length; i++)
+            {
+                menu[i].Name = "label" + (i + 1);
+                menu[i].Tag = tags[i];
+                menu[i].Text = texts[i];
+                menu[i].Location = new Point(1, 1 + 30 * i);
+                menu[i].Size = new Size(118, 30);
+                menu[i].TextAlign = ContentAlignment.MiddleCenter;
+                menu[i].BackColor = Color.Transparent;
+                menu[i].Click += new EventHandler(this.menu_Click);
+                menu[i].MouseMove += new MouseEventHandler(this.menu_MouseMove);
+                menu[i].MouseLeave += new EventHandler(this.menu_MouseLeave);
+                this.panel_more.Controls.Add(menu[i]);
+            }
+            // loading picture and texts, placed by Main_SizeChanged, shown by ShowtheWait
+            this.pb_loading.Name = "pb_loading";
+            this.pb_loading.Size = new Size(60, 60);
+            this.pb_loading.Location = new Point(580, 270);
+            this.pb_loading.Visible = false;
+            this.lb_load_info.Name = "lb_load_info";
+            this.lb_load_info.AutoSize = true;
+            this.lb_load_info.Location = new Point(522, 340);
+            this.lb_load_info.Visible = false;
+            this.lb_load_prompt.Name = "lb_load_prompt";
+            this.lb_load_prompt.AutoSize = true;
+            this.lb_load_prompt.Location = new Point(515, 310);
+            this.lb_load_prompt.Visible = false;
+            // tray icon and its menu
+            this.tsm_show.Name = "tsm_show";
+            this.tsm_show.Text = "显示主界面";
+            this.tsm_exit.Name = "tsm_exit";
+            this.tsm_exit.Text = "退出";
+            this.cms_contextmenu.Name = "cms_contextmenu";
+            this.cms_contextmenu.Items.AddRange(new ToolStripItem[] { this.tsm_show, this.tsm_exit });
+            this.icon_tuopan.ContextMenuStrip = this.cms_contextmenu;
+            this.icon_tuopan.Text = "示例云协作";
+            this.timer_update.Interval = 120000;
+            this.bw_downmsgimg.WorkerReportsProgress = true;
+            this.bw_downmsgimg.WorkerSupportsCancellation = true;
+            this.bw_chrome_load.WorkerReportsProgress = true;
+            this.file_upload.Multiselect = true;
+            // form: borderless, draws its own title bar and border
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
+            this.BackColor = Color.White;
+            this.ClientSize = new Size(1100, 600);
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Name = "FrmMain";
+            this.Text = "示例云协作";
+            this.Controls.Add(this.panel_more);
+            this.Controls.Add(this.panel_drop);
+            this.Controls.Add(this.pb_loading);
+            this.Controls.Add(this.lb_load_info);
+            this.Controls.Add(this.lb_load_prompt);
+            this.Controls.Add(this.panel_center);
+            this.Controls.Add(this.tableLayoutPanel3);
+            this.Controls.Add(this.tableLayoutPanel1);
+            // events
+            this.Load += new EventHandler(this.Main_Load);
+            this.FormClosing += new FormClosingEventHandler(this.Main_FormClosing);
+            this.SizeChanged += new EventHandler(this.Main_SizeChanged);
+            this.Resize += new EventHandler(this.FrmMain_Resize);
+            this.Paint += new PaintEventHandler(this.FrmMain_Paint);
+            foreach (Control c in new Control[] { this, this.tableLayoutPanel1, this.panel1 })
+            {
+                c.MouseDown += new MouseEventHandler(this.mainform_MouseDown);
+                c.MouseUp += new MouseEventHandler(this.mainform_MouseUp);
+                c.MouseMove += new MouseEventHandler(this.mainform_MouseMove);
+            }
+            this.tableLayoutPanel1.MouseClick += new MouseEventHandler(this.tableLayoutPanel1_click);
+            this.tableLayoutPanel2.CellPaint += new TableLayoutCellPaintEventHandler(this.tableLayoutPanel2_CellPaint);
+            this.panel1.MouseClick += new MouseEventHandler(this.panel1_click);
+            this.panel3.MouseClick += new MouseEventHandler(this.panel3_click);
+            this.lb_name.MouseClick += new MouseEventHandler(this.lb_name_click);
+            this.pb_img.Click += new EventHandler(this.pb_img_click);
+            this.pb_network.MouseClick += new MouseEventHandler(this.pb_network_click);
+            this.pb_close.Click += new EventHandler(this.pb_close_Click);
+            this.pb_close.MouseMove += new MouseEventHandler(this.pb_close_MouseMove);
+            this.pb_close.MouseDown += new MouseEventHandler(this.pb_close_MouseDown);
+            this.pb_close.MouseLeave += new EventHandler(this.pb_close_MouseLeave);
+            this.pb_max.Click += new EventHandler(this.pb_max_Click);
+            this.pb_max.MouseMove += new MouseEventHandler(this.pb_max_MouseMove);
+            this.pb_max.MouseDown += new MouseEventHandler(this.pb_max_MouseDown);
+            this.pb_max.MouseLeave += new EventHandler(this.pb_max_MouseLeave);
+            this.pb_min.Click += new EventHandler(this.pb_min_Click);
+            this.pb_min.MouseMove += new MouseEventHandler(this.pb_min_MouseMove);
+            this.pb_min.MouseDown += new MouseEventHandler(this.pb_min_MouseDown);
+            this.pb_min.MouseLeave += new EventHandler(this.pb_min_MouseLeave);
+            this.pb_more.Click += new EventHandler(this.pb_more_Click);
+            this.pb_more.MouseMove += new MouseEventHandler(this.pb_more_MouseMove);
+            this.pb_more.MouseDown += new MouseEventHandler(this.pb_more_MouseDown);
+            this.pb_more.MouseLeave += new EventHandler(this.pb_more_MouseLeave);
+            this.pb_lockwin.Click += new EventHandler(this.pb_lockwin_Click);
+            this.pb_lockwin.MouseMove += new MouseEventHandler(this.pb_lockwin_MouseMove);
+            this.pb_lockwin.MouseDown += new MouseEventHandler(this.pb_lockwin_MouseDown);
+            this.pb_lockwin.MouseLeave += new EventHandler(this.pb_lockwin_MouseLeave);
+            this.pb_audit.Click += new EventHandler(this.pb_audit_Click);
+            this.pb_audit.MouseMove += new MouseEventHandler(this.pb_audit_MouseMove);
+            this.pb_audit.MouseDown += new MouseEventHandler(this.pb_audit_MouseDown);
+            this.pb_audit.MouseLeave += new EventHandler(this.pb_audit_MouseLeave);
+            this.pb_updown.Click += new EventHandler(this.pb_updown_Click);
+            this.pb_updown.MouseMove += new MouseEventHandler(this.pb_updown_MouseMove);
+            this.pb_updown.MouseDown += new MouseEventHandler(this.pb_updown_MouseDown);
+            this.pb_updown.MouseLeave += new EventHandler(this.pb_updown_MouseLeave);
+            this.pb_refresh.Click += new EventHandler(this.pb_refresh_Click);
+            this.pb_refresh.MouseMove += new MouseEventHandler(this.pb_refresh_MouseMove);
+            this.pb_refresh.MouseDown += new MouseEventHandler(this.pb_refresh_MouseDown);
+            this.pb_refresh.MouseLeave += new EventHandler(this.pb_refresh_MouseLeave);
+            this.pb_elangs.Click += new EventHandler(this.pb_elangs_Click);
+            this.pb_elangs.MouseMove += new MouseEventHandler(this.pb_elangs_MouseMove);
+            this.pb_elangs.MouseDown += new MouseEventHandler(this.pb_elangs_MouseDown);
+            this.pb_elangs.MouseLeave += new EventHandler(this.pb_elangs_MouseLeave);
+            this.pbApp.Click += new EventHandler(this.pbApp_Click);
+            this.pbApp.MouseClick += new MouseEventHandler(this.pbApp_click);
+            this.pbApp.MouseMove += new MouseEventHandler(this.pbApp_MouseMove);
+            this.pbApp.MouseLeave += new EventHandler(this.pbApp_MouseLeave);
+            this.picBoxCheckTreasure.Click += new EventHandler(this.picBoxCheckTreasure_Click);
+            this.picBoxCheckTreasure.MouseHover += new EventHandler(this.picBoxCheckTreasure_MouseHover);
+            this.picBoxCheckTreasure.MouseLeave += new EventHandler(this.picBoxCheckTreasure_MouseLeave);
+            this.exLoginTextBox1.TextChanged += new EventHandler(this.exLoginTextBox1_TextChanged);
+            this.exLoginTextBox1.MouseClick += new MouseEventHandler(this.exLoginTextBox1_MouseClick);
+            this.exLoginTextBox1.KeyDown += new KeyEventHandler(this.exLoginTextBox1_KeyDown);
+            this.panel_center.Paint += new PaintEventHandler(this.panel_center_Paint);
+            this.panel_more.Paint += new PaintEventHandler(this.panelMenu_Paint);
+            this.panel_drop.DragEnter += new DragEventHandler(this.panel_drop_DragEnter);
+            this.panel_drop.DragDrop += new DragEventHandler(this.panel_drop_DragDrop);
+            this.panel_drop.DragLeave += new EventHandler(this.panel_drop_DragLeave);
+            this.panel_drop.DragOver += new DragEventHandler(this.panel_drop_DragOver);
+            this.icon_tuopan.DoubleClick += new EventHandler(this.notifyIcon1_DoubleClick);
+            this.tsm_show.Click += new EventHandler(this.tsm_show_click);
+            this.tsm_exit.Click += new EventHandler(this.tsm_exit_click);
+            this.timer_update.Tick += new EventHandler(this.timer_update_Tick);
+            this.bw_initSystem.DoWork += new DoWorkEventHandler(this.bw_initSystem_DoWork);
+            this.bw_chrome_load.DoWork += new DoWorkEventHandler(this.bw_chrome_load_DoWork);
+            this.bw_chrome_load.ProgressChanged += new ProgressChangedEventHandler(this.bw_chrome_load_ProgressChanged);
+            this.bw_chrome_load.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.bw_chrome_load_RunWorkerCompleted);
+            this.bw_downmsgimg.DoWork += new DoWorkEventHandler(this.bw_downmsgimg_DoWork);
+            this.bw_downmsgimg.ProgressChanged += new ProgressChangedEventHandler(this.bw_downmsgimg_ProgressChanged);
+            this.bw_downmsgimg.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.bw_downmsgimg_RunWorkerCompleted);
+            this.bw_memory_clear.DoWork += new DoWorkEventHandler(this.bw_memory_clear_DoWork);
+            this.bw_memory_clear.ProgressChanged += new ProgressChangedEventHandler(this.bw_memory_clear_ProgressChanged);
+            this.bw_memory_clear.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.bw_memory_clear_RunWorkerCompleted);
+            this.tableLayoutPanel1.ResumeLayout(false);
+            this.tableLayoutPanel2.ResumeLayout(false);
+            this.tableLayoutPanel3.ResumeLayout(false);
+            this.panel1.ResumeLayout(false);
+            this.panel1.PerformLayout();
+            this.panel3.ResumeLayout(false);
+            this.panel_more.ResumeLayout(false);
+            this.cms_contextmenu.ResumeLayout(false);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}
