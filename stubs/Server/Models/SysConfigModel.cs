@@ -1,0 +1,20 @@
+// Stand-in for the service's server: SysConfigModel calls.
+using Newtonsoft.Json.Linq;
+
+namespace TorreLor.Server.Models
+{
+    public static class SysConfigModel
+    {
+        /// <summary>datas = every setting; with k, also top-level k and v (301 for an unknown k).</summary>
+        public static JObject getParameter(Call c)
+        {
+            var set = c.Host.Settings();
+            string k = c["k"], v;
+            var r = Reply.Ok(JObject.FromObject(set));
+            if (k == "") return r;
+            if (!set.TryGetValue(k, out v)) return Reply.Fail("301", "参数不存在：" + k);
+            r["k"] = k; r["v"] = v;
+            return r;
+        }
+    }
+}

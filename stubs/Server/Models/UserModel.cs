@@ -1,0 +1,33 @@
+// Stand-in for the service's server: UserModel calls.
+using Newtonsoft.Json.Linq;
+
+namespace TorreLor.Server.Models
+{
+    public static class UserModel
+    {
+        public static JObject getUserInfo(Call c)
+        {
+            var u = c.State.User(c["user_id"]);
+            return u == null ? Reply.Fail("201", "用户不存在") : Reply.Ok(u.Json());
+        }
+
+        /// <summary>isOk "true" when the user is service staff; status "0" free / "1" busy.</summary>
+        public static JObject checkUserIsCustom(Call c)
+        {
+            var u = c.State.User(c["user_id"]);
+            if (u == null) return Reply.Fail("201", "用户不存在");
+            bool staff = u.staff != "";
+            return Reply.Ok(new JObject { ["isOk"] = staff ? "true" : "false", ["status"] = staff ? u.staff_status : "" });
+        }
+
+        /// <summary>Sets a staff member's status; datas "true" when set, "false" for a user who is not staff.</summary>
+        public static JObject changeProdStaffStatus(Call c)
+        {
+            var u = c.State.User(c["user_id"]);
+            if (u == null) return Reply.Fail("201", "用户不存在");
+            if (u.staff == "") return Reply.Ok("false");
+            u.staff_status = c["status"];
+            return Reply.Ok("true");
+        }
+    }
+}
