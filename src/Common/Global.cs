@@ -193,7 +193,7 @@ namespace TorreLor.Client.Common
             // Every call creates the folder if needed and sets its Hidden attribute.
             string startupPath = Directory.GetParent(Application.StartupPath).ToString();
             string bufferPath = startupPath + "\\" + dirname;
-            Dms.Client.Util.Doc.createDirs(bufferPath);
+            TorreLor.Client.Util.Doc.createDirs(bufferPath);
             System.IO.FileAttributes attributes = File.GetAttributes(bufferPath);
             File.SetAttributes(bufferPath, attributes | System.IO.FileAttributes.Hidden);
             return bufferPath;
