@@ -5,12 +5,14 @@ namespace TorreLor.Server.Models
 {
     public static class SysConfigModel
     {
-        /// <summary>datas = every setting; with k, also top-level k and v (301 for an unknown k).</summary>
+        /// <summary>datas = every setting as [{k, v}]; with k, also top-level k and v (301 for an unknown k).</summary>
         public static JObject getParameter(Call c)
         {
             var set = c.Host.Settings();
             string k = c["k"], v;
-            var r = Reply.Ok(JObject.FromObject(set));
+            var list = new JArray();
+            foreach (var p in set) list.Add(new JObject { { "k", p.Key }, { "v", p.Value } });
+            var r = Reply.Ok(list);
             if (k == "") return r;
             if (!set.TryGetValue(k, out v)) return Reply.Fail("301", "参数不存在：" + k);
             r["k"] = k; r["v"] = v;
