@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace TorreLor.Client.UC
+{
+    public class ExMyPanel : Panel
+    {
+    }
+}
