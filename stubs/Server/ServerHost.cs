@@ -40,6 +40,8 @@ namespace TorreLor.Server
     {
         public int Port, QueuePort, OnlinePort;
         public State State;
+        public Relay Relay;
+        readonly Online online = new Online();
         HttpListener listener;
         // Every public static JObject M(Call) of a class in TorreLor.Server.Models answers "<Class>.<M>".
         readonly Dictionary<string, Handler> handlers = typeof(ServerHost).Assembly.GetTypes()
@@ -52,6 +54,7 @@ namespace TorreLor.Server
         public ServerHost(string usersFile = null)
         {
             State = new State(usersFile ?? Path.Combine(Path.GetDirectoryName(new Uri(typeof(ServerHost).Assembly.CodeBase).LocalPath), "users.json"));
+            Relay = new Relay(this);
         }
 
         /// <summary>The system settings (SysConfigModel.getParameter); every address is this machine.</summary>
@@ -79,9 +82,11 @@ namespace TorreLor.Server
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             new Thread(Loop) { IsBackground = true }.Start();
+            Relay.Start(QueuePort);
+            online.Start(OnlinePort);
         }
 
-        public void Stop() { if (listener != null) listener.Close(); }
+        public void Stop() { if (listener != null) listener.Close(); Relay.Stop(); online.Stop(); }
 
         void Loop()
         {

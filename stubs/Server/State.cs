@@ -50,6 +50,7 @@ namespace TorreLor.Server
         public WorkspaceMember WorkspaceMember(string pi, string uid) { return WorkspaceMembers.FirstOrDefault(m => m.pi_id == pi && m.user_id == uid && m.status == "1"); }
         public ProjectMember ProjectMember(string proj, string uid) { return ProjectMembers.FirstOrDefault(m => m.proj_id == proj && m.user_id == uid && m.status == "1"); }
         public IEnumerable<Workspace> WorkspacesOf(string uid) { return Workspaces.Where(w => WorkspaceMember(w.pi_id, uid) != null); }
+        public IEnumerable<string> ProjectUsers(string proj) { return ProjectMembers.Where(m => m.proj_id == proj && m.status == "1").Select(m => m.user_id).Distinct(); }
         public IEnumerable<Project> ProjectsOf(string uid, string pi) { return Projects.Where(p => p.pi_id == pi && ProjectMember(p.proj_id, uid) != null); }
 
         // ExProjItemInfo as one user sees it (remark name and pin are per member).
@@ -58,6 +59,20 @@ namespace TorreLor.Server
             var o = JObject.FromObject(w); var m = WorkspaceMember(w.pi_id, uid);
             o["remark_name"] = m.remark_name; o["topdatetime"] = m.topdatetime;
             return o;
+        }
+
+        /// <summary>Stores a Msg_cache-shaped row (data_type "1" chat, "2" personal, "3" system; status "0" unread) and returns it.</summary>
+        public JObject AddMessage(string dataType, string pi, string proj, string sendId, string acceptId, string type, string content, JObject extra)
+        {
+            var m = new JObject
+            {
+                ["msg_id"] = NewId(), ["pi_id"] = pi, ["proj_id"] = proj, ["send_id"] = sendId, ["accept_id"] = acceptId, ["send_time"] = Millis(), ["type"] = type,
+                ["content"] = content, ["scontent"] = System.Text.RegularExpressions.Regex.Replace(content, "<[^>]*>", ""), ["opera_id"] = "", ["status"] = "0",
+                ["is_multi"] = "0", ["is_pub"] = "", ["file_name"] = "", ["remark"] = "", ["data_type"] = dataType,
+            };
+            if (extra != null) m.Merge(extra);
+            Messages.Add(m);
+            return m;
         }
 
         public Workspace CreateWorkspace(string owner, string name, string info, string logo, string storepath, bool isDefault)
