@@ -690,7 +690,7 @@ namespace TorreLor.Client
             DialogResult dr = msg_selectimg.ShowDialog();
             if (dr == DialogResult.OK)
             {
-                FileInfo fi = new FileInfo(msg_selectimg.FileName);
+                System.IO.FileInfo fi = new System.IO.FileInfo(msg_selectimg.FileName);
                 // The limit is maxImageSize megabytes. If that is 5, anything above 5 × 1024 ×
                 // 1024 = 5,242,880 bytes is rejected; the warning text assumes 5.
                 if (fi.Length > ImageOpera.maxImageSize * 1024 * 1024)
@@ -1111,7 +1111,7 @@ namespace TorreLor.Client
         #region 提示信息
         public void showError(string msg)
         {
-            ExAlert.GetInstance().ShowAlert(msg, this.GetInstance());
+            ExAlert.GetInstance().ShowAlert(msg, FrmMain.GetInstance());
         }
         public bool ShowConfirm(string msg)
         {
@@ -1119,7 +1119,7 @@ namespace TorreLor.Client
         }
         public void showmsg(String msg)
         {
-            ExAlert.GetInstance().ShowAlert(msg, this.GetInstance());
+            ExAlert.GetInstance().ShowAlert(msg, FrmMain.GetInstance());
         }
 
         /// <summary>

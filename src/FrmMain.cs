@@ -120,7 +120,7 @@ namespace TorreLor.Client
         }
         public bool getFileisAudit(String pi_id, String file_ids)
         {
-            FileAudit fa = new FileAudit();
+            model.fileaudit.FileAudit fa = new model.fileaudit.FileAudit();
             fa.pi_id = pi_id;
             fa.file_ids = file_ids;
             Boolean flag = fa.getFileisAudit();
@@ -144,7 +144,7 @@ namespace TorreLor.Client
             MainExec exec = new MainExec();
             exec.Process(delegate
             {
-                FileAudit fa = new FileAudit();
+                model.fileaudit.FileAudit fa = new model.fileaudit.FileAudit();
                 // An empty project id skips the server query entirely.
                 if (!"".Equals(pi_id))
                 {

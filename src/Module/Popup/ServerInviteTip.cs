@@ -208,7 +208,7 @@ namespace TorreLor.Client.Module.Popup
                                 if (!String.IsNullOrEmpty(projectMember))
                                 {
                                     List<Project_Member> list = JsonConvert.DeserializeObject<List<Project_Member>>(projectMember);
-                                    ProjectMemberDAL.Agree(list, PersonalDB);
+                                    project.ProjectMemberDAL.Agree(list, PersonalDB);
                                 }
                                 var key = inviteMsgInfo.pi_id + "_" + inviteMsgInfo.proj_id;
                                 Cache.addCacheForFileOrMsg(Cache.PersonalOtherCacheDB, key, inviteMsgInfo.pi_id, "");

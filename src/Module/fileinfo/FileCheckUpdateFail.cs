@@ -60,7 +60,7 @@ namespace TorreLor.Client.Module.fileinfo
                         {
                             continue;
                         }
-                        FileInfo fileinfoCti = new FileInfo(ctiFile);
+                        Alphaleonis.Win32.Filesystem.FileInfo fileinfoCti = new Alphaleonis.Win32.Filesystem.FileInfo(ctiFile);
 
                         spOprFlagFile = Doc.getName(fileinfoCti.Name);
                         spDocPath = Path.Combine(TempBufferPath, spOprFlagFile);

@@ -84,7 +84,7 @@ namespace TorreLor.Client.model.fileinfo
                 int trytimes = 0;
                 while (true)
                 {
-                    FileInfo fi = new FileInfo(this.filepath);
+                    Alphaleonis.Win32.Filesystem.FileInfo fi = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
                     DateTime NewModifyTime = fi.LastWriteTime;
                     bool CanLockLocalFile = Doc.canLockLocalFile(filepath);
 
@@ -108,7 +108,7 @@ namespace TorreLor.Client.model.fileinfo
                         while (true)
                         {
                             trytimes++;
-                            fi = new FileInfo(this.filepath);
+                            fi = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
                             NewModifyTime = fi.LastWriteTime;
                             HashCodeOfNewFile = HashFileUtil.HashFile(filepath, HashFileUtil.HashType);
                             HashCodeIsChange = hashcode.Equals(HashCodeOfNewFile) ? false : true;
@@ -128,7 +128,7 @@ namespace TorreLor.Client.model.fileinfo
                             ModifyTimeIsChange.ToString());
                         if (HashCodeIsChange && ModifyTimeIsChange)
                         {
-                            fi = new FileInfo(this.filepath);
+                            fi = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
                             String size = fi.Length.ToString();
                             // The local write time is sent in the form yyyy/MM/dd HH:mm:ss, for
                             // example 2020/03/05 14:07:09.
@@ -240,7 +240,7 @@ namespace TorreLor.Client.model.fileinfo
                             // even if nothing changed.
                             if (!hasspcialmodifyFlag)
                             {
-                                FileInfo finew = new FileInfo(this.filepath);
+                                Alphaleonis.Win32.Filesystem.FileInfo finew = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
                                 // The write time is read from fi, the FileInfo created before the
                                 // upload block, and not from finew. The hash, however, is computed
                                 // fresh from the file.
@@ -363,7 +363,7 @@ namespace TorreLor.Client.model.fileinfo
             string modify_time = joFileInfo.GetValue("modify_time").ToString();
             string fpath = joFileInfo.GetValue("path").ToString();
             string doc_type = joFileInfo.GetValue("doc_type").ToString();
-            FileInfo fi = new FileInfo(this.filepath);
+            Alphaleonis.Win32.Filesystem.FileInfo fi = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
             DateTime NewModifyTime = fi.LastWriteTime;
             JObject jo = new JObject();
             jo.Add("isOk", false);
@@ -373,7 +373,7 @@ namespace TorreLor.Client.model.fileinfo
             while (true)
             {
                 trytimes++;
-                fi = new FileInfo(this.filepath);
+                fi = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
                 NewModifyTime = fi.LastWriteTime;
                 HashCodeOfNewFile = HashFileUtil.HashFile(filepath, HashFileUtil.HashType);
                 HashCodeIsChange = hashcode.Equals(HashCodeOfNewFile) ? false : true;
@@ -391,7 +391,7 @@ namespace TorreLor.Client.model.fileinfo
                 ModifyTimeIsChange.ToString());
             if (HashCodeIsChange && ModifyTimeIsChange)
             {
-                fi = new FileInfo(this.filepath);
+                fi = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
                 String size = fi.Length.ToString();
                 modify_time = NewModifyTime.ToString("yyyy/MM/dd HH:mm:ss");
 
@@ -509,7 +509,7 @@ namespace TorreLor.Client.model.fileinfo
             string spFilepath = Path.Combine(Global.getBufferPath(ConstOperation.file + "\\" + ConstOperation.content + "\\" + ConstOperation.content_modifyFlagFold), spFileName);
 
             string HashCodeOfNewFile = HashFileUtil.HashFile(filepath, HashFileUtil.HashType);
-            FileInfo fi = new FileInfo(this.filepath);
+            Alphaleonis.Win32.Filesystem.FileInfo fi = new Alphaleonis.Win32.Filesystem.FileInfo(this.filepath);
             String size = fi.Length.ToString();
             // The time sent is the upload time, not the file's write time, because the content is
             // uploaded regardless of whether it changed.

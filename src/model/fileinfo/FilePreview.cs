@@ -699,7 +699,7 @@ namespace TorreLor.Client.model.fileinfo
                     modifyguidflagFlag
                 });
 
-                FileInfo modifyfileinfo = new FileInfo(modifyArgsPath);
+                Alphaleonis.Win32.Filesystem.FileInfo modifyfileinfo = new Alphaleonis.Win32.Filesystem.FileInfo(modifyArgsPath);
                 string[] arrayOfTextFileEx = { ".txt" };
                 int getFileExingArrayPos = Array.IndexOf(arrayOfTextFileEx, modifyfileinfo.Extension.ToLower());
                 if (getFileExingArrayPos != -1 && File.Exists(modifyArgsPath))
@@ -1041,12 +1041,12 @@ namespace TorreLor.Client.model.fileinfo
                         //备份文件
                         try
                         {
-                            FileInfo srcfile = new FileInfo(modifyArgsPath);
+                            Alphaleonis.Win32.Filesystem.FileInfo srcfile = new Alphaleonis.Win32.Filesystem.FileInfo(modifyArgsPath);
                             string fileformatmoditytime = srcfile.LastWriteTime.ToString("yyyyMMddHHmmss");
                             string hfileformatmoditytime = srcfile.DirectoryName + "\\副本" + fileformatmoditytime +
                                                            "_" +
                                                            srcfile.Name;
-                            FileInfo hisfile = new FileInfo(hfileformatmoditytime);
+                            Alphaleonis.Win32.Filesystem.FileInfo hisfile = new Alphaleonis.Win32.Filesystem.FileInfo(hfileformatmoditytime);
                             if (!hisfile.Exists)
                             {
                                 logger.Error("文件备份：" + hfileformatmoditytime);
@@ -1068,7 +1068,7 @@ namespace TorreLor.Client.model.fileinfo
                 }
 
 
-                var fj = new FileInfo(modifyArgsPath);
+                var fj = new Alphaleonis.Win32.Filesystem.FileInfo(modifyArgsPath);
                 string[] arrayOfTextFileEx = { ".txt" };
                 int getFileExingArrayPos = Array.IndexOf(arrayOfTextFileEx, fj.Extension.ToLower());
                 if (isreloading.Equals("true")
@@ -1288,7 +1288,7 @@ namespace TorreLor.Client.model.fileinfo
 
                 threadDoc.joFileInfo = joFileInfo;
                 threadDoc.filepath = modifyArgsPath;
-                fj = new FileInfo(modifyArgsPath);
+                fj = new Alphaleonis.Win32.Filesystem.FileInfo(modifyArgsPath);
                 var modifyTime = fj.LastWriteTime;
                 threadDoc.oldModifyTime = modifyTime;
                 threadDoc.hasspcialmodifyFlag = hasspcialmodifyFlag;
