@@ -15,7 +15,7 @@ namespace TorreLor.Client.UC
 
         protected override void OnMouseLeave(EventArgs e) { hover = false; base.OnMouseLeave(e); if (HotTrack) Invalidate(); }
 
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             base.WndProc(ref m);
             if (m.Msg == 0x000F && HotTrack && hover && IsHandleCreated)

@@ -28,7 +28,7 @@ namespace TorreLor.Client.UC
 
         protected override void OnLostFocus(EventArgs e) { base.OnLostFocus(e); Invalidate(); }
 
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             base.WndProc(ref m);
             if (m.Msg == 0x000F && IsHandleCreated)
