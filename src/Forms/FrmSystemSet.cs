@@ -47,6 +47,7 @@ namespace TorreLor.Client.Forms
                 string key = (string)jo["screenshot"];
                 cb_screenshot.SelectedItem = string.IsNullOrEmpty(key) ? "1" : key.Substring(0, 1).ToUpper();
                 if (cb_screenshot.SelectedIndex < 0) cb_screenshot.SelectedItem = "1";
+                cb_screenshot.Enabled = cbx[3].Checked;
             }
             catch (Exception ex)
             {
