@@ -27,6 +27,7 @@ namespace TorreLor.Client.Common.ProcessManager
 		/// 下载图纸时需要的配置文件
 		/// </summary>
 		DownLoadConnFile = 14,
+		DownloadSys = 15,
 		/// <summary>
 		/// 更新模板
 		/// </summary>
