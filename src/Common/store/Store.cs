@@ -25,7 +25,6 @@ using TorreLor.Model;
 
 namespace TorreLor.Client.Common.store
 {
-    public delegate void ReportProgress(int percent);
     public class Store
     {
 
