@@ -11,6 +11,14 @@ namespace TorreLor.Server.Models
             return u == null ? Reply.Fail("201", "用户不存在") : Reply.Ok(u.Json());
         }
 
+        /// <summary>code "true" when password is the user's own; "false" otherwise.</summary>
+        public static JObject checkPassword(Call c)
+        {
+            var u = c.State.User(c["user_id"]);
+            if (u == null) return Reply.Fail("201", "用户不存在");
+            return u.password == c["password"] ? Reply.Ok("") : Reply.Fail("202", "密码错误");
+        }
+
         /// <summary>isOk "true" when the user is service staff; status "0" free / "1" busy.</summary>
         public static JObject checkUserIsCustom(Call c)
         {
