@@ -565,7 +565,7 @@ namespace TorreLor.Client.Common.store
                             ListPartsRequest listPartsRequest = null;
                             try
                             {
-                                listPartsRequest = new ListPartsRequest(OSSTrans.bucketName, objectKey, uploadId);
+                                ossclient.ListParts(listPartsRequest = new ListPartsRequest(OSSTrans.bucketName, objectKey, uploadId));
                             }
                             catch (Aliyun.OSS.Common.OssException ossEx)
                             {

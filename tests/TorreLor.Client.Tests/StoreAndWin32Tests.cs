@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using TorreLor.Client.Common;
+using TorreLor.Client.Common.store;
+using Aliyun.OSS;
+using TorreLor.Client.Module;
+using TorreLor.Client.Util;
+using TorreLor.Dapper;
+using TorreLor.Model;
+using Xunit;
+
+namespace TorreLor.Client.Tests
+{
+    public class StoreAndWin32Tests
+    {
+        /// <summary>A workspace stored on OSS, the bucket the server sets and a fresh local object store.</summary>
+        private static Store NewStore(List<int> progress)
+        {
+            _ = TestServer.Host;
+            SystemConfig.initSystemConfig();
+            var db = DataTests.NewPersonalDb();
+            db.Insert(new ExProjItemInfo { pi_id = "pi1", store_type = Store.OSS });
+            FrmMain.GetInstance().PersonalDB = db;
+            Cache.PersonalOtherDB = db;
+            if (Directory.Exists(Root)) Directory.Delete(Root, true);
+            Environment.SetEnvironmentVariable("OSS_LOCAL_ROOT", Root);
+            var store = new Store();
+            store.onReportProgress = p => { lock (progress) progress.Add(p); };
+            return store;
+        }
+
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "store-tests-oss");
+
+        private static string TempFile(byte[] bytes)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "store-tests.bin");
+            File.WriteAllBytes(path, bytes);
+            return path;
+        }
+
+        [Fact]
+        public void UploadThenDownloadRoundTripsTheBytesAndReportsProgress()
+        {
+            var up = new List<int>();
+            var store = NewStore(up);
+            var bytes = new byte[5 * 1024 * 1024 + 7];
+            new Random(1).NextBytes(bytes);
+            string src = TempFile(bytes);
+
+            var res = JObject.Parse(store.UploadFile("pi1", Store.UpLoad, new Dictionary<string, object> { { "localpath", src }, { "proj_id", "p1" } }));
+            Assert.Equal("success", (string)res["result"]);
+            Assert.Equal("dms", OSSTrans.bucketName);
+            Assert.Equal(100, up.Last());
+
+            var down = new List<int>();
+            store.onReportProgress = p => { lock (down) down.Add(p); };
+            string dst = src + ".down";
+            Assert.True(store.DownLoadFile("pi1", Store.DownLoad, new Dictionary<string, object> {
+                { "filePath", (string)res["path"] }, { "localPath", dst }, { "size", bytes.Length }, { "rev", (string)res["rev"] } }));
+            Assert.Equal(bytes, File.ReadAllBytes(dst));
+            Assert.Equal(100, down.Max());
+            File.Delete(dst);
+        }
+
+        [Fact]
+        public void UploadTakesUpTheRecordedMultipartUploadOrAgainWhenItIsGone()
+        {
+            var store = NewStore(new List<int>());
+            string src = TempFile(new byte[] { 1, 2, 3 }), key = "rdcustom/pi1/p1/r.bin/r.bin";
+            var oss = new OssClient("", "", "");
+            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId;
+            using (var fs = File.OpenRead(src)) oss.UploadPart(new UploadPartRequest("dms", key, live) { InputStream = fs, PartSize = 3, PartNumber = 1 });
+            foreach (string id in new[] { live, "gone" })
+            {
+                var db = FrmMain.GetInstance().PersonalDB;
+                db.Insert(new File_upload { hashcode = ToolUtils.MD5Encode(HashFileUtil.HashFile(src, HashFileUtil.Md5Type) + ToolUtils.MD5Encode(src)), objectName = key, uploadId = id });
+                var res = JObject.Parse(store.UploadFile("pi1", Store.UpLoad, new Dictionary<string, object> { { "localpath", src }, { "proj_id", "p1" } }));
+                Assert.Equal("rdcustom/pi1/p1/r.bin", (string)res["path"]);
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(Root, "dms", key)));
+                Assert.Empty(db.Query<File_upload>());
+                File.Delete(Path.Combine(Root, "dms", key));
+            }
+        }
+
+        [Fact]
+        public void FileNamesSortInNaturalOrder()
+        {
+            var files = new[] { "a10", "A2", "a1" }.Select(n => new File_info { name = n }).ToList();
+            files.Sort(new NameComparer());
+            Assert.Equal(new[] { "a1", "A2", "a10" }, files.Select(f => f.name));
+        }
+
+        [Fact]
+        public void ShortKeysSeedTheDefaultsThenKeepTheSavedChoice()
+        {
+            File.Delete(Global.getPath("shortkey.ini").Replace('\\', '/'));
+            var keys = new ShortKeys();
+            Assert.Equal("send", (string)JObject.Parse(keys.GetShortKeyConfig())["enter"]);
+            Assert.True(keys.SaveShortKeyConfig("br", "send"));
+            var saved = JObject.Parse(keys.GetShortKeyConfig());
+            Assert.Equal("br", (string)saved["enter"]);
+            Assert.Equal("send", (string)saved["ctrlenter"]);
+        }
+    }
+}
