@@ -66,7 +66,7 @@ namespace TorreLor.Server
         {
             var m = new JObject
             {
-                ["msg_id"] = NewId(), ["pi_id"] = pi, ["proj_id"] = proj, ["send_id"] = sendId, ["accept_id"] = acceptId, ["send_time"] = Millis(), ["type"] = type,
+                ["msg_id"] = NewId(), ["pi_id"] = pi, ["proj_id"] = proj, ["send_id"] = sendId, ["accept_id"] = acceptId, ["send_time"] = Stamp(), ["type"] = type,
                 ["content"] = content, ["scontent"] = System.Text.RegularExpressions.Regex.Replace(content, "<[^>]*>", ""), ["opera_id"] = "", ["status"] = "0",
                 ["is_multi"] = "0", ["is_pub"] = "", ["file_name"] = "", ["remark"] = "", ["data_type"] = dataType,
             };
