@@ -12,8 +12,12 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    public class DataTests
+    public class DataTests : IDisposable
     {
+        // Each test puts its own databases into the running program; they are given back after it.
+        private readonly IDisposable programDbs = TestClient.OwnDbs();
+        public void Dispose() { programDbs.Dispose(); }
+
         internal static DbBase NewPersonalDb()
         {
             var db = new DbBase("Data Source=" + Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".db"));
@@ -25,7 +29,7 @@ namespace TorreLor.Client.Tests
         public void SaveLoginRecordWritesTheFirstLoginAndAsksForTheFullCache()
         {
             var db = NewPersonalDb();
-            FrmMain.GetInstance().PersonalDB = db;
+            TestClient.Main.PersonalDB = db;
             ConstOperation.FULL_CACHE = false;
 
             LoginRecord.saveLoginRecord("u1001");
@@ -63,7 +67,7 @@ namespace TorreLor.Client.Tests
         public void SaveLoginRecordAsksForTheFullCacheOnlyAfterMoreThanSevenDays()
         {
             var db = NewPersonalDb();
-            FrmMain.GetInstance().PersonalDB = db;
+            TestClient.Main.PersonalDB = db;
             db.Insert(new Login_record { user_id = "u1001", login_time = DateTime.Now.AddDays(-7).ToShortDateString() });
             ConstOperation.FULL_CACHE = false;
 
@@ -91,7 +95,7 @@ namespace TorreLor.Client.Tests
         [Fact]
         public void InitDataBaseRestoresABrokenSharedDatabaseFromTheBackup()
         {
-            var main = FrmMain.GetInstance();
+            var main = TestClient.Main;
             var init = typeof(FrmMain).GetMethod("InitDataBase", BindingFlags.NonPublic | BindingFlags.Instance);
             var file = Path.Combine(System.Windows.Forms.Application.StartupPath, "DmsDataBase.db");
             File.Delete(file);

@@ -13,7 +13,7 @@ namespace TorreLor.Client.Tests
         [Fact]
         public void ShowConfirmAnswersTheButtonPressed()
         {
-            FrmMain main = FrmMain.GetInstance();
+            FrmMain main = TestClient.Main;
             Assert.True(Answering<FrmAlert, bool>("btnOK", () => main.ShowConfirm("删除?")));
             Assert.False(Answering<FrmAlert, bool>("btnCancel", () => main.ShowConfirm("删除?")));
         }

@@ -21,34 +21,23 @@ namespace TorreLor.Client.Tests
         static FrmMain main;
         static MQMessageService service;
         static MessageInfo info;
-        static StringWriter page;
         static string mq;
 
-        // alice's program as Main_Load and bw_initSystem join it: message objects, page, queue link routed to RecMessage.
+        // alice's running program, with the message objects Main_Load and bw_initSystem made.
         static void Start()
         {
             if (main != null) return;
+            main = TestClient.Main;
             mq = "tcp://127.0.0.1:" + TestServer.Host.QueuePort;
-            ConstOperation.User_Id = "u1001";
-            main = FrmMain.GetInstance();
-            main.PersonalDB = DataTests.NewPersonalDb();
-            info = new MessageInfo();
-            service = new MQMessageService(main.CommonDB, main.PersonalDB, info);
-            typeof(FrmMain).GetField("msgInfo", Priv).SetValue(main, info);
-            typeof(FrmMain).GetField("messageService", Priv).SetValue(main, service);
-            page = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(page));
-            main.LoadChrome();
-            var window = main.cw.chrome.Handle; // the page loads once the browser has a window
-            FrmMain.MessageCore = new MessageCore(mq, mq);
-            FrmMain.MessageCore.onReceive += m => Rec(m);
+            info = (MessageInfo)typeof(FrmMain).GetField("msgInfo", Priv).GetValue(main);
+            service = (MQMessageService)typeof(FrmMain).GetField("messageService", Priv).GetValue(main);
         }
 
         static void Rec(string m) { typeof(FrmMain).GetMethod("RecMessage", Priv).Invoke(main, new object[] { m, "" }); }
 
         static void Until(Func<bool> done)
         {
-            for (int i = 0; i < 300 && !done(); i++) { Application.DoEvents(); Thread.Sleep(50); }
+            for (int i = 0; i < 300 && !done(); i++) Thread.Sleep(50);
             Assert.True(done());
         }
 
@@ -76,14 +65,14 @@ namespace TorreLor.Client.Tests
 
             service.SendChat(new Msg_InfoEx { Pi_id = p.pi_id, Proj_id = p.proj_id, Type = "text", File_name = "", Content = "{\"type\":\"text\",\"content\":\"hi <b>bob</b>\"}" });
 
-            Until(() => main.PersonalDB.Query<Msg_cache>().Count > 0);
-            var row = main.PersonalDB.Query<Msg_cache>().Single();
+            Until(() => main.PersonalDB.Query<Msg_cache>().Any(m => m.proj_id == p.proj_id));
+            var row = main.PersonalDB.Query<Msg_cache>().Single(m => m.proj_id == p.proj_id);
             Assert.Equal(new[] { p.proj_id, "u1001", "hi bob", "1" }, new[] { row.proj_id, row.send_id, row.scontent, row.data_type });
             // The local chat search bounds send_time by the day.
             string today = DateTime.Now.ToString("yyyy-MM-dd");
+            int mark = TestClient.Mark();
             new ReceiveMessage().queryChatRecord(main.PersonalDB, p.pi_id, p.proj_id, today, today, "", "0", "10", "text", "");
-            Until(() => page.ToString().Contains("cstojs_GetLoaclChatResult("));
-            Assert.Contains(", \"1\")", page.ToString().Split('\n').Single(l => l.StartsWith("js: cstojs_GetLoaclChatResult(")));
+            Assert.EndsWith(", \"1\")", TestClient.Js(mark, "cstojs_GetLoaclChatResult("));
         }
 
         [Fact]
@@ -94,9 +83,10 @@ namespace TorreLor.Client.Tests
             string id;
             lock (TestServer.Host.State) id = (string)TestServer.Host.State.AddMessage("1", p.pi_id, p.proj_id, "u1002", "", "text", "x", null)["msg_id"];
 
+            int mark = TestClient.Mark();
             service.ChangeGroup(p.proj_id, p.pi_id);
 
-            Until(() => page.ToString().Contains("\"init\", \"1\")"));
+            TestClient.Js(mark, "\"init\", \"1\")");
             Assert.Equal(new[] { id, "2" }, new[] { info.MsgInfoEx.RightPageID, info.MsgInfoEx.RightPageIndex });
         }
 
@@ -104,10 +94,10 @@ namespace TorreLor.Client.Tests
         public void OnlineStatusReadsTheMapOfUsersOnline()
         {
             Start();
+            int mark = TestClient.Mark();
             new UserOnLine("127.0.0.1", TestServer.Host.OnlinePort).Start("u1002");
-            new UserOnLine("127.0.0.1", TestServer.Host.OnlinePort).Start("u1001");
 
-            Until(() => page.ToString().Split('\n').Any(l => l.StartsWith("js: cstojs_useronline(") && l.Contains("\\\"u1001\\\":\\\"1\\\"") && l.Contains("\\\"u1002\\\":\\\"1\\\"")));
+            Until(() => TestClient.Lines(mark).Any(l => l.StartsWith("js: cstojs_useronline(") && l.Contains("\\\"u1001\\\":\\\"1\\\"") && l.Contains("\\\"u1002\\\":\\\"1\\\"")));
         }
     }
 }

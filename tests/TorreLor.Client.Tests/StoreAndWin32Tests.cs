@@ -14,8 +14,12 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    public class StoreAndWin32Tests
+    public class StoreAndWin32Tests : IDisposable
     {
+        // Each test puts its own databases into the running program; they are given back after it.
+        private readonly IDisposable programDbs = TestClient.OwnDbs();
+        public void Dispose() { programDbs.Dispose(); }
+
         /// <summary>A workspace stored on OSS, the bucket the server sets and a fresh local object store.</summary>
         private static Store NewStore(List<int> progress)
         {
@@ -23,7 +27,7 @@ namespace TorreLor.Client.Tests
             SystemConfig.initSystemConfig();
             var db = DataTests.NewPersonalDb();
             db.Insert(new ExProjItemInfo { pi_id = "pi1", store_type = Store.OSS });
-            FrmMain.GetInstance().PersonalDB = db;
+            TestClient.Main.PersonalDB = db;
             Cache.PersonalOtherDB = db;
             if (Directory.Exists(Root)) Directory.Delete(Root, true);
             Environment.SetEnvironmentVariable("OSS_LOCAL_ROOT", Root);
@@ -75,7 +79,7 @@ namespace TorreLor.Client.Tests
             using (var fs = File.OpenRead(src)) oss.UploadPart(new UploadPartRequest("dms", key, live) { InputStream = fs, PartSize = 3, PartNumber = 1 });
             foreach (string id in new[] { live, "gone" })
             {
-                var db = FrmMain.GetInstance().PersonalDB;
+                var db = TestClient.Main.PersonalDB;
                 db.Insert(new File_upload { hashcode = ToolUtils.MD5Encode(HashFileUtil.HashFile(src, HashFileUtil.Md5Type) + ToolUtils.MD5Encode(src)), objectName = key, uploadId = id });
                 var res = JObject.Parse(store.UploadFile("pi1", Store.UpLoad, new Dictionary<string, object> { { "localpath", src }, { "proj_id", "p1" } }));
                 Assert.Equal("rdcustom/pi1/p1/r.bin", (string)res["path"]);

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -20,6 +22,9 @@ namespace TorreLor.Client.Tests
         private static readonly List<string> output = new List<string>();
         private static bool started;
 
+        [DllImport("libc")] private static extern int unlink(string path);
+        [DllImport("libc")] private static extern int symlink(string target, string path);
+
         /// <summary>Starts the program and waits until the page load has run to its end.</summary>
         public static void Start()
         {
@@ -32,6 +37,10 @@ namespace TorreLor.Client.Tests
             string dir = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             foreach (var f in Directory.GetFiles(dir, "DmsDataBase.db*")) File.Delete(f);
             if (Directory.Exists(Path.Combine(dir, "config", "userInfos"))) Directory.Delete(Path.Combine(dir, "config", "userInfos"), true);
+            // The wait picture is read (by libgdiplus, past MONO_IOMAP) by the literal name "<exe dir>\image\\loading.gif".
+            string gif = dir + "\\image\\\\loading.gif";
+            unlink(gif);
+            symlink(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "image", "loading.gif"), gif);
             var host = TestServer.Host;
             Console.SetIn(new QueueReader());
             Console.SetOut(new Capture());
@@ -43,6 +52,37 @@ namespace TorreLor.Client.Tests
             ui.Start();
             WaitFor(0, "js: cstojs_SetMainIsLoadDone", 90);
         }
+
+        /// <summary>The program's main window, started (on its own UI thread) before anything else creates it.</summary>
+        public static FrmMain Main { get { Start(); return FrmMain.GetInstance(); } }
+
+        /// <summary>
+        /// Lets a test put its own databases into the running program (FrmMain's and Cache's); Dispose puts the
+        /// program's back.
+        /// </summary>
+        public static IDisposable OwnDbs()
+        {
+            var main = Main;
+            var fields = typeof(FrmMain).GetFields().Where(f => f.FieldType == typeof(TorreLor.Dapper.DbBase)).ToArray();
+            var props = typeof(TorreLor.Client.Common.Cache).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.PropertyType == typeof(TorreLor.Dapper.DbBase)).ToArray();
+            var saved = fields.Select(f => f.GetValue(main)).ToArray();
+            var savedCache = props.Select(p => p.GetValue(null)).ToArray();
+            return new Restore(() =>
+            {
+                for (int i = 0; i < fields.Length; i++) fields[i].SetValue(main, saved[i]);
+                for (int i = 0; i < props.Length; i++) props[i].SetValue(null, savedCache[i]);
+            });
+        }
+
+        private class Restore : IDisposable
+        {
+            private readonly Action undo;
+            public Restore(Action undo) { this.undo = undo; }
+            public void Dispose() { undo(); }
+        }
+
+        /// <summary>The lines printed from mark on.</summary>
+        public static string[] Lines(int mark) { lock (output) return output.GetRange(mark, output.Count - mark).ToArray(); }
 
         /// <summary>Plays one console line and returns what the stand-in printed after "return:" (null on "error:").</summary>
         public static string Call(string frame, string function, params string[] args)
@@ -100,7 +140,8 @@ namespace TorreLor.Client.Tests
                 }
             }
 
-            public override void WriteLine(string value) { lock (output) { Write(value); Write('\n'); } }
+            // One printed line (a return value may hold line breaks) is one entry.
+            public override void WriteLine(string value) { lock (output) { output.Add(line + value); line.Clear(); } }
         }
     }
 }
