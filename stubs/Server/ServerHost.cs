@@ -122,6 +122,7 @@ namespace TorreLor.Server
             var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
             try
             {
+                ctx.Response.Headers["Date"] = State.Now().ToUniversalTime().ToString("r"); // the client's clock check reads it
                 ctx.Response.ContentType = "application/json; charset=utf-8";
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
