@@ -10,8 +10,11 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    public class ServerTalkTests
+    public class ServerTalkTests : IDisposable
     {
+        private readonly IDisposable programDbs = TestClient.OwnDbs();
+        public void Dispose() { programDbs.Dispose(); }
+
         [Fact]
         public void GetUserFetchesAnUnknownUserFromTheServerAndKeepsItLocally()
         {
@@ -46,22 +49,25 @@ namespace TorreLor.Client.Tests
             TestServer.PointClientAt("127.0.0.1:" + closed);
             try
             {
-                FrmMain.GetInstance().createDefaultPiProj();
+                TestClient.Main.createDefaultPiProj();
             }
             finally
             {
                 TestServer.PointClientAt("127.0.0.1:" + host.Port);
             }
-            Form toast = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.Count == 1 && f.Controls[0].Text == "网络异常，请重试");
+            // The toast opens on the program's UI thread.
+            Form toast = null;
+            for (int i = 0; i < 100 && toast == null; i++, System.Threading.Thread.Sleep(50))
+                toast = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.Count == 1 && f.Controls[0].Text == "网络异常，请重试");
             Assert.NotNull(toast);
-            toast.Close();
+            toast.Invoke((MethodInvoker)toast.Close);
         }
 
         [Fact]
         public void TimeAllowTipsRefusesAServerClockOutsideFifteenMinutes()
         {
             var host = TestServer.Host;
-            var main = FrmMain.GetInstance();
+            var main = TestClient.Main;
             try
             {
                 host.State.Now = () => DateTime.Now.AddMinutes(10);
