@@ -16,8 +16,15 @@ namespace Alphaleonis.Win32.Filesystem
         public static void Copy(string src, string dest, bool overwrite = false) => IO.File.Copy(src, dest, overwrite);
         public static void Move(string src, string dest) => IO.File.Move(src, dest);
         public static FileStream Open(string path, FileMode mode) => IO.File.Open(path, mode);
-        public static FileStream Open(string path, FileMode mode, FileAccess access) => IO.File.Open(path, mode, access);
-        public static FileStream Open(string path, FileMode mode, FileAccess access, FileShare share) => IO.File.Open(path, mode, access, share);
+        public static FileStream Open(string path, FileMode mode, FileAccess access) => Open(path, mode, access, FileShare.None);
+        // As AlphaFS: Append opens (or creates) and starts at the end, with any access (System.IO allows it for writing only).
+        public static FileStream Open(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            if (mode != FileMode.Append || access == FileAccess.Write) return IO.File.Open(path, mode, access, share);
+            var fs = IO.File.Open(path, FileMode.OpenOrCreate, access, share);
+            fs.Seek(0, SeekOrigin.End);
+            return fs;
+        }
         public static FileStream OpenRead(string path) => IO.File.OpenRead(path);
         public static string ReadAllText(string path, Encoding encoding) => IO.File.ReadAllText(path, encoding);
         public static void WriteAllText(string path, string contents) => IO.File.WriteAllText(path, contents);

@@ -19,6 +19,7 @@ namespace TorreLor.Server
         public string pi_id, pi_name, pi_info = "", logo = "", pi_number, create_time, store_type = "oss", user_id, use_flag = "1", pay_flag = "0";
         [JsonIgnore] public string storepath;
         [JsonIgnore] public bool is_default;
+        [JsonIgnore] public string user_space = "10"; // space bought, in GB (UserPayModel.queryProjItemProd)
     }
     public class WorkspaceMember { public string pi_id, user_id, role_id, status = "1", remark_name = "", topdatetime = ""; }
     public class Project { public string pi_id, proj_id, proj_name, proj_info = "", proj_number, logo = "", proj_temp_type = "", project_type, user_id, create_time; }

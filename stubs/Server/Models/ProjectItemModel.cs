@@ -30,5 +30,16 @@ namespace TorreLor.Server.Models
             if (s.User(uid) == null) return Reply.Fail("201", "用户不存在");
             return Reply.Ok(new JArray(s.WorkspacesOf(uid).Select(w => s.ItemJson(w, uid))));
         }
+
+        /// <summary>Top-level fileSum = bytes of the workspace's live files; isFull = fileSum over its space.</summary>
+        public static JObject getSizeAndCount(Call c)
+        {
+            var s = c.State; var w = s.Workspaces.FirstOrDefault(x => x.pi_id == c["pi_id"]);
+            if (w == null) return Reply.Fail("301", "项目组不存在");
+            long sum = s.Files.Where(f => (string)f["pi_id"] == w.pi_id && (string)f["del_flag"] == "0" && (string)f["type"] == "1").Sum(f => (long)f["size"]);
+            var r = Reply.Ok("");
+            r["fileSum"] = sum.ToString(); r["isFull"] = (sum > long.Parse(w.user_space) << 30).ToString().ToLower();
+            return r;
+        }
     }
 }
