@@ -55,12 +55,7 @@ namespace TorreLor.Client.Tests
             {
                 TestServer.PointClientAt("127.0.0.1:" + host.Port);
             }
-            // The toast opens on the program's UI thread.
-            Form toast = null;
-            for (int i = 0; i < 100 && toast == null; i++, System.Threading.Thread.Sleep(50))
-                toast = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.Count == 1 && f.Controls[0].Text == "网络异常，请重试");
-            Assert.NotNull(toast);
-            toast.Invoke((MethodInvoker)toast.Close);
+            Assert.True(TestClient.Toast("网络异常，请重试"));
         }
 
         [Fact]

@@ -81,6 +81,18 @@ namespace TorreLor.Client.Tests
             public void Dispose() { undo(); }
         }
 
+        /// <summary>Waits for the toast (ExAlert) with that text, which opens on the program's UI thread, and closes it.</summary>
+        public static bool Toast(string text)
+        {
+            for (int i = 0; i < 100; i++, Thread.Sleep(50))
+            {
+                var toast = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                    .FirstOrDefault(f => f.Controls.Count == 1 && f.Controls[0] is System.Windows.Forms.Label && f.Controls[0].Text == text);
+                if (toast != null) { toast.Invoke((System.Windows.Forms.MethodInvoker)toast.Close); return true; }
+            }
+            return false;
+        }
+
         /// <summary>The lines printed from mark on.</summary>
         public static string[] Lines(int mark) { lock (output) return output.GetRange(mark, output.Count - mark).ToArray(); }
 
