@@ -10,6 +10,9 @@ namespace TorreLor.Client.Tests
 {
     public class FormsTests
     {
+        // The program runs first: its UI thread is the first to open windows, as when it is started.
+        public FormsTests() { TestClient.Start(); }
+
         [Fact]
         public void ShowConfirmAnswersTheButtonPressed()
         {

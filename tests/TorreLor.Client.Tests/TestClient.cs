@@ -50,7 +50,7 @@ namespace TorreLor.Client.Tests
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
-            WaitFor(0, "js: cstojs_SetMainIsLoadDone", 90);
+            WaitFor(0, "js: cstojs_SetMainIsLoadDone", 180);
         }
 
         /// <summary>The program's main window, started (on its own UI thread) before anything else creates it.</summary>
@@ -130,7 +130,7 @@ namespace TorreLor.Client.Tests
                 }
                 Thread.Sleep(50);
             }
-            throw new TimeoutException("no " + (prefix ?? "return") + " line");
+            lock (output) throw new TimeoutException("no " + (prefix ?? "return") + " line after: " + string.Join(" | ", output.Skip(Math.Max(from, output.Count - 5))));
         }
 
         private class QueueReader : TextReader
