@@ -92,5 +92,8 @@ namespace TorreLor.Server
             ProjectMembers.Add(new ProjectMember { id = ++memberSeq, pi_id = pi, proj_id = p.proj_id, user_id = owner, role_id = r.role_id, status = "1", call_time = Stamp(), join_time = Stamp() });
             return p;
         }
+
+        // The personal centre: one row per (user_id, file_id) with the user's sub_ fields (UserCenterModel).
+        public List<JObject> UserCenter = new List<JObject>();
     }
 }
