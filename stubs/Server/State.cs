@@ -92,5 +92,11 @@ namespace TorreLor.Server
             ProjectMembers.Add(new ProjectMember { id = ++memberSeq, pi_id = pi, proj_id = p.proj_id, user_id = owner, role_id = r.role_id, status = "1", call_time = Stamp(), join_time = Stamp() });
             return p;
         }
+
+        // Member seats of a workspace: the billing stand-in answers unpaid, so every workspace has the free seats only.
+        public int FreeSeats = 2;
+        // E-mail and SMS invitations the service would send: {kind "email"/"sms", to, pi_id, proj_id, content, time}.
+        public List<JObject> Sent = new List<JObject>();
+        public int NextMemberId() { return ++memberSeq; }
     }
 }

@@ -44,6 +44,8 @@ namespace TorreLor.Client.Module.Popup
             // The timer is not stopped while a dialog is open, so ticks keep arriving; Execute
             // brings an already open dialog to front instead of opening another.
             timer.Interval = 1000;
+            // Ticks run on the UI thread: the tip is a form, and Mono's X11 forms hang when shown from pool threads.
+            timer.SynchronizingObject = FrmMain.GetInstance();
             timer.Elapsed += Timer_Elapsed;
         }
 

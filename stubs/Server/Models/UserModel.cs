@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class UserModel
+    public static partial class UserModel
     {
         public static JObject getUserInfo(Call c)
         {
