@@ -96,5 +96,10 @@ namespace TorreLor.Server
 
         // The personal centre: one row per (user_id, file_id) with the user's sub_ fields (UserCenterModel).
         public List<JObject> UserCenter = new List<JObject>();
+        // Member seats of a workspace: the billing stand-in answers unpaid, so every workspace has the free seats only.
+        public int FreeSeats = 2;
+        // E-mail and SMS invitations the service would send: {kind "email"/"sms", to, pi_id, proj_id, content, time}.
+        public List<JObject> Sent = new List<JObject>();
+        public int NextMemberId() { return ++memberSeq; }
     }
 }
