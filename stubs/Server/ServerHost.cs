@@ -70,6 +70,7 @@ namespace TorreLor.Server
                 ["getpaycode"] = web + "/getpaycode", ["payurl"] = web + "/pay",
                 ["cloudhome_pi_number"] = "", ["cloudhome_proj_number"] = "", ["cloudhome_proj_id"] = "",
                 ["pc_static_resource"] = "", ["file_index_switch"] = "false", ["created_proj_item"] = "", ["yxz_ads"] = "",
+                ["elangshen_login"] = web + "/elangshen/login", ["elangshen_wenku"] = web + "/elangshen/wenku", ["yxz_kr"] = web + "/kr", ["crm_usercenter"] = web + "/crm/usercenter",
             };
         }
 
@@ -104,7 +105,18 @@ namespace TorreLor.Server
             string key = "";
             try
             {
-                if (ctx.Request.Url.AbsolutePath != "/entrance") { ctx.Response.StatusCode = 404; reply = Reply.Fail("301", "not found"); }
+                string path = ctx.Request.Url.AbsolutePath;
+                if (path == "/getpaycode" || path == "/pay")
+                {
+                    string form;
+                    using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) form = r.ReadToEnd();
+                    var q = new System.Collections.Specialized.NameValueCollection(ctx.Request.QueryString);
+                    foreach (var kv in form.Split('&').Where(x => x != "").Select(x => x.Split(new[] { '=' }, 2)))
+                        q[Uri.UnescapeDataString(kv[0].Replace('+', ' '))] = kv.Length > 1 ? Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : "";
+                    lock (State) reply = Billing.Answer(State, path, q);
+                    key = path + " " + reply.ToString(Formatting.None);
+                }
+                else if (path != "/entrance") { ctx.Response.StatusCode = 404; reply = Reply.Fail("301", "not found"); }
                 else
                 {
                     string body;

@@ -92,5 +92,11 @@ namespace TorreLor.Server
             ProjectMembers.Add(new ProjectMember { id = ++memberSeq, pi_id = pi, proj_id = p.proj_id, user_id = owner, role_id = r.role_id, status = "1", call_time = Stamp(), join_time = Stamp() });
             return p;
         }
+
+        // Billing and service (issue 17): pay codes issued by /getpaycode (status "0": never paid here), help topics
+        // {prob_id, prob_title, prob_type, del_flag}, quick answers, custom replies {custom_id, user_id, content …},
+        // customer-service consults {service_id, user_id, finish "0"/"1"}, operation counts.
+        public List<JObject> PayOrders = new List<JObject>(), HelpProblems = new List<JObject>(), QuickAnswers = new List<JObject>(), CustomReplies = new List<JObject>(), Consults = new List<JObject>();
+        public Dictionary<string, int> OperaCounts = new Dictionary<string, int>();
     }
 }

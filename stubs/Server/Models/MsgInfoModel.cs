@@ -17,5 +17,17 @@ namespace TorreLor.Server.Models
             c.Host.Relay.Notify(s.ProjectUsers(proj).Where(u => u != uid), "2", null, m);
             return Reply.Ok(m);
         }
+
+        /// <summary>datas = the quick answers of the customer service.</summary>
+        public static JObject getQuickAnswerList(Call c) { return Reply.Ok(new JArray(c.State.QuickAnswers)); }
+
+        /// <summary>Changes a custom quick reply's content; datas = the reply {custom_id, user_id, create_time, modify_time, content}.</summary>
+        public static JObject updateCustomMesgById(Call c)
+        {
+            var r = c.State.CustomReplies.FirstOrDefault(x => (string)x["custom_id"] == c["custom_id"]);
+            if (r == null) return Reply.Fail("201", "快速回复不存在");
+            r["content"] = c["content"]; r["modify_time"] = c.State.Stamp();
+            return Reply.Ok(r);
+        }
     }
 }

@@ -30,5 +30,14 @@ namespace TorreLor.Server.Models
             if (s.User(uid) == null) return Reply.Fail("201", "用户不存在");
             return Reply.Ok(new JArray(s.WorkspacesOf(uid).Select(w => s.ItemJson(w, uid))));
         }
+
+        /// <summary>Top-level pay_flag of the workspace as the server keeps it ("0" unpaid unless state says otherwise).</summary>
+        public static JObject getPIPayFlag(Call c)
+        {
+            var w = c.State.Workspaces.FirstOrDefault(x => x.pi_id == c["pi_id"]);
+            if (w == null) return Reply.Fail("201", "项目组不存在");
+            var r = Reply.Ok(""); r["pay_flag"] = w.pay_flag;
+            return r;
+        }
     }
 }

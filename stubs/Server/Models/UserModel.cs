@@ -37,5 +37,15 @@ namespace TorreLor.Server.Models
             u.staff_status = c["status"];
             return Reply.Ok("true");
         }
+
+        /// <summary>Sets the user's avatar: imgName is the object name the client uploaded under rduserimage/.</summary>
+        public static JObject setUserImg(Call c)
+        {
+            var u = c.State.User(c["userId"]);
+            if (u == null) return Reply.Fail("201", "用户不存在");
+            if (c["imgName"] == "") return Reply.Fail("202", "图片名称为空");
+            u.user_img = c["imgName"];
+            return Reply.Ok("");
+        }
     }
 }
