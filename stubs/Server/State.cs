@@ -101,5 +101,10 @@ namespace TorreLor.Server
         // E-mail and SMS invitations the service would send: {kind "email"/"sms", to, pi_id, proj_id, content, time}.
         public List<JObject> Sent = new List<JObject>();
         public int NextMemberId() { return ++memberSeq; }
+        // Billing and service (issue 17): pay codes issued by /getpaycode (status "0": never paid here), help topics
+        // {prob_id, prob_title, prob_type, del_flag}, quick answers, custom replies {custom_id, user_id, content …},
+        // customer-service consults {service_id, user_id, finish "0"/"1"}, operation counts.
+        public List<JObject> PayOrders = new List<JObject>(), HelpProblems = new List<JObject>(), QuickAnswers = new List<JObject>(), CustomReplies = new List<JObject>(), Consults = new List<JObject>();
+        public Dictionary<string, int> OperaCounts = new Dictionary<string, int>();
     }
 }

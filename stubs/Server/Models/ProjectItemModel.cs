@@ -41,5 +41,14 @@ namespace TorreLor.Server.Models
             r["fileSum"] = sum.ToString(); r["isFull"] = (sum > long.Parse(w.user_space) << 30).ToString().ToLower();
             return r;
         }
+
+        /// <summary>Top-level pay_flag of the workspace as the server keeps it ("0" unpaid unless state says otherwise).</summary>
+        public static JObject getPIPayFlag(Call c)
+        {
+            var w = c.State.Workspaces.FirstOrDefault(x => x.pi_id == c["pi_id"]);
+            if (w == null) return Reply.Fail("201", "项目组不存在");
+            var r = Reply.Ok(""); r["pay_flag"] = w.pay_flag;
+            return r;
+        }
     }
 }
