@@ -113,7 +113,7 @@ namespace TorreLor.Server
                     key = args["torrelor_name"] + "." + args["torrelor_method"];
                     Handler h;
                     if (!handlers.TryGetValue(key, out h)) reply = Reply.Fail("301", "unknown method " + key);
-                    else lock (State) reply = h(new Call { Host = this, State = State, Args = args, Token = ctx.Request.Headers["token"] ?? "" });
+                    else lock (State) { var call = new Call { Host = this, State = State, Args = args, Token = ctx.Request.Headers["token"] ?? "" }; reply = h(call); Models.LogModel.Record(call, key, reply); }
                 }
             }
             catch (Exception e) { reply = Reply.Fail("301", e.Message); }

@@ -93,5 +93,12 @@ namespace TorreLor.Server
             ProjectMembers.Add(new ProjectMember { id = ++memberSeq, pi_id = pi, proj_id = p.proj_id, user_id = owner, role_id = r.role_id, status = "1", call_time = Stamp(), join_time = Stamp() });
             return p;
         }
+
+        // Issue 14: edit locks {pi_id, proj_id, file_id, user_id, lock_type, lock_time}; the operation log {pi_id, proj_id, operaobj_id,
+        // user_id, content, opera_time}; file links {conn_id, pi_id, proj_id, file_id, name, path, size, version, user_id, create_time};
+        // external links {pi_id, proj_id, file_id, user_id, link_time}; audits {audit_id, pi_id, proj_id, file_id, name, apper, auditor,
+        // joiners, status ("0" waiting, else decided), apply_time, audit_opinion, audit_time}.
+        public List<JObject> Locks = new List<JObject>();
+        public List<JObject> Logs = new List<JObject>(), Conns = new List<JObject>(), FileUrls = new List<JObject>(), Audits = new List<JObject>();
     }
 }

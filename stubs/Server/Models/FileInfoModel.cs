@@ -92,5 +92,62 @@ namespace TorreLor.Server.Models
             s.Files.Add(f);
             return f;
         }
+
+        // Issue 14: delete to the recycle bin, properties.
+        /// <summary>
+        /// Moves file_ids (with what lies below them) to the recycle bin: each gets del_flag "1", a recycled_id, delete_user and
+        /// delete_time, the rows below del_flag "1" and bin_of = that recycled_id. 201 (nothing deleted) when one is gone, may not
+        /// be deleted by user_id (FilePermsModel.Can) or holds a lock of another user.
+        /// </summary>
+        public static JObject deleteFile(Call c)
+        {
+            var s = c.State; string uid = c["user_id"];
+            var rows = c["file_ids"].Split(',').Select(id => s.Files.FirstOrDefault(f => (string)f["pi_id"] == c["pi_id"] && (string)f["file_id"] == id && (string)f["del_flag"] == "0")).ToList();
+            if (rows.Contains(null)) return Reply.Fail("201", "文件不存在或已被删除");
+            foreach (var f in rows)
+            {
+                if (!FilePermsModel.Can(s, f, uid, "delete")) return Reply.Fail("201", "您没有删除“" + f["name"] + "”的权限");
+                if (Tree(s, f).Any(x => s.Locks.Any(l => (string)l["file_id"] == (string)x["file_id"] && (string)l["user_id"] != uid))) return Reply.Fail("201", "“" + f["name"] + "”已被他人锁定，不能删除");
+            }
+            foreach (var f in rows)
+            {
+                string rid = s.NewId();
+                foreach (var x in Tree(s, f).ToList()) { x["del_flag"] = "1"; if (x != f) x["bin_of"] = rid; }
+                f["recycled_id"] = rid; f["delete_user"] = uid; f["delete_time"] = s.Millis();
+            }
+            c.Host.Relay.Notify(s.ProjectUsers(c["proj_id"]), "4", "2", new JObject { ["pi_id"] = c["pi_id"], ["proj_id"] = c["proj_id"], ["parent_id"] = c["parent_id"], ["file_ids"] = c["file_ids"], ["user_id"] = uid });
+            return Reply.Ok(c["file_ids"]);
+        }
+
+        /// <summary>
+        /// datas = the File_info of file_id (in the bin too) with lock_user/lock_time, link_user/link_time and, for a folder, size and
+        /// count of the files below it; top-level isexist = not deleted. 201 when there is no such file.
+        /// </summary>
+        public static JObject getFileAttr(Call c)
+        {
+            var s = c.State;
+            var f = s.Files.FirstOrDefault(x => (string)x["pi_id"] == c["pi_id"] && (string)x["file_id"] == c["file_id"]);
+            if (f == null) return Reply.Fail("201", "文件不存在");
+            var d = (JObject)f.DeepClone();
+            var l = s.Locks.FirstOrDefault(x => (string)x["file_id"] == c["file_id"]);
+            var u = s.FileUrls.FirstOrDefault(x => (string)x["file_id"] == c["file_id"]);
+            d["lock_user"] = l == null ? "" : l["user_id"]; d["lock_time"] = l == null ? "" : l["lock_time"];
+            d["link_user"] = u == null ? "" : u["user_id"]; d["link_time"] = u == null ? "" : u["link_time"];
+            if ((string)f["type"] == "0")
+            {
+                var files = Tree(s, f).Where(x => (string)x["type"] == "1").ToList();
+                d["size"] = files.Sum(x => (long)x["size"]); d["count"] = files.Count;
+            }
+            var r = Reply.Ok(d);
+            r["isexist"] = (string)f["del_flag"] == "0";
+            return r;
+        }
+
+        /// <summary>f and the live rows below it.</summary>
+        internal static System.Collections.Generic.IEnumerable<JObject> Tree(State s, JObject f)
+        {
+            yield return f;
+            foreach (var x in Children(s, (string)f["file_id"]).ToList()) foreach (var y in Tree(s, x)) yield return y;
+        }
     }
 }
