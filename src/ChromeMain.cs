@@ -550,6 +550,7 @@ namespace TorreLor.Client
                     {
                         projName = info.proj_name;
                     }
+                    ProjectParameter.PersonalDB = m_main.PersonalDB;
                     bool isLastProject = TorreLor.Client.model.project.ProjectParameter.IsLastProject(pi_id);
                     m_chromWeb.addCSharpToJsEventHandler("cstojs_SetQuitProjWin", new object[] { projName, isLastProject.ToString().ToLower() });
 

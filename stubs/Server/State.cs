@@ -92,5 +92,8 @@ namespace TorreLor.Server
             ProjectMembers.Add(new ProjectMember { id = ++memberSeq, pi_id = pi, proj_id = p.proj_id, user_id = owner, role_id = r.role_id, status = "1", call_time = Stamp(), join_time = Stamp() });
             return p;
         }
+
+        // Workspace space in GB: the billing stand-in answers unpaid, so every workspace has the free space (UserPayModel).
+        public int FreeSpaceGB = 1;
     }
 }

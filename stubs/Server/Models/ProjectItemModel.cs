@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class ProjectItemModel
+    public static partial class ProjectItemModel
     {
         /// <summary>Makes the user's default workspace and personal disk (project_type "1") once; datas {pi_id, proj_id}.</summary>
         public static JObject createDefaultPiProj(Call c)
