@@ -255,25 +255,5 @@ namespace TorreLor.Server.Models
             return Reply.Ok(new JObject { ["msg"] = agree ? "已同意" + Name(s, uid) + "加入项目" : "已拒绝该申请", ["operateType"] = agree ? "agree" : "refuse" });
         }
 
-        // ---- Project reads the member jobs also make (the workspace/project issue answers them too: keep one copy) ----
-
-        /// <summary>datas = the project; top-level projMemberList = its members.</summary>
-        public static JObject getProjectInfoByPjId(Call c)
-        {
-            var s = c.State; var p = Proj(s, c["pi_id"], c["proj_id"]);
-            if (p == null) return Reply.Fail("301", "项目不存在或已被删除");
-            var r = Reply.Ok(JObject.FromObject(p)); r["projMemberList"] = Members(s, p);
-            return r;
-        }
-
-        /// <summary>datas = the project with user_id's role (role_id, role_name, perm_type).</summary>
-        public static JObject getProjectInfoWithPerm(Call c)
-        {
-            var s = c.State; var p = Proj(s, c["pi_id"], c["proj_id"]);
-            if (p == null) return Reply.Fail("301", "项目不存在或已被删除");
-            var d = JObject.FromObject(p); var pm = s.ProjectMember(p.proj_id, c["user_id"]); var r = pm == null ? null : s.Role(pm.role_id);
-            d["role_id"] = r == null ? "" : r.role_id; d["role_name"] = r == null ? "" : r.role_name; d["perm_type"] = r == null ? "" : r.perm_type;
-            return Reply.Ok(d);
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the service's server: UserPayModel calls (the workspace's bought product).
+// Stand-in for the service's server: UserPayModel calls. The billing side never marks anything paid, so every workspace has the free space.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -6,13 +6,12 @@ namespace TorreLor.Server.Models
 {
     public static class UserPayModel
     {
-        /// <summary>Top-level user_space = the workspace's space in GB.</summary>
+        /// <summary>Top-level user_space (GB) and pay_flag of the workspace; 301 when unknown.</summary>
         public static JObject queryProjItemProd(Call c)
         {
             var w = c.State.Workspaces.FirstOrDefault(x => x.pi_id == c["pi_id"]);
             if (w == null) return Reply.Fail("301", "项目组不存在");
-            var r = Reply.Ok("");
-            r["user_space"] = w.user_space;
+            var r = Reply.Ok(""); r["user_space"] = w.user_space; r["pay_flag"] = w.pay_flag;
             return r;
         }
     }
