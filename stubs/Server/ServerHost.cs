@@ -36,7 +36,7 @@ namespace TorreLor.Server
         }
     }
 
-    public class ServerHost
+    public partial class ServerHost
     {
         public int Port, QueuePort, OnlinePort;
         public State State;

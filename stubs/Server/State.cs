@@ -26,7 +26,7 @@ namespace TorreLor.Server
     public class ProjectMember { public int id; public string pi_id, proj_id, user_id, role_id, status, call_time, join_time; }
     public class Role { public string role_id, role_name, perm_type, pi_id, proj_id = "", type; }
 
-    public class State
+    public partial class State
     {
         public List<User> Users;
         public List<Workspace> Workspaces = new List<Workspace>();

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class ClientCacheModel
+    public static partial class ClientCacheModel
     {
         /// <summary>The keys Cache.initCacheDatas reads, built from the state for user_id.</summary>
         public static JObject getClientCacheData(Call c)

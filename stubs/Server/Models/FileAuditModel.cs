@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class FileAuditModel
+    public static partial class FileAuditModel
     {
         /// <summary>
         /// Sends the live files file_ids of pi_id/proj_id by apper to auditor (joiners as given): a waiting row each, the file locked for

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class FileConnModel
+    public static partial class FileConnModel
     {
         /// <summary>Links the uploaded file (path, name, size, version = its rev in the object store) to file_id; datas = the link. 201 when file_id is gone.</summary>
         public static JObject addFileConn(Call c)

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class FileInfoModel
+    public static partial class FileInfoModel
     {
         /// <summary>Files of parent_id whose names are in namestr: 200 with datas = [File_info + newName (the next free name)] and lock_files = [], else 201.</summary>
         public static JObject checkFilesNameRepeat(Call c)

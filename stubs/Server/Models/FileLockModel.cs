@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class FileLockModel
+    public static partial class FileLockModel
     {
         /// <summary>Locks the live file file_id for user_id (lock_type); datas = the lock. 201 when it is gone or another user holds it.</summary>
         public static JObject addFileLock(Call c)

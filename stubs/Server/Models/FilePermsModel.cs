@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class FilePermsModel
+    public static partial class FilePermsModel
     {
         static readonly string[] Names = { "createdoc", "uploaddoc", "download", "copy", "remove", "delete", "furl", "rollback", "modify", "preview", "novisible" };
 

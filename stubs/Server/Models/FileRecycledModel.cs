@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class FileRecycledModel
+    public static partial class FileRecycledModel
     {
         /// <summary>datas = the bin rows of pi_id (and proj_id when given), by field (delete_time when none), descending unless sort is "asc".</summary>
         public static JObject getRecycledList(Call c)

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class FileVersionModel
+    public static partial class FileVersionModel
     {
         /// <summary>The live file file_id gets the uploaded version (rev, path, size, doc_type, hashcode) and version + 1; datas = its File_info.</summary>
         public static JObject addFileVersion(Call c)

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class HelpProblemModel
+    public static partial class HelpProblemModel
     {
         /// <summary>datas = the help topics whose prob_id is above maxProbId (all of them when it is not a number).</summary>
         public static JObject getHelpProblem(Call c)

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class LogModel
+    public static partial class LogModel
     {
         /// <summary>Logs content for operaobj_id by user_id.</summary>
         public static JObject addDownFileLog(Call c)

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class MsgInfoModel
+    public static partial class MsgInfoModel
     {
         /// <summary>Stores a project member's chat message and pushes it (mq_module "2") to the project's other members; datas = the message.</summary>
         public static JObject sendMsg(Call c)

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class OnlineServeModel
+    public static partial class OnlineServeModel
     {
         /// <summary>200 when login_user's consult with the staff member service_id is finished; 202 while not; 201 for no such staff member.</summary>
         public static JObject firstComIsFinish(Call c)

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class OperaListenerModel
+    public static partial class OperaListenerModel
     {
         /// <summary>Counts one operation of type opera_type.</summary>
         public static JObject pcOperaStatistics(Call c)

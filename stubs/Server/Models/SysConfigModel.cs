@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class SysConfigModel
+    public static partial class SysConfigModel
     {
         /// <summary>datas = every setting as [{k, v}]; with k, also top-level k and v (301 for an unknown k).</summary>
         public static JObject getParameter(Call c)

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class UserCenterModel
+    public static partial class UserCenterModel
     {
         static string S(JObject o, string k) { return o == null ? "" : (string)o[k] ?? ""; }
         static JObject File(State s, string fid) { return s.Files.FirstOrDefault(f => S(f, "file_id") == fid); }

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
 {
-    public static class UserPayModel
+    public static partial class UserPayModel
     {
         /// <summary>Top-level user_space (GB) and pay_flag of the workspace; 301 when unknown.</summary>
         public static JObject queryProjItemProd(Call c)
