@@ -106,7 +106,7 @@ namespace TorreLor.Client.Tests
             var p = Proj("u1001");
             int m = TestClient.Mark();
             Call("CS_Main_MultiInvite", p.pi_id, p.proj_id, "u1001", "[{\"index\":0,\"text\":\"dave@example.org\"},{\"index\":1,\"text\":\"13912345678\"},{\"index\":2,\"text\":\"dave\"}]");
-            TestClient.Js(m, "cstojs_inviteDisabled(");
+            TestClient.Js(m, "cstojs_showInviteState(\"2\""); // the states are posted to the UI thread after the handler returns
             Assert.Equal(new[] { "\"0\", \"发送邮件成功\"", "\"1\", \"发送手机成功\"", "\"2\", \"请输入正确的邮箱或者手机号\"" },
                 TestClient.Lines(m).Where(l => l.StartsWith("js: cstojs_showInviteState(")).Select(l => l.Substring(27, l.Length - 28)));
             lock (S) Assert.Equal(new[] { "email:dave@example.org", "sms:13912345678" }, S.Sent.Where(x => (string)x["proj_id"] == p.proj_id).Select(x => x["kind"] + ":" + x["to"]));
