@@ -44,7 +44,7 @@ namespace TorreLor.Client.Tests
             int m = TestClient.Mark();
             Call("GetDirList", new JObject { ["pi_id"] = pi, ["proj_id"] = proj, ["parent_id"] = Id(d), ["pageIndex"] = "0", ["sortname"] = "name", ["sorttype"] = "asc" }.ToString(), "getDirList");
             string list = TestClient.Js(m, "cstojs_GetDirList(");
-            Assert.True(list.IndexOf("\"S\"") < list.IndexOf("a.txt") && list.IndexOf("a.txt") < list.IndexOf("b.txt"));
+            Assert.True(list.IndexOf(Id(sub)) > 0 && list.IndexOf(Id(sub)) < list.IndexOf(Id(a)) && list.IndexOf(Id(a)) < list.IndexOf(Id(b)));
             TestClient.Js(m, "cstojs_AddFoldListIcon(");
             m = TestClient.Mark();
             TestClient.Call("", "CS_Main_GetLeftDirList", pi, proj, proj, "0");
