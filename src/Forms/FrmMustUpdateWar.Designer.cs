@@ -21,7 +21,7 @@ namespace TorreLor.Client.Forms
         static FrmMustUpdateWar _instance;
         public static FrmMustUpdateWar GetInstance_Trans()
         {
-            if(_instance==null)
+            if(_instance==null || _instance.IsDisposed)
             {
                 _instance = new FrmMustUpdateWar();
             }

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using TorreLor.Client.Common;
+using TorreLor.Client.Forms;
+using TorreLor.Server;
+using Xunit;
+
+namespace TorreLor.Client.Tests
+{
+    // Issue 18, the jobs the program's timers and background loops run (O12, O15, O17–O21): each handler or loop body is called
+    // on the running program instead of waiting for its interval.
+    public class BackgroundJobsTests
+    {
+        static State S { get { return TestServer.Host.State; } }
+        static FrmMain Main { get { return TestClient.Main; } }
+        static string SysIni { get { return Path.Combine(Application.StartupPath, "config", "sys.ini"); } }
+        static Form[] Forms() { return (Form[])Main.Invoke(new Func<Form[]>(() => Application.OpenForms.Cast<Form>().ToArray())); }
+        static T Shown<T>() where T : Form { return Forms().OfType<T>().FirstOrDefault(f => f.Visible); }
+        static void Until(Func<bool> ok, int s = 20) { for (int i = 0; i < s * 20 && !ok(); i++) Thread.Sleep(50); Assert.True(ok()); }
+        static void Run(object on, string method, params object[] args)
+        {
+            var m = on.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            Main.Invoke(new Action(() => m.Invoke(on, args)));
+        }
+
+        [Fact]
+        public void O12_UpdateAnswerOpensTheTipOrTheMustUpdateWindowWhichStaysInForce()
+        {
+            Assert.NotNull(Main);
+            string ini = File.ReadAllText(SysIni);
+            try
+            {
+                lock (S) S.Releases.Add(new JObject { ["sys_version"] = "1.0.1", ["must_update"] = "0", ["downurl"] = "" });
+                Run(Main, "timer_update_Tick", null, EventArgs.Empty);
+                Until(() => Shown<FrmUpdate>() != null);
+                Assert.Equal("1.0.1", (string)JObject.Parse(File.ReadAllText(SysIni))["sysversion"]);
+
+                // A must-update release followed by a plain one: the answer is still a must-update.
+                lock (S) S.Releases.AddRange(new[] { new JObject { ["sys_version"] = "1.0.2", ["must_update"] = "1" }, new JObject { ["sys_version"] = "1.0.3", ["must_update"] = "0" } });
+                Run(Main, "timer_update_Tick", null, EventArgs.Empty);
+                Until(() => Shown<FrmMustUpdateWar>() != null);
+                Assert.Equal("1.0.3", (string)JObject.Parse(File.ReadAllText(SysIni))["sysversion"]);
+                // Closed, it comes back at the next check.
+                var war = Shown<FrmMustUpdateWar>();
+                war.Invoke(new Action(war.Close));
+                Run(Main, "timer_update_Tick", null, EventArgs.Empty);
+                Until(() => Shown<FrmMustUpdateWar>() != null);
+            }
+            finally
+            {
+                lock (S) S.Releases.Clear();
+                File.WriteAllText(SysIni, ini);
+                Main.Invoke(new Action(() => { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f is FrmUpdate || f is FrmMustUpdateWar).ToList()) f.Close(); }));
+                FrmUpdate.UpdateState = UpdateState.None;
+            }
+        }
+        [Fact]
+        public void O21_AClockPastTheAllowedSkewRefusesAnUploadAndTheWatcherWarnsOnce()
+        {
+            var watcher = new TimeAllowCheck();
+            try
+            {
+                S.Now = () => DateTime.Now.AddMinutes(16);
+                Assert.Equal("", TestClient.Call("li_fileinfo", "CS_Main_UploadDoc", "pi", "proj", "parent", "guid"));
+                Assert.True(TestClient.Toast(ConstOperation.DateDifferentAgain));
+                Run(watcher, "Timer_Elapsed", null, null);
+                Assert.True(TestClient.Toast(ConstOperation.DateDifferent));
+                Run(watcher, "Timer_Elapsed", null, null); // still skewed: the warning repeats only after a minute
+                Assert.False(TestClient.Toast(ConstOperation.DateDifferent));
+                S.Now = () => DateTime.Now.AddMinutes(14);
+                Assert.True(Util.ToolUtils.TimeAllow(15));
+            }
+            finally { S.Now = () => DateTime.Now; }
+        }
+
+        [Fact]
+        public void O18_AChangeOnTheServerReachesTheLocalCacheAtTheNextRefresh()
+        {
+            Workspace w;
+            Assert.NotNull(Main);
+            lock (S) w = S.CreateWorkspace(TestClient.UserId, "Before", "", "", "", false);
+            try
+            {
+                Cache.initCacheDatas(new System.ComponentModel.BackgroundWorker()); // the body of Cache's 30 s loop
+                Assert.Equal("Before", (string)JObject.Parse(TestClient.Call("", "CS_Main_GetLocalProjItemInfo", w.pi_id))["pi_name"]);
+                lock (S) w.pi_name = "After";
+                int mark = TestClient.Mark();
+                Cache.initCacheDatas(new System.ComponentModel.BackgroundWorker());
+                Assert.Equal("After", (string)JObject.Parse(TestClient.Call("", "CS_Main_GetLocalProjItemInfo", w.pi_id))["pi_name"]);
+                TestClient.Js(mark, "cstojs_InitAllUserToHtml");
+            }
+            finally
+            {
+                lock (S) { S.Workspaces.Remove(w); S.WorkspaceMembers.RemoveAll(m => m.pi_id == w.pi_id); }
+                Cache.initCacheDatas(new System.ComponentModel.BackgroundWorker());
+            }
+        }
+    }
+}
