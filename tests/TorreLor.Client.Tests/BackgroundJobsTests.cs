@@ -100,5 +100,27 @@ namespace TorreLor.Client.Tests
                 Cache.initCacheDatas(new System.ComponentModel.BackgroundWorker());
             }
         }
+        [Fact]
+        public void O17_TheBundledBrowserIsReadFromObjectStorageAndRefusedWhenItsHashDiffers()
+        {
+            Assert.NotNull(Main);
+            string obj = Path.Combine(Environment.GetEnvironmentVariable("OSS_LOCAL_ROOT") ?? Path.Combine(Path.GetTempPath(), "oss-local"), "rd-test1", "update", "ext", "Chrome_58.0.3029.81.zip");
+            string tools = Path.Combine(Application.StartupPath, "tools"), temp = Path.Combine(Application.StartupPath, "Torrelor_file", "temp");
+            byte[] bytes = Guid.NewGuid().ToByteArray();
+            Directory.CreateDirectory(Path.GetDirectoryName(obj));
+            Directory.CreateDirectory(tools);
+            File.WriteAllBytes(Path.Combine(tools, "Chrome.zip"), new byte[] { 1 }); // a damaged earlier download
+            File.WriteAllBytes(obj, bytes);
+            try
+            {
+                new Module.onlinebrowser.OnlineBrowser().initBrowser(); // the body of Main_Load's 5 s loop
+                // Read in full (its chunks are kept), then deleted for its SHA-1, and never unpacked.
+                Assert.Contains(Directory.GetDirectories(temp), d => Directory.GetFiles(d).OrderBy(f => f).SelectMany(File.ReadAllBytes).SequenceEqual(bytes));
+                Assert.False(File.Exists(Path.Combine(tools, "Chrome.zip")));
+                Assert.False(Directory.Exists(Path.Combine(tools, "Chrome")));
+                Assert.True(TestClient.Toast("内置浏览器下载失败，正在重试!"));
+            }
+            finally { File.Delete(obj); }
+        }
     }
 }

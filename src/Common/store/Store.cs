@@ -1332,7 +1332,7 @@ namespace TorreLor.Client.Common.store
                 long objSize = 0;
                 try
                 {
-                    ObjectMetadata metadata = ossclient.GetObjectMetadata(OSSTrans.bucketName, key);
+                    ObjectMetadata metadata = ossclient.GetObjectMetadata(bucketName, key);
                     objSize = metadata.ContentLength;
                     // A negative ContentLength is handled as a missing object. A missing key
                     // normally arrives instead as the OssException caught below, which is also
