@@ -24,6 +24,7 @@ namespace TorreLor.Client.Util
             chrome.Dock = DockStyle.Fill;
             chrome.OnLoadingStateChange += Chrome_OnLoadingStateChange;
             panel_center.Controls.Add(chrome);
+            Common.ConstOperation.cwb = chrome; // watched by the reload check (ToolUtils.canReloadChrome)
         }
 
         public ChromiumWebBrowser chrome { get; private set; }

@@ -122,5 +122,31 @@ namespace TorreLor.Client.Tests
             }
             finally { File.Delete(obj); }
         }
+        [Fact]
+        public void O15_TheNetworkMonitorTellsThePageWhenTheServerGoesAndComesBack()
+        {
+            Assert.NotNull(Main);
+            int mark = TestClient.Mark();
+            try
+            {
+                TestServer.PointClientAt("127.0.0.1:1"); // nothing answers there
+                TestClient.Js(mark, "cstojs_netToggle(\"1\")", 15);
+                Assert.False(CheckNetWork.current_status);
+            }
+            finally { TestServer.PointClientAt("127.0.0.1:" + TestServer.Host.Port); }
+            TestClient.Js(mark, "cstojs_netToggle(\"0\")", 15);
+            Assert.True(CheckNetWork.current_status);
+        }
+
+        [Fact]
+        public void O19_ABrowserThatWentAwayIsLoadedAgainAndAnswersThePage()
+        {
+            var old = Main.cw.chrome;
+            int mark = TestClient.Mark();
+            Main.Invoke(new Action(old.Dispose));
+            TestClient.Js(mark, "cstojs_SetMainIsLoadDone", 30); // the 5 s check of bw_initSystem reloaded the page
+            Assert.NotSame(old, Main.cw.chrome);
+            Assert.Contains("Alice", TestClient.Call("", "CS_Main_GetUserInfo", TestClient.UserId));
+        }
     }
 }
