@@ -149,8 +149,8 @@ namespace TorreLor.Client.Tests
             Assert.NotSame(old, Main.cw.chrome);
             Assert.Contains("Alice", TestClient.Call("", "CS_Main_GetUserInfo", TestClient.UserId));
         }
-        // Passes with the server's FileInfoModel.getDirOrDoc, which issue 13 (branches j13a/j13b) adds: remove Skip once merged.
-        [Fact(Skip = "needs FileInfoModel.getDirOrDoc of issue 13")]
+
+        [Fact]
         public void O20_AnEditWhoseUploadFailedGoesUpAsANewVersionAtTheNextStart()
         {
             Assert.NotNull(Main);
