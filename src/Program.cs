@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using TorreLor.Client.Common;
+using TorreLor.Utils;
 
 namespace TorreLor.Client
 {
@@ -29,6 +30,10 @@ namespace TorreLor.Client
             Global.LoginUserId = args[0];
 
             Global.initAllLocalDirs();
+            // The login program leaves the user's settings file (read by the privacy lock and the settings);
+            // the start, standing in for it, writes an empty one when there is none.
+            string settings = Util.ToolUtils.getLoginConfigPath(args[0]);
+            if (!System.IO.File.Exists(settings)) SysConfig.WriteValue(settings, "{}", "System", "Config");
             Application.Run(main);
         }
     }

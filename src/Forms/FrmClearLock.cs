@@ -42,8 +42,8 @@ namespace TorreLor.Client.Forms
                 string res = ServerOperation.doingMethod("UserModel", "checkPassword", new string[,] { { "password", password }, { "user_id", user_id } });
                 if (!"true".Equals(ToolUtils.getJson(res, ConstOperation.KeyOfCode)))
                 {
-                    label_error.Text = ServerResultStatus.S301.Equals(ToolUtils.getJson(res, ConstOperation.KeyOfStatus)) ? "网络异常，请重试！" : "密码错误";
                     txt_password.Clear();
+                    label_error.Text = ServerResultStatus.S301.Equals(ToolUtils.getJson(res, ConstOperation.KeyOfStatus)) ? "网络异常，请重试！" : "密码错误";
                     return;
                 }
                 // The lock word goes together with the settings that would lock again without it.
