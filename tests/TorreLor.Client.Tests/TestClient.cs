@@ -86,8 +86,13 @@ namespace TorreLor.Client.Tests
         {
             for (int i = 0; i < 100; i++, Thread.Sleep(50))
             {
-                var toast = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
-                    .FirstOrDefault(f => f.Controls.Count == 1 && f.Controls[0] is System.Windows.Forms.Label && f.Controls[0].Text == text);
+                System.Windows.Forms.Form toast;
+                try
+                {
+                    toast = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                        .FirstOrDefault(f => f.Controls.Count == 1 && f.Controls[0] is System.Windows.Forms.Label && f.Controls[0].Text == text);
+                }
+                catch (InvalidOperationException) { continue; } // another toast opened or closed meanwhile on the UI thread
                 if (toast != null) { toast.Invoke((System.Windows.Forms.MethodInvoker)toast.Close); return true; }
             }
             return false;

@@ -25,7 +25,16 @@ namespace TorreLor.Client.Tests
         static string Settings { get { return ToolUtils.getLoginConfigPath("u1001"); } }
         readonly string savedSettings;
 
-        public WindowJobsTests() { TestClient.Start(); savedSettings = SysConfig.ReadValue(Settings, "System", "Config"); }
+        public WindowJobsTests()
+        {
+            TestClient.Start();
+            savedSettings = SysConfig.ReadValue(Settings, "System", "Config");
+            // A transfer list that a test made on its own thread (not the program's) can't be hidden from the program's
+            // UI thread (Mono waits for an unmap that thread gets): the program makes its own.
+            var list = typeof(FrmNewTransForm).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+            var made = (FrmNewTransForm)list.GetValue(null);
+            if (made != null && Ui(() => made.InvokeRequired)) list.SetValue(null, null);
+        }
 
         // The window shown, unlocked, with the settings it had, whatever a test left.
         public void Dispose()
@@ -87,7 +96,14 @@ namespace TorreLor.Client.Tests
         public void O3_MoreMenuOpensItsFormsSendsItsPageCallsAndLogsOutUpToTheLoginProgram()
         {
             var labels = Get<Panel>(Main, "panel_more").Controls.Cast<Label>().ToDictionary(l => (string)l.Tag);
-            foreach (var item in new[] { "SystemSetting:FrmSystemSet", "ChangePassword:FrmChangePassWord", "About:FrmAbout" })
+            // System settings: a switch turned off is saved in the user's settings.
+            Start(Main, "menu_Click", labels["SystemSetting"], Left);
+            var set = Shown("FrmSystemSet");
+            Ui(() => Get<CheckBox[]>(set, "cbx")[0].Checked = false);
+            Fire(set, "btn_ok_Click", null, Left);
+            Until(() => !Ui(() => set.Visible));
+            Assert.Equal("false", (string)Config()["canpop"]);
+            foreach (var item in new[] { "ChangePassword:FrmChangePassWord", "About:FrmAbout" })
             {
                 string[] tf = item.Split(':');
                 Start(Main, "menu_Click", labels[tf[0]], Left);
@@ -233,9 +249,8 @@ namespace TorreLor.Client.Tests
             TestClient.Js(m, "cstojs_LoadAudit(\"11111\")");
             Fire(Main, "pb_refresh_Click", Main, Left);
             TestClient.Js(m, "cstojs_globleRefresh()");
-            Fire(Main, "pb_updown_Click", Main, Left);
-            var trans = Shown("FrmNewTransForm");
-            Ui(trans.Hide);
+            Fire(Main, "pbApp_Click", Main, Left);
+            TestClient.Js(m, "cstojs_appDownImage(\"click\")");
             var more = Get<Panel>(Main, "panel_more");
             Fire(Main, "pb_more_Click", Main, Left);
             Assert.True(Ui(() => more.Visible));
