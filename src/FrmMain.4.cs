@@ -537,12 +537,12 @@ namespace TorreLor.Client
         /// <summary>
         /// Resolves both paths to absolute form before comparing, so "..\" segments, mixed
         /// separators and relative parts cannot slip past a plain prefix test. The trailing
-        /// backslash on the root stops a sibling folder whose name merely begins with the base name
+        /// separator on the root stops a sibling folder whose name merely begins with the base name
         /// from counting as inside. The comparison ignores case to match Windows path rules.
         /// </summary>
         private static bool IsInsideFolder(string baseFolder, string fullPath)
         {
-            string root = Path.GetFullPath(baseFolder).TrimEnd('\\', '/') + "\\";
+            string root = Path.GetFullPath(baseFolder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             string target = Path.GetFullPath(fullPath);
             return target.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }

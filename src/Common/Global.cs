@@ -397,7 +397,7 @@ namespace TorreLor.Client.Common
         {
             // A trailing separator is added so that a sibling such as "image2" does not match the
             // prefix "image".
-            string root = Path.GetFullPath(baseDir).TrimEnd('\\') + "\\";
+            string root = Path.GetFullPath(baseDir).TrimEnd('\\', Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string full = Path.GetFullPath(path);
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }

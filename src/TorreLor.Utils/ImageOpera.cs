@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.IO;
 
 namespace TorreLor.Utils
 {
@@ -16,7 +17,8 @@ namespace TorreLor.Utils
         /// <summary>Writes the image at path scaled to width x height into filepath.</summary>
         public static void MakeThumbnail(string path, string filepath, int width, int height)
         {
-            using (Image src = Image.FromFile(path))
+            using (var fs = File.OpenRead(path))
+            using (Image src = Image.FromStream(fs))
             {
                 Save(src, filepath, width, height);
             }
@@ -27,7 +29,8 @@ namespace TorreLor.Utils
         {
             try
             {
-                using (Image src = Image.FromFile(path))
+                using (var fs = File.OpenRead(path))
+                using (Image src = Image.FromStream(fs))
                 {
                     double scale = Math.Min(1.0, (double)maxSide / Math.Max(src.Width, src.Height));
                     Save(src, filepath, Math.Max(1, (int)(src.Width * scale)), Math.Max(1, (int)(src.Height * scale)));
@@ -50,7 +53,9 @@ namespace TorreLor.Utils
                     g.Clear(Color.White);
                     g.DrawImage(src, 0, 0, width, height);
                 }
-                bmp.Save(filepath, src.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.MemoryBmp) ? System.Drawing.Imaging.ImageFormat.Png : src.RawFormat);
+                // Read and written through streams: under Mono the drawing library takes a path's backslashes literally.
+                using (var fs = File.Create(filepath))
+                    bmp.Save(fs, src.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.MemoryBmp) ? System.Drawing.Imaging.ImageFormat.Png : src.RawFormat);
             }
         }
     }

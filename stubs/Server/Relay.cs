@@ -103,7 +103,7 @@ namespace TorreLor.Server
                 ["dateFlag"] = s.Stamp(), ["commonDBQueryStatus"] = method != "getPiHomeMsgList", ["piDBQueryStatus"] = method != "getComHomeMsgList",
             };
             var datas = new JArray(piRows.Concat(comRows).OrderByDescending(m => (string)m["send_time"], StringComparer.Ordinal));
-            int unread = s.Messages.Count(m => ((string)m["data_type"] == "2" || (string)m["data_type"] == "3") && (string)m["status"] == "0" && ToUser(m, uid));
+            int unread = s.UnreadCount(uid);
             return new List<string>
             {
                 prefix + new JObject { ["status"] = "200", ["sys_time"] = s.Stamp(), ["extend"] = extend, ["datas"] = datas }.ToString(Formatting.None),

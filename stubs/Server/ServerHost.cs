@@ -106,6 +106,7 @@ namespace TorreLor.Server
             try
             {
                 string path = ctx.Request.Url.AbsolutePath;
+                if (path.StartsWith("/oss/")) { ServeObject(ctx, path.Substring(5)); return; }
                 if (path == "/getpaycode" || path == "/pay")
                 {
                     string form;
