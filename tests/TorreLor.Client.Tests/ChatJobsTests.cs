@@ -172,6 +172,21 @@ namespace TorreLor.Client.Tests
             M("CS_Main_AddRightMesg", "", "");
             var old = JObject.Parse((string)Args(Js(m, "cstojs_LoadRightMessageList("))[0]);
             Assert.Equal(new[] { "hello 0", "hello 1" }, old["datas"].Select(x => (string)x["content"]));
+            m = TestClient.Mark();
+            M("CS_Main_ExtractMsgInfo", p.pi_id, p.proj_id, id);
+            M("CS_Main_ExtractMsgInfo", p.pi_id, p.proj_id, id + ",nosuch");
+            Js(m, "cstojs_ExtractMsgInfoResult(\"200\")"); Js(m, "cstojs_ExtractMsgInfoResult(\"201\")");
+
+            // The home list of the workspace's personal messages: the newest 20 by the queue, the older ones by the server.
+            lock (S) for (int i = 0; i < 21; i++) S.AddMessage("2", p.pi_id, p.proj_id, "u1002", "u1001", "text", "note " + i, null);
+            m = TestClient.Mark();
+            M("CS_Main_ChangeHomeMsg", p.pi_id);
+            Js(m, "cstojs_LoadHomeMsg(");
+            m = TestClient.Mark();
+            M("CS_Main_AddHomeMsgOld", "personMesg");
+            var home = Args(Js(m, "cstojs_LoadHomeMsg("));
+            Assert.Equal(new[] { "note 0" }, JObject.Parse((string)home[0])["datas"].Select(x => (string)x["content"]));
+            Assert.Equal("getPiHomeHistory", (string)home[3]);
         }
 
         [Fact]
