@@ -172,6 +172,11 @@ namespace TorreLor.Client.Tests
             M("CS_Main_AddRightMesg", "", "");
             var old = JObject.Parse((string)Args(Js(m, "cstojs_LoadRightMessageList("))[0]);
             Assert.Equal(new[] { "hello 0", "hello 1" }, old["datas"].Select(x => (string)x["content"]));
+            // A discussion on a file lists the messages on it only.
+            lock (S) S.AddMessage("1", p.pi_id, p.proj_id, "u1002", "", "text", "on the file", new JObject { ["opera_id"] = "f1" });
+            m = TestClient.Mark();
+            M("CS_Main_Taolun", p.proj_id, p.pi_id, "f1");
+            Assert.Equal(new[] { "on the file" }, JObject.Parse((string)Args(Js(m, "cstojs_LoadFaileOrSuccessMessageList("))[0])["datas"].Select(x => (string)x["content"]));
             m = TestClient.Mark();
             M("CS_Main_ExtractMsgInfo", p.pi_id, p.proj_id, id);
             M("CS_Main_ExtractMsgInfo", p.pi_id, p.proj_id, id + ",nosuch");
@@ -200,9 +205,10 @@ namespace TorreLor.Client.Tests
             try
             {
                 Assert.Equal("true", M("CS_Main_JudgeWindowMin", msg));
-                Until(() => main.hasNoreadMessage);
+                Func<bool> tipped = () => ((List<MessageBody>)typeof(FrmNotify).GetField("messages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notify)).Any(x => x.ID == "mid1");
+                Until(() => tipped() && main.hasNoreadMessage);
                 M("Cs_Main_CancelFilcker", "pi1", "pr1", "upPersonOneMsg", "false");
-                Until(() => !main.hasNoreadMessage);
+                Until(() => !tipped());
             }
             finally { main.Invoke(new Action(main.Show)); }
         }
