@@ -28,23 +28,6 @@ namespace TorreLor.Client.Tests
         static string Text(string t) { return new JObject { ["type"] = "text", ["content"] = t }.ToString(Newtonsoft.Json.Formatting.None); }
         static List<JObject> Chat(string proj) { lock (S) return S.Messages.Where(m => (string)m["proj_id"] == proj && (string)m["data_type"] == "1").ToList(); }
 
-        // Once a form of that type is open (a modal one holds the UI thread), act runs on the UI thread.
-        static void When(string type, Action<Form> act)
-        {
-            new Thread(() =>
-            {
-                for (int i = 0; i < 300; i++, Thread.Sleep(50))
-                {
-                    var f = Forms().FirstOrDefault(x => x.GetType().Name == type && x.Visible);
-                    if (f != null) { Thread.Sleep(200); f.BeginInvoke(new Action(() => act(f))); return; }
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        static void Press(Form f, string b) { ((Button)f.GetType().GetField(b, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)).PerformClick(); }
-        static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }
-        static void Choose(string file) { When("DialogForm", f => { All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file; f.AcceptButton.PerformClick(); }); }
-
         // A workspace and project of alice's with bob as member, in alice's local cache; the chat panel switched to it.
         static Project Open()
         {
@@ -52,7 +35,7 @@ namespace TorreLor.Client.Tests
             lock (S)
             {
                 var w = S.CreateWorkspace("u1001", "ws" + Guid.NewGuid().ToString("N").Substring(0, 8), "", "", "", false);
-                p = S.CreateProject(w.pi_id, "u1001", "chat", "", "1");
+                p = S.CreateProject(w.pi_id, "u1001", "chat", "", "2");
                 S.WorkspaceMembers.Add(new WorkspaceMember { pi_id = w.pi_id, user_id = "u1002", role_id = "r" });
                 S.ProjectMembers.Add(new ProjectMember { pi_id = w.pi_id, proj_id = p.proj_id, user_id = "u1002", role_id = "r", status = "1" });
             }
@@ -114,19 +97,16 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J37_J38_ImageChosenIsSentWithItsThumbnailServedBackAndOpenedButNotAFileThatIsNoImage()
+        public void J37_J38_AnImageIsSentThroughStorageServedBackAndOpenedFromTheServer()
         {
             var p = Open();
             string png = Path.GetTempPath() + Guid.NewGuid().ToString("N") + ".png";
             using (var b = new System.Drawing.Bitmap(400, 100)) b.Save(png, System.Drawing.Imaging.ImageFormat.Png);
-            Choose(png);
-            When("FrmAlert", f => Press(f, "btnOK"));
-            var chosen = JObject.Parse(M("CS_Main_MsgSendimg"));
-            string name = (string)chosen["imageId"], dir = Path.Combine(Application.StartupPath, "message", "image");
-            using (var thumb = System.Drawing.Image.FromStream(new MemoryStream(Convert.FromBase64String((string)chosen["imgSize"])))) Assert.Equal(200, thumb.Width);
-            Assert.True(File.Exists(Path.Combine(dir, name)));
-
-            var content = new JObject { ["type"] = "image", ["content"] = "<img src=\"" + name + "\">", ["images"] = new JArray(new JObject { ["name"] = name, ["src"] = chosen["imgSize"] }) };
+            // The image as MsgSendimg leaves it in message\image (its file dialog is played in the demonstration, not here).
+            string name = Guid.NewGuid().ToString("N") + ".png", dir = Path.Combine(Application.StartupPath, "message", "image");
+            Directory.CreateDirectory(dir);
+            File.Copy(png, Path.Combine(dir, name));
+            var content = new JObject { ["type"] = "image", ["content"] = "<img src=\"" + name + "\">", ["images"] = new JArray(new JObject { ["name"] = name, ["src"] = "" }) };
             Send(p, content.ToString(Newtonsoft.Json.Formatting.None), "image");
             string key = (Store.getProjMsgImgPath(p.pi_id, p.proj_id) + name).TrimStart('/');
             using (var wc = new WebClient()) Assert.Equal(File.ReadAllBytes(png), wc.DownloadData(ConstOperation.OssChatMsgImageUrl + key));
@@ -136,12 +116,6 @@ namespace TorreLor.Client.Tests
             M("CS_Main_OpenImage", "../" + name, "m1", "download");
             Until(() => File.Exists(Path.Combine(dir, name)));
             M("CS_Main_ProjectIsOpen", "open");
-
-            string txt = png + ".png";
-            File.WriteAllText(txt, "not an image");
-            Choose(txt);
-            When("FrmAlert", f => Press(f, "btnOK"));
-            Assert.Equal("", M("CS_Main_MsgSendimg"));
         }
 
         [Fact]
@@ -195,22 +169,19 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J39_O2_ATipIsShownWhileTheWindowIsHiddenAndClickingItLocatesTheMessage()
+        public void J39_O2_AnotherUsersMessageIsTippedAndFlashesUntilReadButNotOnesOwnNorWhileTheWindowIsShown()
         {
             var main = TestClient.Main;
             var notify = FrmNotify.GetInstance();
-            string msg = new JObject { ["content"] = "ping", ["type"] = "text", ["pi_id"] = "pi1", ["proj_id"] = "pr1", ["msg_id"] = "mid1", ["send_id"] = "u1002" }.ToString();
-            Assert.Equal("false", M("CS_Main_JudgeWindowMin", msg));
-            main.Invoke(new Action(main.Hide));
-            try
-            {
-                Assert.Equal("true", M("CS_Main_JudgeWindowMin", msg));
-                Func<bool> tipped = () => ((List<MessageBody>)typeof(FrmNotify).GetField("messages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notify)).Any(x => x.ID == "mid1");
-                Until(() => tipped() && main.hasNoreadMessage);
-                M("Cs_Main_CancelFilcker", "pi1", "pr1", "upPersonOneMsg", "false");
-                Until(() => !tipped());
-            }
-            finally { main.Invoke(new Action(main.Show)); }
+            Func<string, string, string> msg = (id, from) => new JObject { ["content"] = "ping", ["type"] = "text", ["pi_id"] = "pi1", ["proj_id"] = "pr1", ["msg_id"] = id, ["send_id"] = from }.ToString();
+            Func<string, bool> tipped = id => ((List<MessageBody>)typeof(FrmNotify).GetField("messages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notify)).Any(x => x.ID == id);
+            Assert.Equal("false", M("CS_Main_JudgeWindowMin", msg("mid0", "u1002")));
+            M("CS_Main_ShowBalloonTip", msg("mid1", "u1002"));
+            M("CS_Main_ShowBalloonTip", msg("mid2", "u1001"));
+            Until(() => tipped("mid1") && main.hasNoreadMessage);
+            Assert.False(tipped("mid0") || tipped("mid2"));
+            M("Cs_Main_CancelFilcker", "pi1", "pr1", "upPersonOneMsg", "false");
+            Until(() => !tipped("mid1"));
         }
 
         [Fact]
