@@ -48,7 +48,7 @@ namespace TorreLor.Client.Tests
             lock (s)
             {
                 var w = s.CreateWorkspace("u1001", "ws", "", "", "", false);
-                var p = s.CreateProject(w.pi_id, "u1001", "chat", "", "1");
+                var p = s.CreateProject(w.pi_id, "u1001", "chat", "", "2");
                 s.ProjectMembers.Add(new ProjectMember { pi_id = w.pi_id, proj_id = p.proj_id, user_id = "u1002", role_id = "r", status = "1" });
                 return p;
             }
