@@ -13,9 +13,11 @@ namespace TorreLor.Server.Models
             var f = s.Files.FirstOrDefault(x => (string)x["pi_id"] == c["pi_id"] && (string)x["file_id"] == c["file_id"] && (string)x["del_flag"] == "0");
             if (f == null) return Reply.Fail("201", "文件不存在");
             long size; long.TryParse(c["size"], out size);
+            Keep(s, f, "");
             f["version"] = (int.Parse((string)f["version"]) + 1).ToString();
             f["rev"] = c["rev"]; f["path"] = c["path"]; f["size"] = size; f["doc_type"] = c["doc_type"]; f["hashcode"] = c["hashcode"];
             f["modify_user"] = c["modify_user"]; f["modify_time"] = s.Millis();
+            Keep(s, f, c["descript"]);
             return Reply.Ok(f);
         }
     }

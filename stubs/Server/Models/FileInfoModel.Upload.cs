@@ -1,0 +1,24 @@
+// Stand-in for the service's server: FileInfoModel calls of the upload, open and version jobs (issue 13, J23–J26).
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace TorreLor.Server.Models
+{
+    public static partial class FileInfoModel
+    {
+        /// <summary>200 when every id of file_id (comma list) is a live file or folder of pi_id, else 201.</summary>
+        public static JObject existDirOrDoc(Call c)
+        {
+            var ids = c["file_id"].Split(',');
+            bool all = ids.All(id => c.State.Files.Any(f => (string)f["pi_id"] == c["pi_id"] && (string)f["file_id"] == id && (string)f["del_flag"] == "0"));
+            return all ? Reply.Ok("") : Reply.Fail("201", "文件不存在");
+        }
+
+        /// <summary>datas = the live File_info of file_id in pi_id; 201 when there is none.</summary>
+        public static JObject getDirOrDoc(Call c)
+        {
+            var f = c.State.Files.FirstOrDefault(x => (string)x["pi_id"] == c["pi_id"] && (string)x["file_id"] == c["file_id"] && (string)x["del_flag"] == "0");
+            return f == null ? Reply.Fail("201", "文件不存在") : Reply.Ok(f);
+        }
+    }
+}

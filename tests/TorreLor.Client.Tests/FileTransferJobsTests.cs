@@ -1,0 +1,165 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using TorreLor.Client.Common;
+using TorreLor.Client.Common.store;
+using TorreLor.Client.Forms;
+using TorreLor.Client.model.filetrans;
+using TorreLor.Dapper;
+using TorreLor.Model;
+using TorreLor.Server;
+using Xunit;
+
+namespace TorreLor.Client.Tests
+{
+    /// <summary>Issue 13: upload files and folders, versions, download, open / preview / edit (J23–J26).</summary>
+    public class FileTransferJobsTests : IDisposable
+    {
+        private readonly State s = TestServer.Host.State;
+        private readonly string pi, proj;
+        private readonly IDisposable programDbs = TestClient.OwnDbs();
+        private readonly string local = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+        public FileTransferJobsTests()
+        {
+            lock (s) { pi = s.CreateWorkspace("u1001", "W13", "", "", Store.storepath, false).pi_id; proj = s.CreateProject(pi, "u1001", "P13", "", "2").proj_id; }
+            FrmMain main = TestClient.Main;
+            WaitFor(() => CheckNetWork.current_status);
+            main.PersonalDB = Cache.PersonalOtherDB = DataTests.NewPersonalDb();
+            Cache.PersonalOtherDB.Insert(new ExProjItemInfo { pi_id = pi, store_type = Store.OSS });
+        }
+
+        public void Dispose()
+        {
+            programDbs.Dispose();
+            try { Directory.Delete(local, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void UploadsThroughTheDialogsTheDropAndTheCopiedFilesLandInTheFolder()
+        {
+            JObject f = Folder("F");
+            string a = Write("a.txt", "aaa"), b = Write("b.txt", "bb"), c = Write("c.txt", "c"), d = Write("D/d.txt", "dddd");
+            Picking(a, () => Call("UploadDoc", Id(f), "common", pi, proj));
+            TestClient.Main.upLoadFolder.SelectedPath = Path.Combine(local, "D");
+            Answering(DialogResult.OK, () => Call("UploadDir", Id(f), "common", pi, proj));
+            Call("DropFiles", pi, proj, Id(f), "list");
+            TestClient.Main.DropFiles = new[] { b };
+            Call("UpDropFiles");
+            TestClient.Main.CopyFiles = new[] { c };
+            Call("CopyOuter", pi, proj, Id(f));
+
+            WaitFor(() => Named("d.txt") != null && Named("a.txt") != null && Named("b.txt") != null && Named("c.txt") != null);
+            Assert.Equal(new[] { Id(f), Id(f), Id(f), Id(Named("D")) }, new[] { "a.txt", "b.txt", "c.txt", "d.txt" }.Select(n => (string)Named(n)["parent_id"]));
+            Assert.Equal(Id(f), (string)Named("D")["parent_id"]);
+            Assert.Equal("true", Call("ExistDirOrDoc", Id(f), pi, proj));
+        }
+
+        [Fact]
+        public void AnUploadPastTheWorkspacesSpaceIsRefused()
+        {
+            string a = Write("a.txt", "a");
+            JObject big = Folder("big.bin"); // a file that fills the 1 GB of the free space
+            lock (s) { big["type"] = "1"; big["size"] = 1L << 30; }
+            Call("DropFiles", pi, proj, proj, "list");
+            Func<string> refusal = () =>
+            {
+                TestClient.Main.DropFiles = new[] { a };
+                string text = null;
+                Answering(DialogResult.OK, () => Call("UpDropFiles"), f => text = f.Controls.Cast<Control>().SelectMany(Texts).FirstOrDefault(x => x.Contains("空间")));
+                return text;
+            };
+            Assert.Equal("当前项目组剩余空间不足，无法完成此操作。\n请扩容空间后再试。", refusal());
+            lock (s) big["size"] = (1L << 30) + 1; // already past it: the workspace is marked over its space
+            Assert.Equal("当前项目组已用空间超出上限，上传、新建和复制已受限。\n请扩容空间后再试。", refusal());
+            lock (s) Assert.Equal("9", s.Workspaces.First(w => w.pi_id == pi).use_flag);
+            Thread.Sleep(500);
+            Assert.Null(Named("a.txt"));
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Texts(Control c) { return new[] { c.Text }.Concat(c.Controls.Cast<Control>().SelectMany(Texts)); }
+
+        private string Write(string name, string text)
+        {
+            string path = Path.Combine(local, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        private JObject Folder(string name, string parent = null)
+        {
+            lock (s)
+            {
+                var f = new JObject
+                {
+                    ["file_id"] = s.NewId(), ["pi_id"] = pi, ["proj_id"] = proj, ["parent_id"] = parent ?? proj, ["name"] = name, ["size"] = 0L, ["type"] = "0",
+                    ["doc_type"] = "", ["path"] = "", ["version"] = "1", ["rev"] = "", ["create_user"] = "u1001", ["create_time"] = s.Millis(),
+                    ["modify_user"] = "u1001", ["modify_time"] = s.Millis(), ["del_flag"] = "0", ["hashcode"] = "",
+                };
+                s.Files.Add(f);
+                return f;
+            }
+        }
+
+        private string Call(string function, params string[] args) { return TestClient.Call("li_fileinfo", "CS_Main_" + function, args); }
+
+        private static string Id(JObject f) { return (string)f["file_id"]; }
+
+        private JObject Named(string name)
+        {
+            lock (s) return s.Files.FirstOrDefault(f => (string)f["pi_id"] == pi && (string)f["name"] == name && (string)f["del_flag"] == "0");
+        }
+
+        /// <summary>Runs call, answering every modal form it opens (from another thread, as the call blocks the UI thread) with r; returns how many.</summary>
+        private static int Answering(DialogResult r, Action call, Action<Form> seen = null)
+        {
+            int n = 0; bool done = false;
+            var t = Task.Run(() =>
+            {
+                while (!Volatile.Read(ref done))
+                {
+                    Thread.Sleep(100);
+                    Form[] open = null;
+                    try { open = Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray(); } catch (InvalidOperationException) { continue; }
+                    foreach (var f in open) { try { f.Invoke((MethodInvoker)(() => { seen?.Invoke(f); f.DialogResult = r; })); Interlocked.Increment(ref n); } catch (Exception) { } }
+                }
+            });
+            try { call(); } finally { Volatile.Write(ref done, true); t.Wait(); }
+            return n;
+        }
+
+        /// <summary>Runs call, answering the file dialog it opens by typing path and pressing its open button (Mono's dialog).</summary>
+        private static void Picking(string path, Action call)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.NonPublic;
+            var t = Task.Run(() =>
+            {
+                for (int i = 0; i < 200; i++, Thread.Sleep(100))
+                {
+                    Form form = null;
+                    try { form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"); } catch (InvalidOperationException) { }
+                    if (form == null) continue;
+                    var dialog = (FileDialog)form.GetType().GetField("owner", any).GetValue(form);
+                    Func<string, object> field = n => typeof(FileDialog).GetField(n, any).GetValue(dialog);
+                    form.Invoke((MethodInvoker)(() => { ((ComboBox)field("fileNameComboBox")).Text = path; ((Button)field("openSaveButton")).PerformClick(); }));
+                    return;
+                }
+            });
+            call();
+            t.Wait();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 20000) Thread.Sleep(50);
+        }
+    }
+}
