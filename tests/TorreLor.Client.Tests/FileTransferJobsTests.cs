@@ -83,7 +83,55 @@ namespace TorreLor.Client.Tests
             Assert.Null(Named("a.txt"));
         }
 
-        private static System.Collections.Generic.IEnumerable<string> Texts(Control c) { return new[] { c.Text }.Concat(c.Controls.Cast<Control>().SelectMany(Texts)); }
+        private static System.Collections.Generic.IEnumerable<string> Texts(Control c) { return All(c).Select(x => x.Text); }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control c) { return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All)); }
+
+        /// <summary>The contents of f in the object store (the OSS stand-in's folder).</summary>
+        private static string Stored(JObject f)
+        {
+            string root = Environment.GetEnvironmentVariable("OSS_LOCAL_ROOT") ?? Path.Combine(Path.GetTempPath(), "oss-local");
+            return File.ReadAllText(Directory.GetDirectories(root).Select(b => Path.Combine(b, ((string)f["path"]).TrimStart('/'), f["rev"] + Path.GetExtension((string)f["path"]))).First(File.Exists));
+        }
+
+        /// <summary>A file uploaded to the project's top (as TransferTests does), with its contents in the object store.</summary>
+        private JObject Uploaded(string name, string text)
+        {
+            var ts = TransmissionService.GetInstance();
+            ts.upload_pi_id = pi; ts.upload_proj_id = proj; ts.upload_parent_id = proj;
+            ts.uploadCommonFile(new[] { Write(name, text) });
+            WaitFor(() => Named(name) != null);
+            return Named(name);
+        }
+
+        [Fact]
+        public void ANewVersionGoesUpAndTheHistoryListsBoth()
+        {
+            JObject v = Uploaded("v.txt", "one");
+            string two = Write("new/v.txt", "two!");
+            Picking(two, () => Call("UploadVersion", pi, proj, Id(v), proj));
+            Assert.True(TestClient.Toast("上传新版本成功!"));
+            lock (s) Assert.Equal("2", (string)v["version"]);
+            Assert.Equal("two!", Stored(v));
+
+            string[][] rows = null;
+            Answering(DialogResult.OK, () => Call("DoVersion", pi, Id(v), proj, "", "", "txt"), f =>
+            {
+                var lv = f.Controls.Cast<Control>().SelectMany(All).OfType<ListView>().First();
+                for (int i = 0; i < 50 && lv.Items.Count < 2; i++) { Application.DoEvents(); Thread.Sleep(50); }
+                rows = lv.Items.Cast<ListViewItem>().Select(r => new[] { r.SubItems[0].Text, r.SubItems[4].Text }).ToArray();
+            });
+            Assert.Equal(new[] { new[] { "2", "上传新版本" }, new[] { "1", "" } }, rows);
+
+            // In bob's project, where alice's right to change the file was taken, no version goes up.
+            string bproj;
+            lock (s) bproj = s.CreateProject(pi, "u1002", "Pb", "", "2").proj_id;
+            JObject x = Folder("x.txt", bproj);
+            Cache.PersonalOtherDB.Insert(new File_perms { Pi_id = pi, Proj_id = bproj, File_id = Id(x), User_id = "u1001", Perms_type = "{\"modify\":\"false\"}" });
+            Call("UploadVersion", pi, bproj, Id(x), bproj);
+            Assert.True(TestClient.Toast("您没有权限!"));
+            lock (s) Assert.Equal("1", (string)x["version"]);
+        }
 
         private string Write(string name, string text)
         {
@@ -141,15 +189,16 @@ namespace TorreLor.Client.Tests
             const BindingFlags any = BindingFlags.Instance | BindingFlags.NonPublic;
             var t = Task.Run(() =>
             {
-                for (int i = 0; i < 200; i++, Thread.Sleep(100))
+                // Pressed again until the dialog is gone: a press while it still fills its file list may be lost.
+                for (int i = 0, seen = 0; i < 200 && seen < 5; i++, Thread.Sleep(300))
                 {
                     Form form = null;
                     try { form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"); } catch (InvalidOperationException) { }
-                    if (form == null) continue;
+                    if (form == null) { if (seen > 0) seen++; continue; }
+                    seen = 1;
                     var dialog = (FileDialog)form.GetType().GetField("owner", any).GetValue(form);
                     Func<string, object> field = n => typeof(FileDialog).GetField(n, any).GetValue(dialog);
-                    form.Invoke((MethodInvoker)(() => { ((ComboBox)field("fileNameComboBox")).Text = path; ((Button)field("openSaveButton")).PerformClick(); }));
-                    return;
+                    try { form.Invoke((MethodInvoker)(() => { if (!form.Visible) return; ((ComboBox)field("fileNameComboBox")).Text = path; ((Button)field("openSaveButton")).PerformClick(); })); } catch (Exception) { }
                 }
             });
             call();
