@@ -94,12 +94,13 @@ namespace TorreLor.Client.Tests
             return File.ReadAllText(Directory.GetDirectories(root).Select(b => Path.Combine(b, ((string)f["path"]).TrimStart('/'), f["rev"] + Path.GetExtension((string)f["path"]))).First(File.Exists));
         }
 
-        /// <summary>A file uploaded to the project's top (as TransferTests does), with its contents in the object store.</summary>
+        /// <summary>A file uploaded to the project's top (as TransferTests does, on the program's UI thread), with its contents in the object store.</summary>
         private JObject Uploaded(string name, string text)
         {
             var ts = TransmissionService.GetInstance();
             ts.upload_pi_id = pi; ts.upload_proj_id = proj; ts.upload_parent_id = proj;
-            ts.uploadCommonFile(new[] { Write(name, text) });
+            string path = Write(name, text);
+            TestClient.Main.Invoke((MethodInvoker)(() => ts.uploadCommonFile(new[] { path })));
             WaitFor(() => Named(name) != null);
             return Named(name);
         }
@@ -131,6 +132,27 @@ namespace TorreLor.Client.Tests
             Call("UploadVersion", pi, bproj, Id(x), bproj);
             Assert.True(TestClient.Toast("您没有权限!"));
             lock (s) Assert.Equal("1", (string)x["version"]);
+        }
+
+        [Fact]
+        public void DownloadsGoToTheChosenFolderByteForByte()
+        {
+            JObject a = Uploaded("a.txt", "alpha"), b = Uploaded("b.txt", "beta");
+            string to = Directory.CreateDirectory(Path.Combine(local, "to")).FullName;
+            ((FolderBrowserDialog)typeof(FrmMain).GetField("folder_downfile", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TestClient.Main)).SelectedPath = to;
+
+            var files = new JArray(new[] { a, b }.Select(f => new JObject { ["pi_id"] = pi, ["proj_id"] = proj, ["file_id"] = f["file_id"] }));
+            Answering(DialogResult.OK, () => TestClient.Call("li_usercenter", "CS_Main_DownloadFiles2", files.ToString()), atLeast: 1); // the folder dialog opens after the call
+            WaitFor(() => File.Exists(Path.Combine(to, "a.txt")) && File.Exists(Path.Combine(to, "b.txt")) && !FrmNewTransForm.GetInstance_Trans().isDoingWork());
+            Assert.Equal(new[] { "alpha", "beta" }, new[] { "a.txt", "b.txt" }.Select(n => File.ReadAllText(Path.Combine(to, n))));
+            lock (s) Assert.Contains(s.Logs, l => (string)l["operaobj_id"] == Id(a) && (string)l["user_id"] == "u1001");
+
+            // A linked file ({name, path, version = its rev}) comes down through a ShowProcess; the name taken gets "(1)".
+            int m = TestClient.Mark();
+            var conn = new JObject { ["name"] = "a.txt", ["pi_id"] = pi, ["path"] = a["path"], ["version"] = a["rev"], ["size"] = "5", ["conn_id"] = "c1" };
+            Answering(DialogResult.OK, () => Call("DownloadFile", conn.ToString()));
+            TestClient.Js(m, "cstojs_processcomplete(\"c1\")");
+            Assert.Equal("alpha", File.ReadAllText(Path.Combine(to, "a(1).txt")));
         }
 
         private string Write(string name, string text)
@@ -166,7 +188,7 @@ namespace TorreLor.Client.Tests
         }
 
         /// <summary>Runs call, answering every modal form it opens (from another thread, as the call blocks the UI thread) with r; returns how many.</summary>
-        private static int Answering(DialogResult r, Action call, Action<Form> seen = null)
+        private static int Answering(DialogResult r, Action call, Action<Form> seen = null, int atLeast = 0)
         {
             int n = 0; bool done = false;
             var t = Task.Run(() =>
@@ -179,7 +201,7 @@ namespace TorreLor.Client.Tests
                     foreach (var f in open) { try { f.Invoke((MethodInvoker)(() => { seen?.Invoke(f); f.DialogResult = r; })); Interlocked.Increment(ref n); } catch (Exception) { } }
                 }
             });
-            try { call(); } finally { Volatile.Write(ref done, true); t.Wait(); }
+            try { call(); WaitFor(() => Volatile.Read(ref n) >= atLeast); } finally { Volatile.Write(ref done, true); t.Wait(); }
             return n;
         }
 
