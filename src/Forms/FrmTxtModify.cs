@@ -118,6 +118,9 @@ namespace TorreLor.Client.Forms
             ConstOperation.openFrmTxtModify.Remove(fileName);
             ConstOperation.openFrmTxtModifyNowSize--;
             string fpath = fileName.Replace("\\\\", "\\");
+            // The waiting listener may name the same file with the other separator (the editor gets DirectoryName + "\\" + Name).
+            foreach (string k in new System.Collections.Generic.List<string>(FileListener.formStatus.Keys))
+                if (k.Replace('\\', '/') == fpath.Replace('\\', '/')) fpath = k;
             if (saveResult != null) FileListener.txtFileResult[fpath] = saveResult;
             FileListener.formStatus[fpath] = true;
             base.OnFormClosed(e);

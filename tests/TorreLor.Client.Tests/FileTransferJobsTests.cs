@@ -155,6 +155,29 @@ namespace TorreLor.Client.Tests
             Assert.Equal("alpha", File.ReadAllText(Path.Combine(to, "a(1).txt")));
         }
 
+        [Fact]
+        public void AnOpenedTextFileIsEditedAndItsSaveGoesUpAsANewVersionThenUnlocked()
+        {
+            JObject e = Uploaded("e.txt", "hello");
+            int m = TestClient.Mark();
+            var args = new JObject { ["file_id"] = e["file_id"], ["filename"] = "e.txt", ["pi_id"] = pi, ["proj_id"] = proj, ["parent_id"] = proj,
+                ["modify_time"] = e["modify_time"], ["rev"] = e["rev"], ["path"] = e["path"], ["doc_type"] = "txt", ["version"] = "1" };
+            Call("OpenFile", args.ToString());
+            FrmTxtModify editor = null;
+            WaitFor(() => (editor = Application.OpenForms.OfType<FrmTxtModify>().FirstOrDefault()) != null);
+            lock (s) Assert.Contains(s.Locks, l => (string)l["file_id"] == Id(e) && (string)l["user_id"] == "u1001");
+            Func<string, Control> control = n => (Control)typeof(FrmTxtModify).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+            editor.Invoke((MethodInvoker)(() => { Assert.Equal("hello", control("txt_content").Text); control("txt_content").Text = "hello, edited"; ((Button)control("btn_save")).PerformClick(); }));
+            WaitFor(() => (string)editor.Invoke(new Func<string>(() => control("label_status").Text)) == "已保存");
+
+            lock (s) Assert.Equal("2", (string)e["version"]);
+            Assert.Equal("hello, edited", Stored(e));
+            editor.BeginInvoke((MethodInvoker)editor.Close);
+            TestClient.Js(m, "cstojs_Updatefile(");
+            WaitFor(() => { lock (s) return !s.Locks.Any(l => (string)l["file_id"] == Id(e)); });
+            lock (s) Assert.DoesNotContain(s.Locks, l => (string)l["file_id"] == Id(e));
+        }
+
         private string Write(string name, string text)
         {
             string path = Path.Combine(local, name);
@@ -231,6 +254,7 @@ namespace TorreLor.Client.Tests
         {
             var watch = Stopwatch.StartNew();
             while (!condition() && watch.ElapsedMilliseconds < 20000) Thread.Sleep(50);
+            Assert.True(condition(), "timed out");
         }
     }
 }

@@ -6,7 +6,7 @@ namespace TorreLor.Server.Models
 {
     public static partial class FileVersionModel
     {
-        /// <summary>The live file file_id gets the uploaded version (rev, path, size, doc_type, hashcode) and version + 1; datas = its File_info.</summary>
+        /// <summary>The live file file_id gets the uploaded version (rev, path, size, doc_type, hashcode) and version + 1; datas = its File_info, with cVersion = the new version and modify_time as a date.</summary>
         public static JObject addFileVersion(Call c)
         {
             var s = c.State;
@@ -18,7 +18,9 @@ namespace TorreLor.Server.Models
             f["rev"] = c["rev"]; f["path"] = c["path"]; f["size"] = size; f["doc_type"] = c["doc_type"]; f["hashcode"] = c["hashcode"];
             f["modify_user"] = c["modify_user"]; f["modify_time"] = s.Millis();
             Keep(s, f, c["descript"]);
-            return Reply.Ok(f);
+            // The editors (FileListener) read the new version as cVersion and the time as a date.
+            var d = (JObject)f.DeepClone(); d["cVersion"] = f["version"]; d["modify_time"] = s.Stamp();
+            return Reply.Ok(d);
         }
     }
 }
