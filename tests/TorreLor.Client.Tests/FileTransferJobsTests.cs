@@ -178,6 +178,29 @@ namespace TorreLor.Client.Tests
             lock (s) Assert.DoesNotContain(s.Locks, l => (string)l["file_id"] == Id(e));
         }
 
+        [Fact]
+        public void CheckCanOpenAndPreviewFollowTheLockAndTheServerCopy()
+        {
+            JObject p = Uploaded("p.txt", "preview me");
+            string[] canOpen = { "p.txt", pi, Id(p), "u1001", proj, "1", (string)p["rev"], proj };
+            Assert.Equal("true", Call("CanOpen", canOpen));
+            var check = JObject.Parse(Call("CheckFile", pi, proj, Id(p), proj));
+            Assert.Equal(new object[] { true, "" }, new object[] { (bool)check["isExist"], (string)check["lockInfo"] });
+
+            int m = TestClient.Mark();
+            Call("PreviewFiles", pi, proj, Id(p), "v1", (string)p["rev"], proj);
+            TestClient.Js(m, "cstojs_processcomplete(\"" + Id(p) + "\")");
+            WaitFor(() => { lock (s) return s.Logs.Any(l => (string)l["operaobj_id"] == Id(p) && (string)l["content"] == "版本预览"); });
+
+            // Locked by bob: CheckFile says who, and CanOpen offers the read-only open (FrmLockTip), here declined.
+            lock (s) s.Locks.Add(new JObject { ["pi_id"] = pi, ["proj_id"] = proj, ["file_id"] = Id(p), ["user_id"] = "u1002", ["lock_type"] = "handleLock", ["lock_time"] = s.Millis() });
+            Assert.Equal("u1002", (string)JObject.Parse(Call("CheckFile", pi, proj, Id(p), proj))["lockInfo"]);
+            string answer = null;
+            Assert.Equal(1, Answering(DialogResult.Cancel, () => answer = Call("CanOpen", canOpen)));
+            Assert.Equal("false", answer);
+            lock (s) s.Locks.RemoveAll(l => (string)l["file_id"] == Id(p));
+        }
+
         private string Write(string name, string text)
         {
             string path = Path.Combine(local, name);
