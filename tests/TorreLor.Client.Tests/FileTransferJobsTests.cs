@@ -59,6 +59,13 @@ namespace TorreLor.Client.Tests
             Assert.Equal(new[] { Id(f), Id(f), Id(f), Id(Named("D")) }, new[] { "a.txt", "b.txt", "c.txt", "d.txt" }.Select(n => (string)Named(n)["parent_id"]));
             Assert.Equal(Id(f), (string)Named("D")["parent_id"]);
             Assert.Equal("true", Call("ExistDirOrDoc", Id(f), pi, proj));
+
+            // Leaving the workspace drops its rows from the transfer list.
+            var lv = (ListView)typeof(FrmNewTransForm).GetField("lv_trans", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FrmNewTransForm.GetInstance_Trans());
+            Func<int> rows = () => (int)lv.Invoke(new Func<int>(() => lv.Items.Cast<ListViewItem>().Count(r => new[] { "a.txt", "b.txt", "c.txt", "d.txt" }.Contains(r.Text))));
+            Assert.Equal(4, rows());
+            TestClient.Call("", "CS_Main_RemoveTranspi", pi);
+            WaitFor(() => rows() == 0);
         }
 
         [Fact]
@@ -199,6 +206,14 @@ namespace TorreLor.Client.Tests
             Assert.Equal(1, Answering(DialogResult.Cancel, () => answer = Call("CanOpen", canOpen)));
             Assert.Equal("false", answer);
             lock (s) s.Locks.RemoveAll(l => (string)l["file_id"] == Id(p));
+
+            // A template page: with no browser chosen it opens inside (the page's own frame), with the user's token; the check time is kept.
+            m = TestClient.Mark();
+            Call("JumpToWebTemplate", pi, proj, proj, "/tpl/a.docx", proj, "sys", "true");
+            string js = TestClient.Js(m, "cstojs_doLoadOnlineServer(");
+            Assert.Contains("/web/systemplate?loginType=pcclient&pi_id=" + pi + "&proj_id=" + proj, js);
+            Assert.Contains("&token_id=token-u1001", js);
+            Assert.Single(Cache.PersonalOtherDB.Query<Ad_tip>(), t => t.key == "check_systemplate" && t.proj_id == proj);
         }
 
         private string Write(string name, string text)
