@@ -37,6 +37,7 @@ namespace TorreLor.Client.Tests
 
         public void Dispose()
         {
+            FrmNewTransForm.GetInstance_Trans().removeitem(pi);
             programDbs.Dispose();
             try { Directory.Delete(local, true); } catch (IOException) { }
         }
@@ -45,7 +46,7 @@ namespace TorreLor.Client.Tests
         public void UploadsThroughTheDialogsTheDropAndTheCopiedFilesLandInTheFolder()
         {
             JObject f = Folder("F");
-            string a = Write("a.txt", "aaa"), b = Write("b.txt", "bb"), c = Write("c.txt", "c"), d = Write("D/d.txt", "dddd");
+            string a = Write("t13a.txt", "aaa"), b = Write("t13b.txt", "bb"), c = Write("t13c.txt", "c"), d = Write("D/t13d.txt", "dddd");
             Picking(a, () => Call("UploadDoc", Id(f), "common", pi, proj));
             TestClient.Main.upLoadFolder.SelectedPath = Path.Combine(local, "D");
             Answering(DialogResult.OK, () => Call("UploadDir", Id(f), "common", pi, proj));
@@ -55,14 +56,14 @@ namespace TorreLor.Client.Tests
             TestClient.Main.CopyFiles = new[] { c };
             Call("CopyOuter", pi, proj, Id(f));
 
-            WaitFor(() => Named("d.txt") != null && Named("a.txt") != null && Named("b.txt") != null && Named("c.txt") != null);
-            Assert.Equal(new[] { Id(f), Id(f), Id(f), Id(Named("D")) }, new[] { "a.txt", "b.txt", "c.txt", "d.txt" }.Select(n => (string)Named(n)["parent_id"]));
+            WaitFor(() => Named("t13d.txt") != null && Named("t13a.txt") != null && Named("t13b.txt") != null && Named("t13c.txt") != null);
+            Assert.Equal(new[] { Id(f), Id(f), Id(f), Id(Named("D")) }, new[] { "t13a.txt", "t13b.txt", "t13c.txt", "t13d.txt" }.Select(n => (string)Named(n)["parent_id"]));
             Assert.Equal(Id(f), (string)Named("D")["parent_id"]);
             Assert.Equal("true", Call("ExistDirOrDoc", Id(f), pi, proj));
 
             // Leaving the workspace drops its rows from the transfer list.
             var lv = (ListView)typeof(FrmNewTransForm).GetField("lv_trans", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FrmNewTransForm.GetInstance_Trans());
-            Func<int> rows = () => (int)lv.Invoke(new Func<int>(() => lv.Items.Cast<ListViewItem>().Count(r => new[] { "a.txt", "b.txt", "c.txt", "d.txt" }.Contains(r.Text))));
+            Func<int> rows = () => (int)lv.Invoke(new Func<int>(() => lv.Items.Cast<ListViewItem>().Count(r => new[] { "t13a.txt", "t13b.txt", "t13c.txt", "t13d.txt" }.Contains(r.Text))));
             Assert.Equal(4, rows());
             TestClient.Call("", "CS_Main_RemoveTranspi", pi);
             WaitFor(() => rows() == 0);
@@ -71,7 +72,7 @@ namespace TorreLor.Client.Tests
         [Fact]
         public void AnUploadPastTheWorkspacesSpaceIsRefused()
         {
-            string a = Write("a.txt", "a");
+            string a = Write("t13a.txt", "a");
             JObject big = Folder("big.bin"); // a file that fills the 1 GB of the free space
             lock (s) { big["type"] = "1"; big["size"] = 1L << 30; }
             Call("DropFiles", pi, proj, proj, "list");
@@ -87,7 +88,7 @@ namespace TorreLor.Client.Tests
             Assert.Equal("当前项目组已用空间超出上限，上传、新建和复制已受限。\n请扩容空间后再试。", refusal());
             lock (s) Assert.Equal("9", s.Workspaces.First(w => w.pi_id == pi).use_flag);
             Thread.Sleep(500);
-            Assert.Null(Named("a.txt"));
+            Assert.Null(Named("t13a.txt"));
         }
 
         private static System.Collections.Generic.IEnumerable<string> Texts(Control c) { return All(c).Select(x => x.Text); }
@@ -115,8 +116,8 @@ namespace TorreLor.Client.Tests
         [Fact]
         public void ANewVersionGoesUpAndTheHistoryListsBoth()
         {
-            JObject v = Uploaded("v.txt", "one");
-            string two = Write("new/v.txt", "two!");
+            JObject v = Uploaded("t13v.txt", "one");
+            string two = Write("new/t13v.txt", "two!");
             Picking(two, () => Call("UploadVersion", pi, proj, Id(v), proj));
             Assert.True(TestClient.Toast("上传新版本成功!"));
             lock (s) Assert.Equal("2", (string)v["version"]);
@@ -144,30 +145,30 @@ namespace TorreLor.Client.Tests
         [Fact]
         public void DownloadsGoToTheChosenFolderByteForByte()
         {
-            JObject a = Uploaded("a.txt", "alpha"), b = Uploaded("b.txt", "beta");
+            JObject a = Uploaded("t13a.txt", "alpha"), b = Uploaded("t13b.txt", "beta");
             string to = Directory.CreateDirectory(Path.Combine(local, "to")).FullName;
             ((FolderBrowserDialog)typeof(FrmMain).GetField("folder_downfile", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TestClient.Main)).SelectedPath = to;
 
             var files = new JArray(new[] { a, b }.Select(f => new JObject { ["pi_id"] = pi, ["proj_id"] = proj, ["file_id"] = f["file_id"] }));
             Answering(DialogResult.OK, () => TestClient.Call("li_usercenter", "CS_Main_DownloadFiles2", files.ToString()), atLeast: 1); // the folder dialog opens after the call
-            WaitFor(() => File.Exists(Path.Combine(to, "a.txt")) && File.Exists(Path.Combine(to, "b.txt")) && !FrmNewTransForm.GetInstance_Trans().isDoingWork());
-            Assert.Equal(new[] { "alpha", "beta" }, new[] { "a.txt", "b.txt" }.Select(n => File.ReadAllText(Path.Combine(to, n))));
+            WaitFor(() => File.Exists(Path.Combine(to, "t13a.txt")) && File.Exists(Path.Combine(to, "t13b.txt")) && !FrmNewTransForm.GetInstance_Trans().isDoingWork());
+            Assert.Equal(new[] { "alpha", "beta" }, new[] { "t13a.txt", "t13b.txt" }.Select(n => File.ReadAllText(Path.Combine(to, n))));
             lock (s) Assert.Contains(s.Logs, l => (string)l["operaobj_id"] == Id(a) && (string)l["user_id"] == "u1001");
 
             // A linked file ({name, path, version = its rev}) comes down through a ShowProcess; the name taken gets "(1)".
             int m = TestClient.Mark();
-            var conn = new JObject { ["name"] = "a.txt", ["pi_id"] = pi, ["path"] = a["path"], ["version"] = a["rev"], ["size"] = "5", ["conn_id"] = "c1" };
+            var conn = new JObject { ["name"] = "t13a.txt", ["pi_id"] = pi, ["path"] = a["path"], ["version"] = a["rev"], ["size"] = "5", ["conn_id"] = "c1" };
             Answering(DialogResult.OK, () => Call("DownloadFile", conn.ToString()));
             TestClient.Js(m, "cstojs_processcomplete(\"c1\")");
-            Assert.Equal("alpha", File.ReadAllText(Path.Combine(to, "a(1).txt")));
+            Assert.Equal("alpha", File.ReadAllText(Path.Combine(to, "t13a(1).txt")));
         }
 
         [Fact]
         public void AnOpenedTextFileIsEditedAndItsSaveGoesUpAsANewVersionThenUnlocked()
         {
-            JObject e = Uploaded("e.txt", "hello");
+            JObject e = Uploaded("t13e.txt", "hello");
             int m = TestClient.Mark();
-            var args = new JObject { ["file_id"] = e["file_id"], ["filename"] = "e.txt", ["pi_id"] = pi, ["proj_id"] = proj, ["parent_id"] = proj,
+            var args = new JObject { ["file_id"] = e["file_id"], ["filename"] = "t13e.txt", ["pi_id"] = pi, ["proj_id"] = proj, ["parent_id"] = proj,
                 ["modify_time"] = e["modify_time"], ["rev"] = e["rev"], ["path"] = e["path"], ["doc_type"] = "txt", ["version"] = "1" };
             Call("OpenFile", args.ToString());
             FrmTxtModify editor = null;
@@ -188,8 +189,8 @@ namespace TorreLor.Client.Tests
         [Fact]
         public void CheckCanOpenAndPreviewFollowTheLockAndTheServerCopy()
         {
-            JObject p = Uploaded("p.txt", "preview me");
-            string[] canOpen = { "p.txt", pi, Id(p), "u1001", proj, "1", (string)p["rev"], proj };
+            JObject p = Uploaded("t13p.txt", "preview me");
+            string[] canOpen = { "t13p.txt", pi, Id(p), "u1001", proj, "1", (string)p["rev"], proj };
             Assert.Equal("true", Call("CanOpen", canOpen));
             var check = JObject.Parse(Call("CheckFile", pi, proj, Id(p), proj));
             Assert.Equal(new object[] { true, "" }, new object[] { (bool)check["isExist"], (string)check["lockInfo"] });
@@ -291,7 +292,8 @@ namespace TorreLor.Client.Tests
         private static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 20000) Thread.Sleep(50);
+            // Pumps this thread too: a form another test made from its thread (the transfer list) posts its updates here.
+            while (!condition() && watch.ElapsedMilliseconds < 20000) { Application.DoEvents(); Thread.Sleep(50); }
             Assert.True(condition(), "timed out");
         }
     }
