@@ -13,12 +13,5 @@ namespace TorreLor.Server.Models
             bool all = ids.All(id => c.State.Files.Any(f => (string)f["pi_id"] == c["pi_id"] && (string)f["file_id"] == id && (string)f["del_flag"] == "0"));
             return all ? Reply.Ok("") : Reply.Fail("201", "文件不存在");
         }
-
-        /// <summary>datas = the live File_info of file_id in pi_id; 201 when there is none.</summary>
-        public static JObject getDirOrDoc(Call c)
-        {
-            var f = c.State.Files.FirstOrDefault(x => (string)x["pi_id"] == c["pi_id"] && (string)x["file_id"] == c["file_id"] && (string)x["del_flag"] == "0");
-            return f == null ? Reply.Fail("201", "文件不存在") : Reply.Ok(f);
-        }
     }
 }
