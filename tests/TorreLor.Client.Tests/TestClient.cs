@@ -41,6 +41,8 @@ namespace TorreLor.Client.Tests
             string gif = dir + "\\image\\\\loading.gif";
             unlink(gif);
             symlink(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "image", "loading.gif"), gif);
+            // Mono's file dialog opens in the folder it was last in (~/.mono/mwf_config): start from none, not a crowded temp folder.
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono", "mwf_config"));
             var host = TestServer.Host;
             Console.SetIn(new QueueReader());
             Console.SetOut(new Capture());
