@@ -10,7 +10,7 @@ namespace TorreLor.Server.Models
         public static JObject existDirOrDoc(Call c)
         {
             var ids = c["file_id"].Split(',');
-            bool all = ids.All(id => c.State.Files.Any(f => (string)f["pi_id"] == c["pi_id"] && (string)f["file_id"] == id && (string)f["del_flag"] == "0"));
+            bool all = ids.All(id => Live(c.State, c["pi_id"], id) != null);
             return all ? Reply.Ok("") : Reply.Fail("201", "文件不存在");
         }
     }
