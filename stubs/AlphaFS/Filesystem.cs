@@ -1,8 +1,10 @@
-// Stand-in for AlphaFS (Alphaleonis.Win32.Filesystem): the members the client calls, handed on to System.IO.
+// Stand-in for AlphaFS (Alphaleonis.Win32.Filesystem): the members the client calls, handed on to System.IO (a file's access to Mono.Unix).
 using System;
 using System.IO;
 using System.Security.AccessControl;
 using System.Text;
+using Mono.Unix;
+using Mono.Unix.Native;
 using IO = System.IO;
 
 namespace Alphaleonis.Win32.Filesystem
@@ -81,8 +83,37 @@ namespace Alphaleonis.Win32.Filesystem
         public string DirectoryName => F.DirectoryName;
         public DirectoryInfo Directory => new DirectoryInfo(F.Directory);
         public FileInfo CopyTo(string destFileName) => new FileInfo(F.CopyTo(destFileName).FullName);
-        public FileSecurity GetAccessControl() => F.GetAccessControl();
-        public void SetAccessControl(FileSecurity fileSecurity) => F.SetAccessControl(fileSecurity);
+        /// <summary>The file's access as this platform keeps it; UnauthorizedAccessException when this user may not read the file.</summary>
+        public FileSecurity GetAccessControl()
+        {
+            var u = new UnixFileInfo(FullName);
+            if (!u.CanAccess(AccessModes.R_OK)) throw new UnauthorizedAccessException("Access to the path \"" + FullName + "\" is denied.");
+            return new FileSecurity { Permissions = u.FileAccessPermissions };
+        }
+
+        /// <summary>Gives the file the access fileSecurity holds; throws when this user may not change it.</summary>
+        public void SetAccessControl(FileSecurity fileSecurity) => new UnixFileInfo(FullName).FileAccessPermissions = fileSecurity.Permissions;
+    }
+
+    /// <summary>
+    /// A file's access on this platform: its permission bits. A rule gives (Allow) or takes (Deny) the read, write and execute
+    /// rights it holds from owner, group and others alike, whichever account it names ("Everyone", "Users").
+    /// </summary>
+    public sealed class FileSecurity
+    {
+        internal FileAccessPermissions Permissions;
+
+        public void AddAccessRule(FileSystemAccessRule rule)
+        {
+            FileSystemRights r = rule.FileSystemRights;
+            FileAccessPermissions bits = 0;
+            if ((r & FileSystemRights.ReadData) != 0) bits |= FileAccessPermissions.UserRead | FileAccessPermissions.GroupRead | FileAccessPermissions.OtherRead;
+            if ((r & FileSystemRights.WriteData) != 0) bits |= FileAccessPermissions.UserWrite | FileAccessPermissions.GroupWrite | FileAccessPermissions.OtherWrite;
+            if ((r & FileSystemRights.ExecuteFile) != 0) bits |= FileAccessPermissions.UserExecute | FileAccessPermissions.GroupExecute | FileAccessPermissions.OtherExecute;
+            Permissions = rule.AccessControlType == AccessControlType.Allow ? Permissions | bits : Permissions & ~bits;
+        }
+
+        public override string ToString() => Permissions.ToString();
     }
 
     public sealed class DirectoryInfo : FileSystemInfo

@@ -102,7 +102,14 @@ namespace TorreLor.Server
                 ["serverMethod"] = method, ["pageId"] = piRows.Count > 0 ? piRows[0]["msg_id"] : "", ["com_pageId"] = comRows.Count > 0 ? comRows[0]["msg_id"] : "",
                 ["dateFlag"] = s.Stamp(), ["commonDBQueryStatus"] = method != "getPiHomeMsgList", ["piDBQueryStatus"] = method != "getComHomeMsgList",
             };
-            var datas = new JArray(piRows.Concat(comRows).OrderByDescending(m => (string)m["send_time"], StringComparer.Ordinal));
+            // The home lists' reader (MQMessageService.SaveProjInviteMsgToLocal) takes send_time as milliseconds since 1970-01-01 08:00:00
+            // local time; a pushed message keeps the date ReceiveMessage parses.
+            var datas = new JArray(piRows.Concat(comRows).OrderByDescending(m => (string)m["send_time"], StringComparer.Ordinal).Select(m =>
+            {
+                var o = (JObject)m.DeepClone();
+                o["send_time"] = ((long)(DateTime.Parse((string)m["send_time"]) - new DateTime(1970, 1, 1, 8, 0, 0)).TotalMilliseconds).ToString();
+                return o;
+            }));
             int unread = s.UnreadCount(uid);
             return new List<string>
             {

@@ -69,7 +69,7 @@ namespace TorreLor.Server
                 ["yxz_web"] = web, ["filetip_service_url"] = web, ["faqrobot_url"] = web + "/faqrobot",
                 ["getpaycode"] = web + "/getpaycode", ["payurl"] = web + "/pay",
                 ["cloudhome_pi_number"] = "", ["cloudhome_proj_number"] = "", ["cloudhome_proj_id"] = "",
-                ["pc_static_resource"] = "", ["file_index_switch"] = "false", ["created_proj_item"] = "", ["yxz_ads"] = "",
+                ["pc_static_resource"] = "", ["file_index_switch"] = "false", ["created_proj_item"] = "", ["yxz_ads"] = new JArray(State.Ads).ToString(Formatting.None),
                 ["elangshen_login"] = web + "/elangshen/login", ["elangshen_wenku"] = web + "/elangshen/wenku", ["yxz_kr"] = web + "/kr", ["crm_usercenter"] = web + "/crm/usercenter",
             };
         }

@@ -1,4 +1,4 @@
-// Stand-in for the service's server: its in-memory state (users from users.json; everything else made by the calls).
+// Stand-in for the service's server: its in-memory state (users from users.json, what the service's staff publish from seed.json; everything else made by the calls).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,7 +41,15 @@ namespace TorreLor.Server
         long numberSeq = 10000000;
         public Func<DateTime> Now = () => DateTime.Now;
 
-        public State(string usersFile) { Users = JsonConvert.DeserializeObject<List<User>>(File.ReadAllText(usersFile)); }
+        public State(string usersFile)
+        {
+            Users = JsonConvert.DeserializeObject<List<User>>(File.ReadAllText(usersFile));
+            // What the service's staff publish, from seed.json beside the users file.
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(usersFile), "seed.json")));
+            Func<string, List<JObject>> read = k => seed[k].ToObject<List<JObject>>();
+            HelpProblems = read("help_problems"); QuickAnswers = read("quick_answers"); CustomReplies = read("custom_replies");
+            Consults = read("consults"); Ads = read("ads"); SysTemplates = read("sys_templates");
+        }
 
         public string NewId() { return Guid.NewGuid().ToString("N"); }
         public string Millis() { return new DateTimeOffset(Now()).ToUnixTimeMilliseconds().ToString(); }
@@ -104,7 +112,9 @@ namespace TorreLor.Server
         // Billing and service (issue 17): pay codes issued by /getpaycode (status "0": never paid here), help topics
         // {prob_id, prob_title, prob_type, del_flag}, quick answers, custom replies {custom_id, user_id, content …},
         // customer-service consults {service_id, user_id, finish "0"/"1"}, operation counts.
-        public List<JObject> PayOrders = new List<JObject>(), HelpProblems = new List<JObject>(), QuickAnswers = new List<JObject>(), CustomReplies = new List<JObject>(), Consults = new List<JObject>();
+        public List<JObject> PayOrders = new List<JObject>(), HelpProblems, QuickAnswers, CustomReplies, Consults;
+        // Ads (yxz_ads: {ad_id, ad_key, ad_url, ad_status, effect_status, position_index, on_date, off_date}) and system templates {template_id, name}.
+        public List<JObject> Ads, SysTemplates;
         public Dictionary<string, int> OperaCounts = new Dictionary<string, int>();
         // Issue 14: edit locks {pi_id, proj_id, file_id, user_id, lock_type, lock_time}; the operation log {pi_id, proj_id, operaobj_id,
         // user_id, content, opera_time}; file links {conn_id, pi_id, proj_id, file_id, name, path, size, version, user_id, create_time};

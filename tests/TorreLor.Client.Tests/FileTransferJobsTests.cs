@@ -70,6 +70,15 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
+        public void AFileTheUserMayReadIsLinkedToAFileThroughTheDialog()
+        {
+            JObject host = Folder("host13.txt");
+            lock (s) host["type"] = "1";
+            Picking(Write("t13link.txt", "link"), () => Call("UploadDoc", Id(host), "fileConn", pi, proj));
+            WaitFor(() => Call("GetFileConnList", pi, proj, Id(host)).Contains("t13link.txt"));
+        }
+
+        [Fact]
         public void AnUploadPastTheWorkspacesSpaceIsRefused()
         {
             string a = Write("t13a.txt", "a");

@@ -195,5 +195,26 @@ namespace TorreLor.Client.Tests
             Until(() => Status(p, "u1001") == "1");
             Until(() => db.Query<ProjInviteMsgInfo>().Single(x => x.proj_id == p.proj_id).opera_status == "1" && Application.OpenForms["FrmInviteTip"] == null);
         }
+
+        [Fact]
+        public void AnInvitationWaitingInTheHomeListOpensTheTipOfAServiceStaffMember()
+        {
+            var p = Proj("u1002", "u1001:0");
+            var alice = S.User("u1001");
+            lock (S) { alice.staff = "node"; S.AddMessage("3", p.pi_id, p.proj_id, "u1002", "u1001", "inv_jion", "?", new JObject { ["opera_id"] = p.proj_id }); }
+            var db = Common.Cache.PersonalOtherDB;
+            db.Insert(new StaffInfo { nodeId = "node", nodeName = "node", acct_id = "u1001", username = "alice" });
+            try
+            {
+                Answer<FrmInviteTip>("BtnAgree");
+                Call("CS_Main_ChangeHomeMsg", "");
+                Until(() => Status(p, "u1001") == "1");
+            }
+            finally
+            {
+                lock (S) alice.staff = "";
+                db.DbConnecttion.Execute("delete from StaffInfo where acct_id = 'u1001'");
+            }
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace TorreLor.Server.Models
                 ["status"] = "200",
                 ["datas_ProjItemList"] = new JArray(pis.Select(w => s.ItemJson(w, uid))),
                 ["datas_skills"] = "", // no usage tips are kept; "" (not []) makes the client skip them
-                ["datas_TopCategories"] = new JArray(), // no system templates are kept
+                ["datas_TopCategories"] = new JArray(s.SysTemplates),
             };
             foreach (var w in pis)
             {

@@ -71,7 +71,7 @@ namespace TorreLor.Server.Models
             return p == null ? Reply.Fail("201", "个人网盘不存在") : Reply.Ok(JObject.FromObject(p));
         }
 
-        /// <summary>No system templates are kept, so none was updated: 201.</summary>
+        /// <summary>The system templates are only read at the start, so none was updated: 201.</summary>
         public static JObject querySysTemplateHasUpdate(Call c) { return Reply.Fail("201", "没有更新"); }
 
         /// <summary>datas = the projects of the workspace [{user_id, proj_id, proj_name}].</summary>
