@@ -34,6 +34,9 @@ namespace TorreLor.Client
             // the start, standing in for it, writes an empty one when there is none.
             string settings = Util.ToolUtils.getLoginConfigPath(args[0]);
             if (!System.IO.File.Exists(settings)) SysConfig.WriteValue(settings, "{}", "System", "Config");
+            // Mono's PictureBox throws when a hover picture (ImageLocation) is set while the last one still loads; with no
+            // handler Mono calls Application.Exit, whose close the window cancels by hiding to the tray: logged instead.
+            Application.ThreadException += (s, e) => LoggerFactory.GetLogger("Program").Error("ThreadException", e.Exception);
             Application.Run(main);
         }
     }
