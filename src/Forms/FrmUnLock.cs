@@ -93,6 +93,9 @@ namespace TorreLor.Client.Forms
         protected override void OnClosing(CancelEventArgs e)
         {
             FrmMain.GetInstance().unLockIsOpen = false;
+            // Mono's ShowDialog disables the other forms and enables them again only when the dialog closes with a result,
+            // uncancelled; this one hides and cancels its close, so the main window is enabled here, as its loop ends.
+            FrmMain.GetInstance().Enabled = true;
 
             e.Cancel = true;//取消关闭窗体 
             this.Hide();//简单隐藏起来 
