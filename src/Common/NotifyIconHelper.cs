@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace TorreLor.Client.Common
@@ -9,13 +10,12 @@ namespace TorreLor.Client.Common
     public class NotifyIconHelper
     {
         /// <summary>
-        /// The tray reports the icon only through the pointer over it (the caller asks while the pointer is on the icon),
-        /// so the icon is the 16-pixel square under the pointer.
+        /// Mono shows the icon in a window of its own (the NotifyIcon's field "window"), docked in the tray: its place on the screen.
         /// </summary>
         public static Rectangle GetIconRect(NotifyIcon icon)
         {
-            Point p = Cursor.Position;
-            return new Rectangle(p.X - 8, p.Y - 8, 16, 16);
+            Control window = (Control)typeof(NotifyIcon).GetField("window", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icon);
+            return window.RectangleToScreen(window.ClientRectangle);
         }
     }
 }
