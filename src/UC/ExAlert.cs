@@ -42,6 +42,8 @@ namespace TorreLor.Client.UC
             l.ForeColor = Color.White;
             l.Font = new Font("微软雅黑", 10F);
             l.Text = msg ?? "";
+            // Mono's AutoSize keeps a label to one line, cut at MaximumSize: its preferred size at that width wraps.
+            l.MinimumSize = l.GetPreferredSize(l.MaximumSize);
             f.Controls.Add(l);
             f.ClientSize = l.PreferredSize;
             Rectangle area = owner != null && !owner.IsDisposed && owner.Visible && owner.WindowState != FormWindowState.Minimized
