@@ -647,6 +647,7 @@ namespace TorreLor.Client.Forms
             // 
             // btn_ok
             // 
+            btn_ok.AutoSize = true;
             btn_ok.BackColor = Color.FromArgb(8, 160, 241);
             btn_ok.BorderColor = SystemColors.Control;
             btn_ok.FlatAppearance.BorderSize = 0;

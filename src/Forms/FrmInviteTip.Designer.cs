@@ -82,6 +82,7 @@ namespace TorreLor.Client.Forms
             // BtnIgnore
             // 
             this.BtnIgnore.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
+            this.BtnIgnore.AutoSize = true;
             this.BtnIgnore.BackColor = System.Drawing.Color.FromArgb(247, 249, 253);
             this.BtnIgnore.BorderColor = System.Drawing.Color.FromArgb(221, 229, 239);
             this.BtnIgnore.FlatAppearance.BorderSize = 0;
@@ -104,6 +105,7 @@ namespace TorreLor.Client.Forms
             // BtnAgree
             // 
             this.BtnAgree.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
+            this.BtnAgree.AutoSize = true;
             this.BtnAgree.BackColor = System.Drawing.Color.FromArgb(8, 160, 241);
             this.BtnAgree.BorderColor = System.Drawing.SystemColors.Control;
             this.BtnAgree.FlatAppearance.BorderSize = 0;
@@ -126,6 +128,7 @@ namespace TorreLor.Client.Forms
             // BtnJump
             // 
             this.BtnJump.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
+            this.BtnJump.AutoSize = true;
             this.BtnJump.BackColor = System.Drawing.Color.FromArgb(255, 153, 51);
             this.BtnJump.BorderColor = System.Drawing.SystemColors.Control;
             this.BtnJump.FlatAppearance.BorderSize = 0;

@@ -350,6 +350,7 @@ namespace TorreLor.Client.Forms
             // btnCancle
             // 
             this.btnCancle.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.btnCancle.AutoSize = true;
             this.btnCancle.BackColor = Color.FromArgb(247, 250, 252);
             this.btnCancle.BorderColor = Color.FromArgb(221, 229, 239);
             this.btnCancle.FlatAppearance.BorderSize = 0;
@@ -372,6 +373,7 @@ namespace TorreLor.Client.Forms
             // btn_makesure
             // 
             this.btn_makesure.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.btn_makesure.AutoSize = true;
             this.btn_makesure.BackColor = Color.FromArgb(8, 160, 241);
             this.btn_makesure.BorderColor = SystemColors.Control;
             this.btn_makesure.FlatAppearance.BorderSize = 0;
