@@ -183,6 +183,7 @@ namespace TorreLor.Client.Tests
             Assert.False(Main.islock);
             Assert.False(Ui(() => un.Visible));
             Until(() => !Main.unLockIsOpen); // once the dialog's loop has ended
+            Assert.True(Ui(() => Main.Enabled)); // the window takes clicks again
             // Locked again, the dialog opens again.
             Fire(Main, "pb_lockwin_Click", Main, Left);
             Start(Main, "tsm_show_click", Main, Left);
@@ -256,6 +257,38 @@ namespace TorreLor.Client.Tests
             Assert.True(Ui(() => more.Visible));
             Fire(Main, "pb_more_Click", Main, Right);
             Assert.False(Ui(() => more.Visible));
+        }
+
+        [Fact]
+        public void O6_PointerMovedOverTheTitleBarPicturesLeavesTheWindowUp()
+        {
+            // Each move sets the picture's ImageLocation, which Mono's PictureBox refuses while the last one still loads.
+            foreach (Control pb in Get<Panel>(Main, "panel3").Controls)
+            {
+                var r = Ui(() => pb.RectangleToScreen(pb.ClientRectangle));
+                for (int x = r.Left; x < r.Right; x += 2) Ui(() => Cursor.Position = new System.Drawing.Point(x, r.Top + r.Height / 2));
+            }
+            Thread.Sleep(500);
+            Assert.True(Visible);
+        }
+
+        [Fact]
+        public void O2_PointerOnTheTrayIconOfTheHiddenWindowOpensTheTipWhoseRowGoesToThePage()
+        {
+            var tip = FrmNotify.GetInstance();
+            var icon = Ui(() => NotifyIconHelper.GetIconRect(Main.icon_tuopan));
+            Ui(() => Cursor.Position = new System.Drawing.Point(icon.Right + 200, icon.Bottom + 200));
+            Ui(Main.Hide);
+            TestClient.Call("", "CS_Main_ShowBalloonTip", new JObject { ["content"] = "ping", ["type"] = "text", ["pi_id"] = "pi23", ["proj_id"] = "pr23", ["msg_id"] = "tip23", ["send_id"] = "u1002" }.ToString());
+            Thread.Sleep(500);
+            Assert.False(Ui(() => tip.Visible));
+            Ui(() => Cursor.Position = new System.Drawing.Point(icon.X + icon.Width / 2, icon.Y + icon.Height / 2));
+            Until(() => Ui(() => tip.Visible));
+            var rows = Get<Panel>(tip, "rows");
+            int m = TestClient.Mark();
+            Fire(Ui(() => rows.Controls[rows.Controls.Count - 1]), "OnClick", EventArgs.Empty); // the newest message's row
+            TestClient.Js(m, "cstojs_LocationFromMessageTip(\"tip23\"");
+            Assert.True(Visible);
         }
 
         [Fact]
