@@ -213,7 +213,7 @@ namespace TorreLor.Client.Tests
             finally
             {
                 lock (S) alice.staff = "";
-                db.DbConnecttion.Execute("delete from StaffInfo where acct_id = 'u1001'");
+                db.DbConnecttion.Execute("delete from StaffInfo where acct_id = @id", new { id = "u1001" });
             }
         }
     }
