@@ -148,6 +148,7 @@ namespace TorreLor.Client.Tests
             TestClient.Js(mark, "cstojs_SetMainIsLoadDone", 30); // the 5 s check of bw_initSystem reloaded the page
             Assert.NotSame(old, Main.cw.chrome);
             Assert.Contains("Alice", TestClient.Call("", "CS_Main_GetUserInfo", TestClient.UserId));
+            Thread.Sleep(3500); // the check for failed updates that the page load starts 3 s later is over before a test leaves a flag (O20)
         }
 
         [Fact]

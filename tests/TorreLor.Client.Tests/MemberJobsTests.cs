@@ -191,9 +191,12 @@ namespace TorreLor.Client.Tests
             var p = Proj("u1002", "u1001:0");
             var db = TestClient.Main.PersonalDB;
             db.Insert(Newtonsoft.Json.JsonConvert.DeserializeObject<ProjInviteMsgInfo>(Tip(p)));
+            TestClient.Main.Invoke(new Action(() => Thread.Sleep(2500))); // the watcher's ticks queue up behind a busy UI thread
             Answer<FrmInviteTip>("BtnAgree");
             Until(() => Status(p, "u1001") == "1");
             Until(() => db.Query<ProjInviteMsgInfo>().Single(x => x.proj_id == p.proj_id).opera_status == "1" && Application.OpenForms["FrmInviteTip"] == null);
+            Thread.Sleep(3000);
+            Assert.Null(Application.OpenForms["FrmInviteTip"]); // and no other tip, empty, follows
         }
 
         [Fact]

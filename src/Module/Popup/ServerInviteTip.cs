@@ -102,7 +102,11 @@ namespace TorreLor.Client.Module.Popup
                     }
                     return;
                 }
-                System.Windows.Forms.Application.DoEvents();
+                // Ticks run on the UI thread, so DoEvents lets the next ones in: they return here,
+                // or each would open a tip of its own, left empty once the first is answered.
+                if (isRunning) return;
+                isRunning = true;
+                try { System.Windows.Forms.Application.DoEvents(); } finally { isRunning = false; }
                 FrmInviteTip frmInviteTip = new FrmInviteTip();
                 frmInviteTip.PersonalDB = PersonalDB;
                 if (frmInviteTip.GetWinContent())
