@@ -232,7 +232,7 @@ namespace TorreLor.Client.Forms
 
                 //设置该消息已处理
                 UpdateLocalMsgOperaStatus();
-                this.inviteMsgInfo = new ProjInviteMsgInfo();
+                // inviteMsgInfo is kept: the task above still reads it once the window has closed.
 
                 // This is set before Close so that FormClosing does not mark the message a second
                 // time.

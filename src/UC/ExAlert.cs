@@ -51,7 +51,8 @@ namespace TorreLor.Client.UC
             f.Location = new Point(area.X + (area.Width - f.Width) / 2, area.Y + (area.Height - f.Height) / 2);
             Timer t = new Timer();
             t.Interval = ShowTime;
-            t.Tick += (s, e) => { t.Dispose(); f.Close(); };
+            // Dispose, not Close: Mono drops the Close of a form while a modal dialog opened after it runs, and the toast would stay.
+            t.Tick += (s, e) => { t.Dispose(); f.Dispose(); };
             f.FormClosed += (s, e) => t.Dispose();
             l.Click += (s, e) => f.Close();
             f.Show();

@@ -204,7 +204,8 @@ namespace TorreLor.Client.Tests
         {
             var p = Proj("u1002", "u1001:0");
             var alice = S.User("u1001");
-            lock (S) { alice.staff = "node"; S.AddMessage("3", p.pi_id, p.proj_id, "u1002", "u1001", "inv_jion", "?", new JObject { ["opera_id"] = p.proj_id }); }
+            JObject msg;
+            lock (S) { alice.staff = "node"; msg = S.AddMessage("3", p.pi_id, p.proj_id, "u1002", "u1001", "inv_jion", "?", new JObject { ["opera_id"] = p.proj_id }); }
             var db = Common.Cache.PersonalOtherDB;
             db.Insert(new StaffInfo { nodeId = "node", nodeName = "node", acct_id = "u1001", username = "alice" });
             try
@@ -212,6 +213,7 @@ namespace TorreLor.Client.Tests
                 Answer<FrmInviteTip>("BtnAgree");
                 Call("CS_Main_ChangeHomeMsg", "");
                 Until(() => Status(p, "u1001") == "1");
+                Until(() => { lock (S) return !S.Unread(msg, "u1001"); }); // the agree's task marks that message read
             }
             finally
             {
