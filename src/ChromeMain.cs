@@ -967,7 +967,7 @@ namespace TorreLor.Client
             try
             {
                 string url = e.Arguments.GetValue(0).ToString();
-                if (url.IndexOf("http://") < 0)
+                if (url.IndexOf("http://") < 0 && url.IndexOf("https://") < 0)
                 {
                     url = "http://" + url;
                 }
@@ -3009,7 +3009,7 @@ namespace TorreLor.Client
                     }
                     else
                     {
-                        m_chromWeb.ExecuteJavascript("{cstojs_Async_CreateDir('" + json + "')}");
+                        m_chromWeb.ExecuteJavascript("{cstojs_Async_CreateDir('" + System.Web.HttpUtility.JavaScriptStringEncode(json) + "')}");
                     }
                 });
             }
@@ -3084,7 +3084,7 @@ namespace TorreLor.Client
 
                     }
                     
-                    m_chromWeb.ExecuteJavascript("{cstojs_Async_CreateOfficeFile('" + json + "','" + _icon + "','" + create_user + "')}");
+                    m_chromWeb.ExecuteJavascript("{cstojs_Async_CreateOfficeFile('" + System.Web.HttpUtility.JavaScriptStringEncode(json) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(_icon) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(create_user) + "')}");
                    
                 });                              
             }

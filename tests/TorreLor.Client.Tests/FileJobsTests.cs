@@ -104,9 +104,12 @@ namespace TorreLor.Client.Tests
 
             int m = TestClient.Mark();
             Call("Async_CreateDir", "async", "0", pi, proj, Id(d), "u1001", "");
-            Assert.Contains("\"name\":\"async\"", TestClient.Js(m, "cstojs_Async_CreateDir("));
+            Assert.Contains("\\\"name\\\":\\\"async\\\"", TestClient.Js(m, "cstojs_Async_CreateDir("));
             Call("Async_CreateOfficeFile", "async.xls", "1", pi, proj, Id(d), "u1001", "", "xls", "icon", "u1001");
-            Assert.Contains("\"name\":\"async.xls\"", TestClient.Js(m, "cstojs_Async_CreateOfficeFile("));
+            Assert.Contains("\\\"name\\\":\\\"async.xls\\\"", TestClient.Js(m, "cstojs_Async_CreateOfficeFile("));
+            m = TestClient.Mark();
+            Call("Async_CreateDir", "it's", "0", pi, proj, Id(d), "u1001", "");
+            Assert.DoesNotContain("it's", TestClient.Js(m, "cstojs_Async_CreateDir("));
             Call("Async_CreateDir", "x\0y", "0", pi, proj, Id(d), "u1001", "");
             Assert.True(TestClient.Toast("文件夹名不合法！"));
         }
