@@ -1048,11 +1048,12 @@ namespace TorreLor.Client.Common
                 if (!string.IsNullOrEmpty(skillsVResult))
                 {
                     skillsPrompt = JsonConvert.DeserializeObject<List<Skills_Prompt>>(skillsVResult);
-                    // Max throws on an empty skills list. The outer catch then skips every
-                    // CacheXxxToLocal call below, so projects, roles, file permissions, staff,
-                    // members and categories are not written on that pass.
-                    ConstOperation.MAX_SKILLS = skillsPrompt.Max(a => a.skills_id).ToString();
-                    InitDataBase.CacheSkillsToLocal(PersonalBaseDataCacheDB, skillsPrompt);
+                    // An empty skills list leaves MAX_SKILLS and the local skills as they are.
+                    if (skillsPrompt != null && skillsPrompt.Count > 0)
+                    {
+                        ConstOperation.MAX_SKILLS = skillsPrompt.Max(a => a.skills_id).ToString();
+                        InitDataBase.CacheSkillsToLocal(PersonalBaseDataCacheDB, skillsPrompt);
+                    }
                 }
                 // These writes run only after every group has been walked. A failure earlier in
                 // the method leaves the local tables as they were after the previous pass.
