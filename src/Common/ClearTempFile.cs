@@ -247,7 +247,7 @@ namespace TorreLor.Client.Common
                 string[] fileList = Directory.GetFileSystemEntries(filePath);
                 foreach (string item in fileList)
                 {
-                    len += FileSize(item);
+                    len += FileSizeBytes(item);
                 }
             }
             else
@@ -258,6 +258,16 @@ namespace TorreLor.Client.Common
             return len / (1024 * 1024);
 
         }
+
+        private static long FileSizeBytes(string filePath)
+        {
+            if (File.Exists(filePath))
+                return new FileInfo(filePath).Length;
+            long len = 0;
+            foreach (string item in Directory.GetFileSystemEntries(filePath))
+                len += FileSizeBytes(item);
+            return len;
+        }
         /// <summary>
         /// 清理文件
         /// </summary>
@@ -265,6 +275,7 @@ namespace TorreLor.Client.Common
         /// <param name="isDelFull">是否全部删除，否则只删除7天前的文件</param>
         public static void DeleteFolder(string dir, bool isDelFull)
         {
+            if (!Directory.Exists(dir)) return;
             foreach (string directory in Directory.GetFileSystemEntries(dir))
             {
                 if (File.Exists(directory))
@@ -284,7 +295,7 @@ namespace TorreLor.Client.Common
                 else
                 {
                     DirectoryInfo d = new DirectoryInfo(directory);
-                    if (d.GetFiles().Length != 0)
+                    if (d.GetFileSystemInfos().Length != 0)
                     {
                         DeleteFolder(d.FullName, isDelFull);
                     }
@@ -326,10 +337,10 @@ namespace TorreLor.Client.Common
                 else
                 {
                     DirectoryInfo d = new DirectoryInfo(directory);
-                    // Recursion happens only when the folder directly holds files, and
+                    // Recursion happens when the folder holds any entries, and
                     // Directory.Delete is non-recursive, so a folder is removed only once it is
                     // empty. Any exception propagates to the caller.
-                    if (d.GetFiles().Length != 0)
+                    if (d.GetFileSystemInfos().Length != 0)
                     {
                         DeleteFolder(d.FullName, time);
                     }
