@@ -87,9 +87,9 @@ namespace TorreLor.Client.Common
                     //判断文件是否存在
                     if (!fi.Exists)
                     {
-                        // CreateText returns an open writer that is not closed here, so the empty
-                        // file may stay locked by this process.
-                        File.CreateText(projfileverfile);
+                        // CreateText returns an open writer, which is closed at once so the empty
+                        // file is not left locked by this process.
+                        File.CreateText(projfileverfile).Dispose();
                     }
                 }
                 // The version values are read only after the config folder exists.
@@ -442,9 +442,9 @@ namespace TorreLor.Client.Common
             sb.Append("{");
             sb.Append("\"" + ConstOperation.KeyOfStatus + "\":\"" + status + "\",");
             // datas goes into the JSON unquoted, so it must already be valid JSON. The other
-            // values are quoted but not escaped.
+            // values are quoted, and only the message is escaped.
             sb.Append("\"" + ConstOperation.KeyOfDatas + "\":" + datas + ",");
-            sb.Append("\"" + ConstOperation.KeyOfMsg + "\":\"" + message + "\",");
+            sb.Append("\"" + ConstOperation.KeyOfMsg + "\":" + JsonConvert.ToString(message ?? "") + ",");
             sb.Append("\"" + ConstOperation.KeyOfCode + "\":\"" + code + "\"");
             sb.Append("}");
 
