@@ -228,7 +228,7 @@ namespace TorreLor.Client.Forms
                 {
                     String sql = " select * from ExProjItemInfo  where pi_id=@pi_id ";
                     // SingleOrDefault expects at most one cached row per pi_id.
-                    ExProjItemInfo info = SqlMapper.Query<ExProjItemInfo>(pb.DbConnecttion, sql, new { pi_id = commonDto.PiId }, null, true, null, null).SingleOrDefault();
+                    ExProjItemInfo info = SqlMapper.Query<ExProjItemInfo>(pb.DbConnecttion, sql, new { pi_id = pi_id }, null, true, null, null).SingleOrDefault();
                     info.pi_name = pi_name;
                     info.pi_info = pi_info;
                     info.logo = img_name;
