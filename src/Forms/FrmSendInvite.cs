@@ -43,6 +43,7 @@ namespace TorreLor.Client.Forms
         List<MemberInfo> projects = new List<MemberInfo>();//项目成员
         List<MemberInfo> leftPerson = new List<MemberInfo>();//可选左侧表
         List<MemberInfo> rightPerson = new List<MemberInfo>();//已选右侧表
+        string searchedEmail = "";
 
         public string showTip = "0";
         public FrmSendInvite()
@@ -240,6 +241,7 @@ namespace TorreLor.Client.Forms
                     {
                         string user_img = Global.initUserProjItemImage(userInfo.User_img);
                         userId = userInfo.User_id;
+                        searchedEmail = queryEmail;
                         picboxUserImg.Image = CommonClass.GetUserImg(user_img, userInfo.Sex);
                         lblName.Text = CommonClass.GetSubstring(userInfo.Name, 10);
                         lblEmail.Text = CommonClass.GetEmail(userInfo.Email);
@@ -384,9 +386,9 @@ namespace TorreLor.Client.Forms
                 string msg = ToolUtils.getJson(invResult, ConstOperation.KeyOfMsg);
 
                 //提示“项目或项目成员不存在”
-                if (status.Equals(ServerResultStatus.S301))
+                if (!ServerResultStatus.S200.Equals(status))
                 {
-                    ExAlert.GetInstance().ShowAlert(msg, this);
+                    if (!string.IsNullOrEmpty(msg)) ExAlert.GetInstance().ShowAlert(msg, this);
                     return;
                 }
 
@@ -446,7 +448,7 @@ namespace TorreLor.Client.Forms
                             SendEmail();                            
                             break;
                         case SendType.SendInvite:
-                            // An empty email makes SendInviteByEmail use the search box text.
+                            // An empty email makes SendInviteByEmail use the last searched email.
                             // Passing this dialog turns on its status handling.
                             SendInviteByEmail("",this);
                             break;
@@ -519,7 +521,7 @@ namespace TorreLor.Client.Forms
                 // A null email throws here and the method returns an empty string.
                 if (email.Equals(""))
                 {
-                    email = txtSearch.Text.Trim();
+                    email = searchedEmail;
                 }
 
                 FrmMain F = FrmMain.GetInstance();
@@ -739,6 +741,7 @@ namespace TorreLor.Client.Forms
             label_error.Text = "";
             panelUserInfo.Visible = false;
 
+            if (e.RowIndex < 0) return;
             string userId = dataGridViewLeft.Rows[e.RowIndex].Cells[0].Value.ToString();
             MemberInfo SelectPerson = leftPerson.Where(p => p.user_id == userId).SingleOrDefault();
             // The grid is ReadOnly, so this handler toggles the tick itself. The bool cell's
