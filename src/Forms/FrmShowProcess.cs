@@ -356,9 +356,9 @@ namespace TorreLor.Client.Forms {
                 // opera_type tells label2_Click which Store transfer to cancel. Every upload-type
                 // operation sets "upload" and every download-type operation sets "download".
                 opera_type = "upload";
-                // This loop has no attempt limit and ends only when the reply's result is
-                // "success" or "cancel". Every other reply reports upload_false at 0 percent and
-                // waits 2 seconds before uploading again. ProgressChanged keeps the window open on
+                // This loop has no attempt limit and ends when the reply's result is "success" or
+                // "cancel", or when the user cancels during a wait. Every other reply reports
+                // upload_false at 0 percent and waits 2 seconds before uploading again. ProgressChanged keeps the window open on
                 // upload_false for "update", so the user sees the retries.
                 while (true) {
                     Dictionary<String, Object> paras_u = new Dictionary<string, object>();
@@ -387,6 +387,9 @@ namespace TorreLor.Client.Forms {
                             worker.ReportProgress(0, FrmShowProcess.upload_false);
                         }
                         System.Threading.Thread.Sleep(2000);
+                        if (iscancel || worker.CancellationPending) {
+                            break;
+                        }
                     }
                 }
             } else if (operaType.Equals("upVersion")) {
@@ -568,8 +571,8 @@ namespace TorreLor.Client.Forms {
             //判断网络是否正常连接，返回属性值
             if (result.Count > 0 && !operaType.Equals("upVersion") && !operaType.Equals("update")) {
                 // A reply carrying Store.ErrorInfo only counts as a network failure while
-                // CheckNetWork reports no connection. In that case the local file is deleted and
-                // the window closes.
+                // CheckNetWork reports no connection. In that case the local file is deleted for
+                // downloads and the window closes.
                 if (result[operaType].IndexOf(Store.ErrorInfo) > -1 && !CheckNetWork.current_status) {
                     //正在下载的时候，对方退出了             
                     lb_info.Text = "网络连接异常！";
@@ -582,9 +585,11 @@ namespace TorreLor.Client.Forms {
                         }
                     } catch (Exception) { }
                     //删除文件
-                    try {
-                        Alphaleonis.Win32.Filesystem.File.Delete(filepath);
-                    } catch (Exception) { }
+                    if (!operaType.Equals("uploadcustemplate") && !operaType.Equals("uploadConnFile")) {
+                        try {
+                            Alphaleonis.Win32.Filesystem.File.Delete(filepath);
+                        } catch (Exception) { }
+                    }
                     this.Dispose();
                     this.Close();
                 }
