@@ -468,12 +468,11 @@ namespace TorreLor.Client
                     List<File_info> fileList = JsonConvert.DeserializeObject<List<File_info>>(ToolUtils.getJson(result, ConstOperation.KeyOfDatas));
                     if (fileList != null && fileList.Count > 0)
                     {
-                        // These three keys are read outside the try block, so args without
-                        // pageIndex, sortname or sorttype throws here and ends the background
-                        // thread.
-                        string pageIndex = (jsonObj["pageIndex"]).ToString();
-                        string sortname = (jsonObj["sortname"]).ToString();
-                        string sorttype = (jsonObj["sorttype"]).ToString();
+                        // These three keys are read outside the try block, so a missing
+                        // pageIndex, sortname or sorttype is read as an empty string.
+                        string pageIndex = (jsonObj["pageIndex"] == null ? "" : jsonObj["pageIndex"]).ToString();
+                        string sortname = (jsonObj["sortname"] == null ? "" : jsonObj["sortname"]).ToString();
+                        string sorttype = (jsonObj["sorttype"] == null ? "" : jsonObj["sorttype"]).ToString();
                         // The list is sorted locally only on the first page of a name sort. Later
                         // pages are passed on as the server returned them.
                         if ("0".Equals(pageIndex) && "name".Equals(sortname))
@@ -924,9 +923,9 @@ namespace TorreLor.Client
             if (hasSpace == 0)
             {
                 string ret = fileinfo.SaveToMyDisk(fromfile_ids, frompi_id, fromproj_id, tofile_id, topi_id, toproj_id, user_id, "0");
-                // The message is chosen from the status of the size query in result, not from ret.
-                status = ToolUtils.getJson(result, ConstOperation.KeyOfStatus);
-                string msg = status.Equals(ServerResultStatus.S200) ? "保存成功,可前往个人网盘查看！" : "网速较慢，请稍后再试";
+                // The message is chosen from the status of the save answer in ret.
+                status = ToolUtils.getJson(ret, ConstOperation.KeyOfStatus);
+                string msg = ServerResultStatus.S200.Equals(status) ? "保存成功,可前往个人网盘查看！" : "网速较慢，请稍后再试";
 
                 ExAlert.GetInstance().ShowAlert(msg, null);
                 return ret;
