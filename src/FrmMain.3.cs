@@ -317,12 +317,21 @@ namespace TorreLor.Client
                 model.fileinfo.FilePreview preview = new model.fileinfo.FilePreview();
                 preview.CommonDB = CommonDB;
                 preview.PersonalDB = PersonalDB;
-                string localPath = preview.openFile(modifyArgs, result);
-
                 string remotePath = Tools.getJson(modifyArgs, "file_id");//remoteFile
                 // The file_id is passed through Result so that the completion handler can clear
                 // this file's ModifyFileLifeDic entry. This allows it to be opened again.
                 e.Result = remotePath; //
+
+                string localPath;
+                try
+                {
+                    localPath = preview.openFile(modifyArgs, result);
+                }
+                catch (Exception ex)
+                {
+                    logger.Error("[FilePreview]_modifybw_DoWork:" + ex);
+                    return;
+                }
                 // ProgressChanged runs on the UI thread, and from there the local path is sent to
                 // the page as the update payload.
                 worker.ReportProgress(10, localPath); //显示修改中状态
