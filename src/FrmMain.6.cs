@@ -365,11 +365,10 @@ namespace TorreLor.Client
             //批量邀请时，一旦有一个人员不满足条件，即终止邀请
             foreach (var selInfo in inviteIDList)
             {
-                // The loop stops only on 0 (workspace full). A -1 does not stop it, and retValue
-                // keeps the result of the last id tried. For example, ids "a,b" giving -1 then 1
-                // end with 1.
+                // The loop stops on the first result that is not 1 (failure or workspace full),
+                // and retValue keeps that result.
                 retValue = InviteMember(pi_id, proj_id, selInfo);
-                if (retValue == 0)
+                if (retValue != 1)
                 {
                     break;
                 }

@@ -101,6 +101,17 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
+        public void ABatchInviteStopsAtTheFirstRefusedIdAndSaysSo()
+        {
+            var p = Proj("u1001", "u1002:0"); // u1002 is invited already
+            int m = TestClient.Mark();
+            Call("CS_Main_InviteMembers", p.pi_id, p.proj_id, "u1002,u1003");
+            TestClient.Js(m, "cstojs_getProjMemberList(");
+            Assert.True(TestClient.Toast("部分成员邀请失败，请重新邀请"));
+            Assert.Null(Status(p, "u1003"));
+        }
+
+        [Fact]
         public void MultiInviteMailsOrTextsUnknownAccountsAndRefusesOtherText()
         {
             var p = Proj("u1001");
