@@ -257,10 +257,9 @@ namespace TorreLor.Client
                 foreach (ExProjItemInfo pi in pitems)
                 {
                     string topdatetime = pi.topdatetime;
-                    // A pinned item is one with a non-empty topdatetime. A null topdatetime fails
-                    // the Length check and throws, which escapes this method because it has no
-                    // try/catch.
-                    if (!"".Equals(topdatetime) && topdatetime.Length > 0)
+                    // A pinned item is one with a non-empty topdatetime. A null topdatetime is
+                    // treated as not pinned.
+                    if (!string.IsNullOrEmpty(topdatetime))
                     {
                         Topitems.Add(pi);
                     }
