@@ -315,6 +315,7 @@ namespace TorreLor.Client
             // at the last key.
             mateText = exLoginTextBox1.Text;
             timerChanged.Interval = 100;//每100毫秒触发一次
+            timerChanged.Elapsed -= new System.Timers.ElapsedEventHandler(Timer_Elapsed);
             timerChanged.Elapsed += new System.Timers.ElapsedEventHandler(Timer_Elapsed);
             timerChanged.Start();//如果不开启定时器则定时器不会工作
         }
