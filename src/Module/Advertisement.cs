@@ -41,7 +41,10 @@ namespace TorreLor.Client.Module
             var adList = new List<ADResult>();
             try
             {
-                if (list == null || list.Count <= 0) return JsonConvert.SerializeObject(new { Data = adList, Total = 0 });
+                if (list == null || list.Count <= 0) return JsonConvert.SerializeObject(new { Data = adList, Total = 0 }, Formatting.Indented, new JsonSerializerSettings()
+                {
+                    ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver()
+                });
 
                 // 无缓存 全部显示
                 if (!File.Exists(filePath))
@@ -86,8 +89,8 @@ namespace TorreLor.Client.Module
                     }
                 }
                var ad = adList.Count(b => b.IsShow);
-               // Keys are camel-cased here but not in the early return above, so the empty-list
-               // reply uses "Data" and "Total".
+               // Keys are camel-cased here as in the early return above, so every reply uses
+               // "data" and "total".
                var result = JsonConvert.SerializeObject(new { Data = adList, Total = ad }, Formatting.Indented, new JsonSerializerSettings()
                {
                    ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver()
