@@ -222,7 +222,7 @@ namespace TorreLor.Client.Module.Popup
                 {
                     pi_name = projItemInfo.pi_name;
                 }
-                User_info userInfo = Cache.getUser(user_id);
+                User_info userInfo = Cache.getUser(this.user_id);
                 if (null == userInfo)
                 {
                     errorMessage = "网络异常,请重试";
@@ -235,7 +235,7 @@ namespace TorreLor.Client.Module.Popup
                 var args = new
                 {
                     pi_id,
-                    send_id = user_id,
+                    send_id = this.user_id,
                     accept_id = user_id,
                     pi_name,
                     send_name = name,
