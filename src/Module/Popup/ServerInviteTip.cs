@@ -227,10 +227,13 @@ namespace TorreLor.Client.Module.Popup
                     {
                         ShowMessage("网络异常,请重试");
                     }
-                    // Runs for any result status, so the local invite is marked handled and the
-                    // dialog closed even when the server refused.
-                    UpdateLocalMsgOperaStatus(inviteMsgInfo);
-                    CloseDialog();
+                    // Runs only on success, so a failed or refused accept leaves the invite open
+                    // and the dialog shown for another try.
+                    if (result_status.Equals(ServerResultStatus.S200))
+                    {
+                        UpdateLocalMsgOperaStatus(inviteMsgInfo);
+                        CloseDialog();
+                    }
                 }
                 catch (Exception ex)
                 {
