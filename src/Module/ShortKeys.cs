@@ -60,8 +60,8 @@ namespace TorreLor.Client.Module
         }
 
         /// <summary>
-        /// When the file is missing, this call writes the defaults and ignores the send and br
-        /// arguments; the values passed in are saved only when the file already exists.
+        /// When the file is missing, it is created first; the send and br values passed in are
+        /// saved in either case.
         /// </summary>
         public bool SaveShortKeyConfig(string send,string br)
         {
@@ -70,8 +70,8 @@ namespace TorreLor.Client.Module
                 if (!File.Exists(filePath))
                 {
                     File.Create(filePath).Dispose();
-                    WriteValue(filePath, "send", "shortkey", "enter");
-                    WriteValue(filePath, "br", "shortkey", "ctrlenter");
+                    WriteValue(filePath, send, "shortkey", "enter");
+                    WriteValue(filePath, br, "shortkey", "ctrlenter");
                 }
                 else
                 {

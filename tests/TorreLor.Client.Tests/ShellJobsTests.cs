@@ -140,11 +140,11 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J42_SendKeySwitchIsKeptInTheFileButAFirstSaveWritesTheDefaults()
+        public void J42_SendKeySwitchIsKeptInTheFileFromTheFirstSave()
         {
             File.Delete(Path.Combine(Dir, "shortkey.ini"));
             Assert.Equal("true", M("CS_Main_UpdateShortKeyConfig", "br", "send"));
-            Assert.Equal("send", (string)JObject.Parse(M("CS_Main_GetShortKeyConfig"))["enter"]);
+            Assert.Equal("br", (string)JObject.Parse(M("CS_Main_GetShortKeyConfig"))["enter"]);
             M("CS_Main_UpdateShortKeyConfig", "br", "send");
             Assert.Contains("enter=br", File.ReadAllText(Path.Combine(Dir, "shortkey.ini")));
             Assert.Equal("send", (string)JObject.Parse(M("CS_Main_GetShortKeyConfig"))["ctrlenter"]);
