@@ -546,13 +546,13 @@ namespace TorreLor.Client.Module.msginfo
                     String queryComStatus = ToolUtils.getJson(extend, ConstOperation.KEY_COMMONDB_QUERYSTATUS);
                     String queryPiStatus = ToolUtils.getJson(extend, ConstOperation.KEY_PIDB_QUERYSTATUS);
                     // A list's page index is reset to 2 when the server marks that list as queried
-                    // or the extend value names it; a combined home list advances both.
-                    if ("True".Equals(queryPiStatus) || MsgParameter.getPiHomeMsgList.Equals(extend) || MsgParameter.getHomeMsgList.Equals(extend))
+                    // or the server method names it; a combined home list advances both.
+                    if ("True".Equals(queryPiStatus) || MsgParameter.getPiHomeMsgList.Equals(serverMethod) || MsgParameter.getHomeMsgList.Equals(serverMethod))
                     {
                         msgInfoExt.PageIndex = "1";
                         msgInfoExt.PageIndex = (Int32.Parse(msgInfoExt.PageIndex) + 1).ToString();
                     }
-                    if ("True".Equals(queryComStatus) || MsgParameter.getComHomeMsgList.Equals(extend) || MsgParameter.getHomeMsgList.Equals(extend))
+                    if ("True".Equals(queryComStatus) || MsgParameter.getComHomeMsgList.Equals(serverMethod) || MsgParameter.getHomeMsgList.Equals(serverMethod))
                     {
                         msgInfoExt.ComPageIndex = "1";
                         msgInfoExt.ComPageIndex = (Int32.Parse(msgInfoExt.ComPageIndex) + 1).ToString();
