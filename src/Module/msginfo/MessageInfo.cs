@@ -133,8 +133,8 @@ namespace TorreLor.Client.Module.msginfo
                 string images = ToolUtils.getJson(info.Content, "images");
                 List<MessageContent> items = JsonConvert.DeserializeObject<List<MessageContent>>(images);
                 // Each image overwrites src_base64 and imagename on the shared jo. After the loop
-                // only the last image's values remain, and upImgIsOk holds the result of the last
-                // upload attempted.
+                // only the last image's values remain, and upImgIsOk is true only if every upload
+                // attempted succeeded.
                 items.ForEach(item =>
                     {
                         string image_name = item.Name;
@@ -152,7 +152,7 @@ namespace TorreLor.Client.Module.msginfo
                         {
                             // This blocks the worker thread for up to about 91 seconds per image
                             // (see BackUploadImage). Progress goes back through the same worker.
-                            upImgIsOk = BackUploadImage(image_name, info.Pi_id, info.Proj_id, Worke);
+                            upImgIsOk &= BackUploadImage(image_name, info.Pi_id, info.Proj_id, Worke);
 
                         }
                     });
