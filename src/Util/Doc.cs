@@ -433,6 +433,10 @@ namespace TorreLor.Client.Util
             string path_Temp = path_Product + path_file + "\\" + checkName;
             try
             {
+                if (!string.Equals(Alphaleonis.Win32.Filesystem.Path.GetDirectoryName(Alphaleonis.Win32.Filesystem.Path.GetFullPath(path_Temp)), Alphaleonis.Win32.Filesystem.Path.GetFullPath(path_Product + path_file), StringComparison.OrdinalIgnoreCase))
+                {
+                    return false;
+                }
                 if (string.IsNullOrEmpty(type) || "0".Equals(type))
                 {
                     Alphaleonis.Win32.Filesystem.Directory.CreateDirectory(path_Temp);
@@ -477,7 +481,7 @@ namespace TorreLor.Client.Util
                 bool lockfile = !(canLockLocalFile(filepath));
                 if (lockfile)
                 {
-                    if (time > 10)
+                    if (time > 10 || time + 1 >= 5 * second)
                     {
                         return true;
                     }
@@ -504,6 +508,7 @@ namespace TorreLor.Client.Util
             bool lockSuccess = false;
             if (lockListFiles.ContainsKey(key))
             {
+                unlockLocalSystemFileOnModify(pi_id, fileid);
                 lockListFiles.Remove(key);
             }
             object[] obj = new object[2];
