@@ -107,6 +107,7 @@ namespace TorreLor.Client.Util
             {
 
             }
+            Stream stream = null;
             try
             {
                 //创建Web访问对象
@@ -128,7 +129,7 @@ namespace TorreLor.Client.Util
 
                 System.IO.Stream ReceiveStream = myResponse.GetResponseStream();
                 //创建本地文件写入流
-                Stream stream = Alphaleonis.Win32.Filesystem.File.Open(saveFileName, FileMode.Create, FileAccess.ReadWrite);
+                stream = Alphaleonis.Win32.Filesystem.File.Open(saveFileName, FileMode.Create, FileAccess.ReadWrite);
                 byte[] bArr = new byte[1024];
 
                 int size = ReceiveStream.Read(bArr, 0, (int)bArr.Length);
@@ -141,10 +142,14 @@ namespace TorreLor.Client.Util
                 ReceiveStream.Close();
                 return true;
             }
-            catch (System.Net.WebException requestEx)
+            catch (Exception requestEx)
             {
                 try
                 {
+                    if (stream != null)
+                    {
+                        stream.Close();
+                    }
                     Alphaleonis.Win32.Filesystem.File.Delete(saveFileName);
                     Alphaleonis.Win32.Filesystem.File.Delete(saveFileName);
                 }
