@@ -915,7 +915,7 @@ namespace TorreLor.Client.model.fileinfo
                 fileInfo.proj_id = ToolUtils.getJson(datas, "proj_id");
                 fileInfo.parent_id = ToolUtils.getJson(datas, "parent_id");
                 fileInfo.name = ToolUtils.getJson(datas, "name"); ;
-                fileInfo.size = (long)int.Parse(ToolUtils.getJson(datas, "size"));
+                fileInfo.size = long.Parse(ToolUtils.getJson(datas, "size"));
                 fileInfo.create_time = ToolUtils.getJson(datas, "modify_time");
                 fileInfo.modify_time = ToolUtils.getJson(datas, "modify_time");
                 fileInfo.create_user = ToolUtils.getJson(datas, "create_user");
@@ -960,7 +960,7 @@ namespace TorreLor.Client.model.fileinfo
                 fileInfo.proj_id = ToolUtils.getJson(datas, "proj_id");
                 fileInfo.parent_id = ToolUtils.getJson(datas, "parent_id");
                 fileInfo.name = ToolUtils.getJson(datas, "name"); ;
-                fileInfo.size = (long)int.Parse(ToolUtils.getJson(datas, "size"));
+                fileInfo.size = long.Parse(ToolUtils.getJson(datas, "size"));
                 fileInfo.create_time = ToolUtils.getJson(datas, "create_time");
                 fileInfo.modify_time = ToolUtils.getJson(datas, "modify_time");
                 fileInfo.create_user = ToolUtils.getJson(datas, "create_user");
