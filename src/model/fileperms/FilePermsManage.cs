@@ -84,9 +84,8 @@ namespace TorreLor.Client.model.fileperms
                 {
 
                 }
-                // Reached only when reading a key throws. The raw role string is then returned
-                // instead of a permission JSON.
-                return moRuleJson;
+                // Reached only when reading a key throws. No rights are then returned.
+                return FilePermsType.NOPerms;
             }
             catch (Exception e)
             {
