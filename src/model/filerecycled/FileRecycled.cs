@@ -144,6 +144,7 @@ namespace TorreLor.Client.model.filerecycled
             string flag = RecycledParameter.RECYCLE_FILE_OP_START;
             FrmMain main = FrmMain.GetInstance();
             List<string> listPadf = null;
+            bool allDone = true;
             try
             {
 
@@ -205,7 +206,7 @@ namespace TorreLor.Client.model.filerecycled
                         }
                         else
                         {
-
+                            allDone = false;
                         }
                     }
                 }
@@ -226,18 +227,20 @@ namespace TorreLor.Client.model.filerecycled
                     string json = ServerOperation.doingMethod(RecycledParameter.FileRecycledModel, RecycledParameter.clearRecycled, paramArray);
 
                     string status = ToolUtils.getJson(json, ConstOperation.KeyOfStatus);
+                    allDone = status.Equals(ServerResultStatus.S200);
                 }
             }
             catch (Exception e)
             {
                 logger.Error(e);
+                allDone = false;
             }
             // The wait dialog is told the work is over and the list is reloaded on every path
-            // except the network break. The return is true even when batches failed or an
-            // exception was logged.
+            // except the network break. The return is false when a batch or the fallback was
+            // rejected or an exception was logged.
             FrmRecyWaitProgressDialog.isRecyDone = true;
             main.getRecycledList(Pi_id, Proj_id, sort, field, "");
-            return true;
+            return allDone;
         }
 
 
@@ -294,6 +297,7 @@ namespace TorreLor.Client.model.filerecycled
             List<string> noExistList = new List<string>();
             FrmMain main = FrmMain.GetInstance();
             long failCountC = 0;
+            int doneItems = 0;
             try
             {
                 // The three lists are split the same way and read at the same index. The id, file
@@ -361,10 +365,15 @@ namespace TorreLor.Client.model.filerecycled
                             //返回值成功的话，
                             main.cw.addCSharpToJsEventHandler("cstojs_FeedbackOfRebackRecord", new string[1] { recycled_ids });
                         }
+                        else
+                        {
+                            failCountC += listPadf[i].Split(',').Length;
+                        }
+                        doneItems += listPadf[i].Split(',').Length;
                     }
                 }
-                // This is skipped if an exception happens first. In that case backResult keeps its
-                // default 0 failures.
+                // This is skipped if an exception happens first. In that case the catch counts
+                // every item not yet handled as failed.
                 backResult[2] = failCountC;
                 backResult[1] = recycled_ids;
 
@@ -372,6 +381,7 @@ namespace TorreLor.Client.model.filerecycled
             catch (Exception e)
             {
                 logger.Error("[FileRecycled]_rebackRecord" + e);
+                backResult[2] = failCountC + (FrmRecyWaitProgressDialog.count - doneItems);
             }
             FrmRecyWaitProgressDialog.isRecyDone = true;
             return backResult;
@@ -419,6 +429,7 @@ namespace TorreLor.Client.model.filerecycled
         public bool clearRecycled(string recycled_ids, string file_ids)
         {
             List<string> listPadf = null;
+            bool allDone = true;
             try
             {
 
@@ -468,15 +479,15 @@ namespace TorreLor.Client.model.filerecycled
                         }
                         else
                         {
-
+                            allDone = false;
                         }
                     }
                 }
                 else
                 {
                     // Unbatched fallback used when splitting threw. Only this path can return true
-                    // early. The batched path ends at the final return true whatever the statuses
-                    // were.
+                    // early. The batched path ends at the final return, which is false if any
+                    // batch was rejected.
                     string[,] paramArray = {
                             {"user_id",userId},
                             {"pi_id",pi_id},
@@ -494,16 +505,18 @@ namespace TorreLor.Client.model.filerecycled
                     {
                         return true;
                     }
+                    allDone = false;
                 }
             }
             catch (Exception e)
             {
                 logger.Error(e);
+                allDone = false;
             }
             FrmRecyWaitProgressDialog.isRecyDone = true;
-            // Reached after a batched run or a failed fallback, so true does not prove the server
-            // succeeded.
-            return true;
+            // Reached after a batched run or a failed fallback. False means a batch or the
+            // fallback was rejected or an exception was logged.
+            return allDone;
         }
 
 
