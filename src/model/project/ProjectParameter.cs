@@ -208,6 +208,7 @@ namespace TorreLor.Client.model.project {
                     string[,] paramsArr = new string[,] { { "pi_id", pi_id }, { "user_id", user_id } };
                     datas = ServerOperation.doingMethod(TorreLor.Client.model.projectitem.ProjItemParameters.ProjectItemModel, TorreLor.Client.model.projectitem.ProjItemParameters.getProjItem, paramsArr);
                     status = ToolUtils.getJson(datas, ConstOperation.KeyOfStatus);
+                    datas = ToolUtils.getJson(datas, ConstOperation.KeyOfDatas);
                 } else {
                     datas = tempPara;
                 }
@@ -217,8 +218,8 @@ namespace TorreLor.Client.model.project {
                     string sql = " select * from ExProjItemInfo  where pi_id=@pi_id ";
                     ExProjItemInfo exProjItemInfo = PersonalDB.DbConnecttion.Query<ExProjItemInfo>(sql, new { pi_id = pi_id }).SingleOrDefault();
                     if (exProjItemInfo == null) {
-                        // Here the whole response text is deserialized as ExProjItemInfo, not its
-                        // datas field. The first overload reads only the datas field.
+                        // A fetched response is reduced to its datas field above; a passed-in
+                        // tempPara is deserialized as given. The first overload reads only the datas field.
                         exProjItemInfo = JsonConvert.DeserializeObject<ExProjItemInfo>(datas);
                         bool resultNum = PersonalDB.Insert<ExProjItemInfo>(exProjItemInfo);
                         Logger.Info(resultNum ? "[ProjectParameter  Insert  ExProjItemInfo]成功" : "[ProjectParameter  Insert  ExProjItemInfo]失败");
