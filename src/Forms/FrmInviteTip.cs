@@ -164,8 +164,8 @@ namespace TorreLor.Client.Forms
                 var status = ToolUtils.getJson(result, ConstOperation.KeyOfStatus);
                 string msg = "";
                 // Only status 200 stores anything locally. Status 301 shows a retry alert. Any
-                // other status shows nothing. In every case the message is still marked handled
-                // below and the window closes.
+                // other status shows nothing. Only on 200 is the message marked handled below and
+                // the window closed, so a failed agree can be tried again.
                 if (status.Equals(ServerResultStatus.S200))
                 {
                     var returnDatas = ToolUtils.getJson(result, ConstOperation.KeyOfDatas);
@@ -230,6 +230,7 @@ namespace TorreLor.Client.Forms
                     }));
                 }
 
+                if (!status.Equals(ServerResultStatus.S200)) return;
                 //设置该消息已处理
                 UpdateLocalMsgOperaStatus();
                 // inviteMsgInfo is kept: the task above still reads it once the window has closed.
