@@ -1,4 +1,4 @@
-// Stand-in for the service's server: read state of the messages (issue 16).
+// Stand-in for the service's server: read state of the messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;

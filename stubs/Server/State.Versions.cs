@@ -1,4 +1,4 @@
-// Stand-in for the service's server: the versions of each file (issue 13, J24).
+// Stand-in for the service's server: the versions of each file.
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 

@@ -109,14 +109,14 @@ namespace TorreLor.Server
         // E-mail and SMS invitations the service would send: {kind "email"/"sms", to, pi_id, proj_id, content, time}.
         public List<JObject> Sent = new List<JObject>();
         public int NextMemberId() { return ++memberSeq; }
-        // Billing and service (issue 17): pay codes issued by /getpaycode (status "0": never paid here), help topics
+        // Billing and service: pay codes issued by /getpaycode (status "0": never paid here), help topics
         // {prob_id, prob_title, prob_type, del_flag}, quick answers, custom replies {custom_id, user_id, content …},
         // customer-service consults {service_id, user_id, finish "0"/"1"}, operation counts.
         public List<JObject> PayOrders = new List<JObject>(), HelpProblems, QuickAnswers, CustomReplies, Consults;
         // Ads (yxz_ads: {ad_id, ad_key, ad_url, ad_status, effect_status, position_index, on_date, off_date}) and system templates {template_id, name}.
         public List<JObject> Ads, SysTemplates;
         public Dictionary<string, int> OperaCounts = new Dictionary<string, int>();
-        // Issue 14: edit locks {pi_id, proj_id, file_id, user_id, lock_type, lock_time}; the operation log {pi_id, proj_id, operaobj_id,
+        // Edit locks {pi_id, proj_id, file_id, user_id, lock_type, lock_time}; the operation log {pi_id, proj_id, operaobj_id,
         // user_id, content, opera_time}; file links {conn_id, pi_id, proj_id, file_id, name, path, size, version, user_id, create_time};
         // external links {pi_id, proj_id, file_id, user_id, link_time}; audits {audit_id, pi_id, proj_id, file_id, name, apper, auditor,
         // joiners, status ("0" waiting, else decided), apply_time, audit_opinion, audit_time}.

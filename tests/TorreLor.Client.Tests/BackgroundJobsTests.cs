@@ -15,7 +15,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    // Issue 18, the jobs the program's timers and background loops run (O12, O15, O17–O21): each handler or loop body is called
+    // The jobs the program's timers and background loops run: each handler or loop body is called
     // on the running program instead of waiting for its interval.
     public class BackgroundJobsTests
     {
@@ -32,7 +32,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O12_UpdateAnswerOpensTheTipOrTheMustUpdateWindowWhichStaysInForce()
+        public void UpdateAnswerOpensTheTipOrTheMustUpdateWindowWhichStaysInForce()
         {
             Assert.NotNull(Main);
             string ini = File.ReadAllText(SysIni);
@@ -63,7 +63,7 @@ namespace TorreLor.Client.Tests
             }
         }
         [Fact]
-        public void O21_AClockPastTheAllowedSkewRefusesAnUploadAndTheWatcherWarns()
+        public void AClockPastTheAllowedSkewRefusesAnUploadAndTheWatcherWarns()
         {
             var watcher = new TimeAllowCheck();
             try
@@ -80,7 +80,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O18_AChangeOnTheServerReachesTheLocalCacheAtTheNextRefresh()
+        public void AChangeOnTheServerReachesTheLocalCacheAtTheNextRefresh()
         {
             Workspace w;
             Assert.NotNull(Main);
@@ -102,7 +102,7 @@ namespace TorreLor.Client.Tests
             }
         }
         [Fact]
-        public void O17_TheBundledBrowserIsReadFromObjectStorageAndRefusedWhenItsHashDiffers()
+        public void TheBundledBrowserIsReadFromObjectStorageAndRefusedWhenItsHashDiffers()
         {
             Assert.NotNull(Main);
             string obj = Path.Combine(Environment.GetEnvironmentVariable("OSS_LOCAL_ROOT") ?? Path.Combine(Path.GetTempPath(), "oss-local"), "rd-test1", "update", "ext", "Chrome_58.0.3029.81.zip");
@@ -124,7 +124,7 @@ namespace TorreLor.Client.Tests
             finally { File.Delete(obj); }
         }
         [Fact]
-        public void O15_TheNetworkMonitorTellsThePageWhenTheServerGoesAndComesBack()
+        public void TheNetworkMonitorTellsThePageWhenTheServerGoesAndComesBack()
         {
             Assert.NotNull(Main);
             int mark = TestClient.Mark();
@@ -140,7 +140,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O19_ABrowserThatWentAwayIsLoadedAgainAndAnswersThePage()
+        public void ABrowserThatWentAwayIsLoadedAgainAndAnswersThePage()
         {
             var old = Main.cw.chrome;
             int mark = TestClient.Mark();
@@ -148,11 +148,11 @@ namespace TorreLor.Client.Tests
             TestClient.Js(mark, "cstojs_SetMainIsLoadDone", 30); // the 5 s check of bw_initSystem reloaded the page
             Assert.NotSame(old, Main.cw.chrome);
             Assert.Contains("Alice", TestClient.Call("", "CS_Main_GetUserInfo", TestClient.UserId));
-            Thread.Sleep(3500); // the check for failed updates that the page load starts 3 s later is over before a test leaves a flag (O20)
+            Thread.Sleep(3500); // the check for failed updates that the page load starts 3 s later is over before a test leaves a flag
         }
 
         [Fact]
-        public void O20_AnEditWhoseUploadFailedGoesUpAsANewVersionAtTheNextStart()
+        public void AnEditWhoseUploadFailedGoesUpAsANewVersionAtTheNextStart()
         {
             Assert.NotNull(Main);
             Workspace w; Project p;

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    // Issue 16 (J37–J40, O2, O13, O14): chat, message lists, unread counts and notifications; bob (u1002) is played by the server.
+    // Chat, message lists, unread counts and notifications; bob (u1002) is played by the server.
     public class ChatJobsTests
     {
         static State S { get { return TestServer.Host.State; } }
@@ -61,7 +61,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J37_TextReachesTheOtherMemberAnEmptyOneIsRefusedAndAFailedOneIsKeptAndResent()
+        public void TextReachesTheOtherMemberAnEmptyOneIsRefusedAndAFailedOneIsKeptAndResent()
         {
             var p = Open();
             int bobUnread; lock (S) bobUnread = S.UnreadCount("u1002");
@@ -97,7 +97,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J37_J38_AnImageIsSentThroughStorageServedBackAndOpenedFromTheServer()
+        public void AnImageIsSentThroughStorageServedBackAndOpenedFromTheServer()
         {
             var p = Open();
             string png = Path.GetTempPath() + Guid.NewGuid().ToString("N") + ".png";
@@ -119,7 +119,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J39_O13_BobsMessageArrivesItsUnreadCountGoesUpAndDownAsReadAndOlderPagesLoad()
+        public void BobsMessageArrivesItsUnreadCountGoesUpAndDownAsReadAndOlderPagesLoad()
         {
             var p = Open();
             int m = TestClient.Mark();
@@ -169,7 +169,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J39_O2_AnotherUsersMessageIsTippedAndFlashesUntilReadButNotOnesOwnNorWhileTheWindowIsShown()
+        public void AnotherUsersMessageIsTippedAndFlashesUntilReadButNotOnesOwnNorWhileTheWindowIsShown()
         {
             var main = TestClient.Main;
             var notify = FrmNotify.GetInstance();
@@ -185,7 +185,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J40_DoNotDisturbIsKeptLocallyAndBusyIsSetForStaffOnly()
+        public void DoNotDisturbIsKeptLocallyAndBusyIsSetForStaffOnly()
         {
             var main = TestClient.Main;
             string old = main.main_disturb;

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    /// <summary>Issue 14: delete, locks, properties and log, file links, file permissions, audit, recycle bin (J28–J34).</summary>
+    /// <summary>Delete, locks, properties and log, file links, file permissions, audit, recycle bin.</summary>
     public class FileJobs2Tests
     {
         private readonly State s = TestServer.Host.State;

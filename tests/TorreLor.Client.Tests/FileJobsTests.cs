@@ -14,7 +14,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    /// <summary>Issue 13 (part): browse folders and files, create a folder or an Office file, rename, copy, move, save to my disk (J20–J22, J27).</summary>
+    /// <summary>Browse folders and files, create a folder or an Office file, rename, copy, move, save to my disk.</summary>
     public class FileJobsTests : IDisposable
     {
         private readonly State s = TestServer.Host.State;

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    /// <summary>Issue 13: upload files and folders, versions, download, open / preview / edit (J23–J26).</summary>
+    /// <summary>Upload files and folders, versions, download, open / preview / edit.</summary>
     public class FileTransferJobsTests : IDisposable
     {
         private readonly State s = TestServer.Host.State;

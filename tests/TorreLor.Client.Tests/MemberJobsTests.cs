@@ -15,7 +15,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    // Members, invitations, join requests and roles (J16–J19, O16), played as alice (u1001) on her running program.
+    // Members, invitations, join requests and roles, played as alice (u1001) on her running program.
     public class MemberJobsTests
     {
         static State S { get { TestClient.Start(); return TestServer.Host.State; } }

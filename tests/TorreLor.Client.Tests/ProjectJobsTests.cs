@@ -13,7 +13,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    /// <summary>Issue 11: workspaces and projects (J05–J15, J43), played on the page's console against the server replacement.</summary>
+    /// <summary>Workspaces and projects, played on the page's console against the server replacement.</summary>
     public class ProjectJobsTests
     {
         static State S { get { return TestServer.Host.State; } }

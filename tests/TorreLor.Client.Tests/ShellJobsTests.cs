@@ -15,7 +15,7 @@ using Xunit;
 
 namespace TorreLor.Client.Tests
 {
-    // Issue 17 (J01–J04, J41, J42, J44–J47) on the running program's console.
+    // The shell's jobs (relay, refresh, alerts, ads, user info, send keys, payment, service, browser, help) on the running program's console.
     public class ShellJobsTests
     {
         static State S { get { return TestServer.Host.State; } }
@@ -47,7 +47,7 @@ namespace TorreLor.Client.Tests
         static void Until(Func<bool> ok, int s = 30) { for (int i = 0; i < s * 20 && !ok(); i++) Thread.Sleep(50); Assert.True(ok()); }
 
         [Fact]
-        public void J01_RelayedRequestIsAnsweredWhenPostedAndALostSessionAsksOnce()
+        public void RelayedRequestIsAnsweredWhenPostedAndALostSessionAsksOnce()
         {
             string body = M("CS_Main_DealAjaxArgs", "UserModel", "getUserInfo", "{\"user_id\":\"u1002\"}");
             Assert.Equal("Bob Li", (string)JObject.Parse(new WebClient().UploadString(Web + "/entrance", body))["datas"]["name"]);
@@ -61,7 +61,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J02_RefreshAndShellStateAreKept()
+        public void RefreshAndShellStateAreKept()
         {
             int m = TestClient.Mark();
             M("CS_Main_RefreshAllContent");
@@ -76,7 +76,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J03_ConfirmAnswersThePressedButtonAndMessagesShowAToast()
+        public void ConfirmAnswersThePressedButtonAndMessagesShowAToast()
         {
             When("FrmAlert", f => Press(f, "btnOK"));
             Assert.Equal("true", M("CS_Main_ShowConfirm", "删除?"));
@@ -90,7 +90,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J04_ClosedAdStaysHiddenAndTipsAndPopupsAreTurnedOff()
+        public void ClosedAdStaysHiddenAndTipsAndPopupsAreTurnedOff()
         {
             string a = Id();
             ConstOperation.AdList = new List<AdModel> { new AdModel { Key = a, Status = "1" }, new AdModel { Key = Id(), Status = "1" } };
@@ -107,7 +107,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J41_AvatarChosenIsUploadedAndKeptByTheServerButNotOneOver3M()
+        public void AvatarChosenIsUploadedAndKeptByTheServerButNotOneOver3M()
         {
             string png = Path.GetTempPath() + Id() + ".png", big = png + ".png";
             using (var b = new System.Drawing.Bitmap(80, 80)) b.Save(png, System.Drawing.Imaging.ImageFormat.Png);
@@ -125,7 +125,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J41_NameUpdateReachesThePageAndTheCacheAndALikeIsKeptForTheDay()
+        public void NameUpdateReachesThePageAndTheCacheAndALikeIsKeptForTheDay()
         {
             var u = S.User("u1001").Json();
             u["name"] = "Alice 17";
@@ -140,7 +140,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J42_SendKeySwitchIsKeptInTheFileFromTheFirstSave()
+        public void SendKeySwitchIsKeptInTheFileFromTheFirstSave()
         {
             File.Delete(Path.Combine(Dir, "shortkey.ini"));
             Assert.Equal("true", M("CS_Main_UpdateShortKeyConfig", "br", "send"));
@@ -152,7 +152,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J44_UnpaidWorkspacePaysThroughAPayCodeThatStaysUnpaid()
+        public void UnpaidWorkspacePaysThroughAPayCodeThatStaysUnpaid()
         {
             var w = S.Workspaces.First(x => x.is_default && x.user_id == "u1001");
             Assert.Equal("0", M("CS_Main_GetPIPayFlag", w.pi_id));
@@ -167,7 +167,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J44_PaidWorkspaceOverItsLimitBuysSpaceAndTheDailyTipIsMarked()
+        public void PaidWorkspaceOverItsLimitBuysSpaceAndTheDailyTipIsMarked()
         {
             Workspace w; lock (S) { w = S.CreateWorkspace("u1001", "paid17", "", "", "", false); w.pay_flag = "2"; }
             Assert.Equal("2", M("CS_Main_GetPIPayFlag", w.pi_id));
@@ -183,7 +183,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J45_CustomerServiceAnswersFromTheServer()
+        public void CustomerServiceAnswersFromTheServer()
         {
             string id = Id();
             lock (S)
@@ -203,7 +203,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J46_ChosenBrowserOpensLaterPagesUntilItIsGone()
+        public void ChosenBrowserOpensLaterPagesUntilItIsGone()
         {
             string log = Path.GetTempPath() + Id(), fox = log + ".sh", key = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\firefox.exe";
             File.WriteAllText(fox, "#!/bin/sh\necho \"$1\" >> " + log + "\n");
@@ -225,7 +225,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void J47_HelpQuestionIsFoundByAWordOnceASession()
+        public void HelpQuestionIsFoundByAWordOnceASession()
         {
             string word = Id(), late = Id();
             Action<string, string> add = (t, del) => { lock (S) S.HelpProblems.Add(new JObject { ["prob_id"] = 1700 + S.HelpProblems.Count, ["prob_title"] = t, ["prob_type"] = "1", ["del_flag"] = del }); };

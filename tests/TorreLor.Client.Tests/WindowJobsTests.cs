@@ -17,7 +17,7 @@ using TorreLor.Dapper;
 
 namespace TorreLor.Client.Tests
 {
-    /// <summary>Issue 18 (O1, O3–O11): the window's tray, menus, lock, buttons and messages, driven on the program's UI thread.</summary>
+    /// <summary>The window's tray, menus, lock, buttons and messages, driven on the program's UI thread.</summary>
     public class WindowJobsTests : IDisposable
     {
         static State S { get { return TestServer.Host.State; } }
@@ -80,7 +80,7 @@ namespace TorreLor.Client.Tests
         static readonly MouseEventArgs Right = new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0);
 
         [Fact]
-        public void O1_TrayShowAndDoubleClickBringBackTheHiddenWindowButNotOnARightClick()
+        public void TrayShowAndDoubleClickBringBackTheHiddenWindowButNotOnARightClick()
         {
             Ui(Main.Hide);
             Fire(Main, "tsm_show_click", Main, Right);
@@ -93,7 +93,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O3_MoreMenuOpensItsFormsSendsItsPageCallsAndLogsOutUpToTheLoginProgram()
+        public void MoreMenuOpensItsFormsSendsItsPageCallsAndLogsOutUpToTheLoginProgram()
         {
             var labels = Get<Panel>(Main, "panel_more").Controls.Cast<Label>().ToDictionary(l => (string)l.Tag);
             // System settings: a switch turned off is saved in the user's settings.
@@ -131,7 +131,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O4_ChangedPasswordIsSetOnTheServerAndTheOldOneIsThenRefused()
+        public void ChangedPasswordIsSetOnTheServerAndTheOldOneIsThenRefused()
         {
             var u = S.User("u1001");
             string old = u.password;
@@ -154,7 +154,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O5_LockSetWithAWordHidesTheWindowAndOnlyTheRightWordShowsItAgain()
+        public void LockSetWithAWordHidesTheWindowAndOnlyTheRightWordShowsItAgain()
         {
             SysConfig.WriteValue(Settings, "{}", "System", "Config");
             Start(Main, "pb_lockwin_Click", Main, Left);
@@ -194,7 +194,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O5_MinimizeOrCloseLocksWhenSetAndForgettingTheWordClearsItWithTheLoginPassword()
+        public void MinimizeOrCloseLocksWhenSetAndForgettingTheWordClearsItWithTheLoginPassword()
         {
             SysConfig.WriteValue(Settings, new JObject { ["lockword"] = JiaMi.EncryptDES("w0rd", JiaMi.KeyWin), ["mincloselock"] = "true" }.ToString(), "System", "Config");
             foreach (string button in new[] { "pb_min_Click", "pb_close_Click" })
@@ -225,7 +225,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O6_TitleBarAndToolbarButtonsAndResizing()
+        public void TitleBarAndToolbarButtonsAndResizing()
         {
             SysConfig.WriteValue(Settings, "{}", "System", "Config");
             var closing = new FormClosingEventArgs(CloseReason.UserClosing, false);
@@ -260,7 +260,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O6_PointerMovedOverTheTitleBarPicturesLeavesTheWindowUp()
+        public void PointerMovedOverTheTitleBarPicturesLeavesTheWindowUp()
         {
             // Each move sets the picture's ImageLocation, which Mono's PictureBox refuses while the last one still loads.
             foreach (Control pb in Get<Panel>(Main, "panel3").Controls)
@@ -273,7 +273,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O2_PointerOnTheTrayIconOfTheHiddenWindowOpensTheTipWhoseRowGoesToThePage()
+        public void PointerOnTheTrayIconOfTheHiddenWindowOpensTheTipWhoseRowGoesToThePage()
         {
             var tip = FrmNotify.GetInstance();
             var icon = Ui(() => NotifyIconHelper.GetIconRect(Main.icon_tuopan));
@@ -292,7 +292,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O7_SearchBoxSendsTheTextOnceTypingPausesEnterSearchesMoreAndAClickOpensTheList()
+        public void SearchBoxSendsTheTextOnceTypingPausesEnterSearchesMoreAndAClickOpensTheList()
         {
             var box = Get<Control>(Main, "exLoginTextBox1");
             int m = TestClient.Mark();
@@ -308,7 +308,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O8_FileDroppedOnThePanelIsUploaded()
+        public void FileDroppedOnThePanelIsUploaded()
         {
             string pi, proj;
             lock (S) { pi = S.CreateWorkspace("u1001", "W18", "", "", Store.storepath, false).pi_id; proj = S.CreateProject(pi, "u1001", "P18", "", "2").proj_id; }
@@ -337,7 +337,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O9_ClipboardChangeTellsThePageWhetherFilesWereCopied()
+        public void ClipboardChangeTellsThePageWhetherFilesWereCopied()
         {
             string file = Path.GetTempFileName();
             int m = TestClient.Mark();
@@ -354,7 +354,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O10_ScreenshotHotkeyRunsTheCaptureToolAndOpensPaintWithItsResult()
+        public void ScreenshotHotkeyRunsTheCaptureToolAndOpensPaintWithItsResult()
         {
             // The capture tool (tools\CatchScreen.exe) is an outside program not to be had: without it no picture is taken.
             int m = TestClient.Mark();
@@ -364,7 +364,7 @@ namespace TorreLor.Client.Tests
         }
 
         [Fact]
-        public void O11_SecondStartsShowShellMessageShowsTheHiddenWindow()
+        public void SecondStartsShowShellMessageShowsTheHiddenWindow()
         {
             Ui(Main.Hide);
             var cds = new Win32Helper.CopyDataStruct { lpData = DmsKeys.show_shell + "|u1001", cbData = 20 };

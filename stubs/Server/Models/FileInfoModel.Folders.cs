@@ -1,4 +1,4 @@
-// Stand-in for the service's server: FileInfoModel calls of browsing, creating, renaming, copying and moving (issue 13).
+// Stand-in for the service's server: FileInfoModel calls of browsing, creating, renaming, copying and moving.
 using System;
 using System.Collections.Generic;
 using System.Linq;

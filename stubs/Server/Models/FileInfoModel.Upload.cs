@@ -1,4 +1,4 @@
-// Stand-in for the service's server: FileInfoModel calls of the upload, open and version jobs (issue 13, J23–J26).
+// Stand-in for the service's server: FileInfoModel calls of the upload, open and version jobs.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 

@@ -113,7 +113,7 @@ namespace TorreLor.Server.Models
             return Reply.Ok(new JArray(hits.OrderBy(o => f(o, "type")).ThenBy(o => f(o, "name")).Skip(page * 50).Take(50).Select(o => o.DeepClone())));
         }
 
-        // Issue 14: delete to the recycle bin, properties.
+        // Delete to the recycle bin, properties.
         /// <summary>
         /// Moves file_ids (with what lies below them) to the recycle bin: each gets del_flag "1", a recycled_id, delete_user and
         /// delete_time, the rows below del_flag "1" and bin_of = that recycled_id. 201 (nothing deleted) when one is gone, may not

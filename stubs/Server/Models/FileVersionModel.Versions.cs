@@ -1,4 +1,4 @@
-// Stand-in for the service's server: a file's version history (State.Versions), kept by addFileVersion (issue 13, J24).
+// Stand-in for the service's server: a file's version history (State.Versions), kept by addFileVersion.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 

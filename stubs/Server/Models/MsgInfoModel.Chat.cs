@@ -1,4 +1,4 @@
-// Stand-in for the service's server: MsgInfoModel message lists, read status and types (issue 16).
+// Stand-in for the service's server: MsgInfoModel message lists, read status and types.
 using System;
 using System.Collections.Generic;
 using System.Linq;

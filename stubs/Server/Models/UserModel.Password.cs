@@ -1,4 +1,4 @@
-// Stand-in for the service's server: UserModel password calls (change password, O4).
+// Stand-in for the service's server: UserModel password calls (change password).
 using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models

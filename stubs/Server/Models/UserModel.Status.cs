@@ -1,4 +1,4 @@
-// Stand-in for the service's server: UserModel busy / free status of service staff (issue 16).
+// Stand-in for the service's server: UserModel busy / free status of service staff.
 using Newtonsoft.Json.Linq;
 
 namespace TorreLor.Server.Models
