@@ -417,7 +417,7 @@ namespace TorreLor.Client
             // method returns and nothing is sent to the page.
             if (pi != null)
             {
-                pi_name = ((Model.Projitem_info)pi).pi_name;
+                pi_name = pi.pi_name;
             }
             else
             {

@@ -188,7 +188,7 @@ namespace TorreLor.Client.Common
                 string sql = " select * from Role_info  where pi_id=@pi_id and  type=@type ";
                 // SingleOrDefault throws when more than one row matches. The catch then returns
                 // null, as with any other failure.
-                roleModel = PersonalOtherDB.DbConnecttion.Query<Role_info>(sql, new { pi_id = pi_id, type = "1" }).SingleOrDefault() as Role_info;
+                roleModel = PersonalOtherDB.DbConnecttion.Query<Role_info>(sql, new { pi_id = pi_id, type = "1" }).SingleOrDefault();
                 if (roleModel == null)
                 {
                     roleModel = new Role_info();
@@ -239,7 +239,7 @@ namespace TorreLor.Client.Common
                 string sql = " select * from Role_info  where pi_id=@pi_id and  proj_id=@proj_id ";
                 // On a cache miss the server answer is stored, so the next call for the same group
                 // and project is served locally.
-                roleModel = PersonalOtherDB.DbConnecttion.Query<Role_info>(sql, new { pi_id = pi_id, proj_id = proj_id }).SingleOrDefault() as Role_info;
+                roleModel = PersonalOtherDB.DbConnecttion.Query<Role_info>(sql, new { pi_id = pi_id, proj_id = proj_id }).SingleOrDefault();
                 if (roleModel == null)
                 {
                     rolejson = getPermsFromProj(pi_id, proj_id, user_id);
@@ -275,7 +275,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from StaffInfo  where acct_id=@user_id ";
-                staffInfo = PersonalOtherDB.DbConnecttion.Query<StaffInfo>(sql, new { user_id = user_id }).SingleOrDefault() as StaffInfo;
+                staffInfo = PersonalOtherDB.DbConnecttion.Query<StaffInfo>(sql, new { user_id = user_id }).SingleOrDefault();
                 return staffInfo;
             }
             catch (Exception e)
@@ -296,7 +296,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from StaffInfo  where username=@username or phone=@username ";
-                staffInfo = PersonalOtherDB.DbConnecttion.Query<StaffInfo>(sql, new { username = username }).SingleOrDefault() as StaffInfo;
+                staffInfo = PersonalOtherDB.DbConnecttion.Query<StaffInfo>(sql, new { username = username }).SingleOrDefault();
                 return staffInfo;
             }
             catch (Exception e)
@@ -348,7 +348,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from File_perms  where Pi_id=@pi_id and  File_id=@file_id ";
-                FilePerm = PersonalOtherDB.DbConnecttion.Query<File_perms>(sql, new { pi_id = pi_id, file_id = file_id }).SingleOrDefault() as File_perms;
+                FilePerm = PersonalOtherDB.DbConnecttion.Query<File_perms>(sql, new { pi_id = pi_id, file_id = file_id }).SingleOrDefault();
                 if (FilePerm == null)
                 {
                     // With no permission row for the file itself and no parent ids, null is
@@ -363,7 +363,7 @@ namespace TorreLor.Client.Common
                         {
                             parentfile_id = parentsIdArr[i];
                             sql = " select * from File_perms  where Pi_id=@pi_id and  File_id=@file_id ";
-                            FilePerm = PersonalOtherDB.DbConnecttion.Query<File_perms>(sql, new { pi_id = pi_id, file_id = parentfile_id }).SingleOrDefault() as File_perms;
+                            FilePerm = PersonalOtherDB.DbConnecttion.Query<File_perms>(sql, new { pi_id = pi_id, file_id = parentfile_id }).SingleOrDefault();
                             if (FilePerm != null)
                             {
                                 return FilePerm;
@@ -392,7 +392,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from Project_info  where pi_id=@pi_id and  proj_id=@proj_id ";
-                project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql, new { pi_id = pi_id, proj_id = proj_id }).SingleOrDefault() as Project_info;
+                project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql, new { pi_id = pi_id, proj_id = proj_id }).SingleOrDefault();
                 // A miss in Project_info falls back to discard_project and then to the server. The
                 // server result is stored in discard_project, where the next lookup finds it.
                 if (project == null)
@@ -401,7 +401,7 @@ namespace TorreLor.Client.Common
                     // three sources come up empty.
                     project = new Project_info();
                     sql = " select * from  discard_project  where pi_id=@pi_id and  proj_id=@proj_id ";
-                    project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql, new { pi_id = pi_id, proj_id = proj_id }).SingleOrDefault() as Project_info;
+                    project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql, new { pi_id = pi_id, proj_id = proj_id }).SingleOrDefault();
                     if (project == null)
                     {
                         string[,] paramArr = { { "pi_id", pi_id }, { "proj_id", proj_id } };
@@ -437,7 +437,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from Project_info  where  proj_id=@proj_id ";
-                project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql, new { proj_id = proj_id }).SingleOrDefault() as Project_info;
+                project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql, new { proj_id = proj_id }).SingleOrDefault();
                 return project;
             }
             catch (Exception e)
@@ -457,7 +457,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from ExProjItemInfo  where pi_id=@pi_id ";
-                ExProjItem = PersonalOtherDB.DbConnecttion.Query<ExProjItemInfo>(sql, new { pi_id = pi_id }).SingleOrDefault() as ExProjItemInfo;
+                ExProjItem = PersonalOtherDB.DbConnecttion.Query<ExProjItemInfo>(sql, new { pi_id = pi_id }).SingleOrDefault();
                 // A server result is returned but not stored, so every miss for this group asks
                 // the server again.
                 if (ExProjItem == null)
@@ -494,7 +494,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from User_info  where User_id=@user_id ";
-                User = PersonalOtherDB.DbConnecttion.Query<User_info>(sql, new { user_id = user_id }).SingleOrDefault() as User_info;
+                User = PersonalOtherDB.DbConnecttion.Query<User_info>(sql, new { user_id = user_id }).SingleOrDefault();
                 if (User == null)
                 {
                     // When the server does not answer 200, an empty User_info is returned, not
@@ -535,7 +535,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from sys_template  where template_id=@template_id ";
-                SysTemplate = PersonalOtherDB.DbConnecttion.Query<Sys_template>(sql, new { template_id = template_id }).SingleOrDefault() as Sys_template;
+                SysTemplate = PersonalOtherDB.DbConnecttion.Query<Sys_template>(sql, new { template_id = template_id }).SingleOrDefault();
                 if (SysTemplate == null)
                 {
                     // When the server does not answer 200, an empty Sys_template is returned, not
@@ -593,7 +593,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from File_ver_temp  where file_id=@file_id ";
-                File_ver_TempModel = PersonalOtherDB.DbConnecttion.Query<File_ver_temp>(sql, new { file_id = file_id }).SingleOrDefault() as File_ver_temp;
+                File_ver_TempModel = PersonalOtherDB.DbConnecttion.Query<File_ver_temp>(sql, new { file_id = file_id }).SingleOrDefault();
                 if (File_ver_TempModel == null)
                 {
                     File_ver_TempModel = new File_ver_temp();
@@ -656,7 +656,7 @@ namespace TorreLor.Client.Common
                 string sql = "select * from project_info where project_type='1'";
                 // Only rows with project_type '1' are read. More than one such row makes
                 // SingleOrDefault throw, and the caller gets null.
-                project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql).SingleOrDefault() as Project_info;
+                project = PersonalOtherDB.DbConnecttion.Query<Project_info>(sql).SingleOrDefault();
                 if (project == null)
                 {
                     project = new Project_info();
@@ -687,7 +687,7 @@ namespace TorreLor.Client.Common
             try
             {
                 string sql = " select * from exprojiteminfo where pi_id=@pi_id ";
-                extProjItem = PersonalOtherDB.DbConnecttion.Query<ExProjItemInfo>(sql, new { pi_id = pi_id }).SingleOrDefault() as ExProjItemInfo;
+                extProjItem = PersonalOtherDB.DbConnecttion.Query<ExProjItemInfo>(sql, new { pi_id = pi_id }).SingleOrDefault();
             }
             catch (Exception e)
             {
@@ -708,7 +708,7 @@ namespace TorreLor.Client.Common
             {
                 // The pattern matches the literal text ProjectItemRoleId inside role_id.
                 string sql = "select * from role_info where pi_id=@pi_id and type=1 and role_id LIKE '%ProjectItemRoleId%'";
-                roleModel = PersonalOtherDB.DbConnecttion.Query<Role_info>(sql, new { pi_id = pi_id }).SingleOrDefault() as Role_info;
+                roleModel = PersonalOtherDB.DbConnecttion.Query<Role_info>(sql, new { pi_id = pi_id }).SingleOrDefault();
                 if (roleModel != null)
                 {
                     return roleModel == null ? false : true;
@@ -1362,7 +1362,7 @@ namespace TorreLor.Client.Common
                     string pi_id = ToolUtils.getJson(datas, "pi_id");
                     File_info fileInfo = JsonConvert.DeserializeObject<File_info>(jsob.ToString());
                     string sql = " select * from file_info where file_id=@file_id and pi_id=@pi_id ";
-                    File_info f_info = FrmMain.GetInstance().PersonalDB.DbConnecttion.Query<File_info>(sql, new { file_id = file_id, pi_id = pi_id }).SingleOrDefault() as File_info;
+                    File_info f_info = FrmMain.GetInstance().PersonalDB.DbConnecttion.Query<File_info>(sql, new { file_id = file_id, pi_id = pi_id }).SingleOrDefault();
                     bool msgresult = false;
                     // An alter, rename or cut for a file not yet cached is inserted whole instead
                     // of updated.

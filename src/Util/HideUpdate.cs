@@ -132,11 +132,11 @@ namespace TorreLor.Client.Util
                 stream = Alphaleonis.Win32.Filesystem.File.Open(saveFileName, FileMode.Create, FileAccess.ReadWrite);
                 byte[] bArr = new byte[1024];
 
-                int size = ReceiveStream.Read(bArr, 0, (int)bArr.Length);
+                int size = ReceiveStream.Read(bArr, 0, bArr.Length);
                 while (size > 0)
                 {
                     stream.Write(bArr, 0, size);
-                    size = ReceiveStream.Read(bArr, 0, (int)bArr.Length);
+                    size = ReceiveStream.Read(bArr, 0, bArr.Length);
                 }
                 stream.Close();
                 ReceiveStream.Close();
