@@ -291,7 +291,7 @@ namespace TorreLor.Client.model.fileinfo
                     Client.model.custemplate.SysTemplatePara.getSelectedSysSize, args1);   
                 string status1 = ToolUtils.getJson(result1, ConstOperation.KeyOfStatus);
 
-                if ("200".Equals(status1))
+                if (ServerResultStatus.S200.Equals(status1))
                 {
                     string selectSize = ToolUtils.getJson(result1, ConstOperation.KeyOfDatas);
                     var selSize = long.Parse(selectSize);
@@ -308,7 +308,7 @@ namespace TorreLor.Client.model.fileinfo
                     Client.model.custemplate.CusTemplatePara.getSelectedCusSize, args1);
                 string status1 = ToolUtils.getJson(result1, ConstOperation.KeyOfStatus);
 
-                if ("200".Equals(status1))
+                if (ServerResultStatus.S200.Equals(status1))
                 {
                     string selectSize = ToolUtils.getJson(result1, ConstOperation.KeyOfDatas);
                     var selSize = long.Parse(selectSize);
@@ -515,12 +515,12 @@ namespace TorreLor.Client.model.fileinfo
                 if (result != null && result.Length > 0)
                 {
                     string status = ToolUtils.getJson(result, ConstOperation.KeyOfStatus);
-                    if ("200".Equals(status))
+                    if (ServerResultStatus.S200.Equals(status))
                     {
                         ExProjItemInfo projitem = Cache.getProjItem(pi_id);
                         return result;
                     }
-                    else if ("202".Equals(status))
+                    else if (ServerResultStatus.S202.Equals(status))
                     {
                         Client.UC.ExAlert.GetInstance().ShowAlert("文件或路径已被删除！", null);
                         //操作es　删除文件路径

@@ -822,7 +822,7 @@ namespace TorreLor.Client.model.fileinfo
                 String flockContent = fl.lockDoc(pi_id, proj_id, file_id, ConstOperation.User_Id, FileInfoPara.EDITORLOCK);
                 string seFlag = ToolUtils.getJson(flockContent, ConstOperation.KeyOfStatus);
 
-                if ("200".Equals(seFlag))
+                if (ServerResultStatus.S200.Equals(seFlag))
                 {
                     fileStatus = "lockByMe";
                     JObject lockJo = new JObject();

@@ -98,7 +98,7 @@ namespace TorreLor.Client.model.msginfo
             {
                 String status = ToolUtils.getJson(result, ConstOperation.KeyOfStatus);
                 String data = "";
-                if (status.Equals("200"))
+                if (status.Equals(ServerResultStatus.S200))
                 {
                     data = ToolUtils.getJson(result, ConstOperation.KeyOfDatas);
                     String extend = ToolUtils.getJson(result, ConstOperation.KeyOfExtend);
@@ -141,7 +141,7 @@ namespace TorreLor.Client.model.msginfo
                 String status = ToolUtils.getJson(result, ConstOperation.KeyOfStatus);
                 String data = "";
                 String extend = "";
-                if (status.Equals("200"))
+                if (status.Equals(ServerResultStatus.S200))
                 {
                     data = ToolUtils.getJson(result, ConstOperation.KeyOfDatas);
                     extend = ToolUtils.getJson(result, "extend");
