@@ -165,7 +165,7 @@ namespace TorreLor.Client.Tests
                 Cache.PersonalOtherDB.Insert(new TorreLor.Model.ExProjItemInfo { pi_id = w.pi_id, store_type = Store.OSS });
                 var ts = TransmissionService.GetInstance(); // the upload path of the transfer list
                 ts.upload_pi_id = w.pi_id; ts.upload_proj_id = p.proj_id; ts.upload_parent_id = p.proj_id;
-                ts.uploadCommonFile(new[] { local });
+                Main.Invoke((MethodInvoker)(() => ts.uploadCommonFile(new[] { local }))); // on the UI thread, as the page's calls run
                 Func<JObject> file = () => { lock (S) return S.Files.FirstOrDefault(f => (string)f["pi_id"] == w.pi_id); };
                 Until(() => file() != null && (string)file()["rev"] != "");
 

@@ -89,7 +89,7 @@ namespace TorreLor.Client.Tests
 
             Answering(DialogResult.OK, () =>
             {
-                main.getDocListByIds(w.pi_id, p.proj_id, Id("c.txt"));
+                OnUi(() => main.getDocListByIds(w.pi_id, p.proj_id, Id("c.txt")));
                 WaitFor(() => Rows("c.txt").Contains("下载完成"));
             });
 
@@ -137,23 +137,29 @@ namespace TorreLor.Client.Tests
 
         private static string Ids(JObject[] rows, string key) { return string.Join(",", rows.Select(r => (string)r[key])); }
 
-        /// <summary>The texts of the open alerts (ExAlert), which are then closed.</summary>
-        /// <summary>Runs a, answering every modal form it opens with r; returns how many it answered.</summary>
+        /// <summary>Runs a, answering every modal form it opens on the program's UI thread with r; returns how many it answered.</summary>
         private static int Answering(DialogResult r, Action a)
         {
             int n = 0;
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => { n++; f.DialogResult = r; });
-            timer.Start();
-            try { a(); } finally { timer.Stop(); }
+            Timer timer = null;
+            OnUi(() =>
+            {
+                timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => { n++; f.DialogResult = r; });
+                timer.Start();
+            });
+            try { a(); } finally { OnUi(() => timer.Stop()); }
             return n;
         }
+
+        /// <summary>Runs a on the program's UI thread, where the page's calls run, so the forms it opens (the transfer list among them) belong to that thread.</summary>
+        private static void OnUi(Action a) { TestClient.Main.Invoke(a); }
 
         private void Upload(params string[] paths)
         {
             var ts = TransmissionService.GetInstance();
             ts.upload_pi_id = w.pi_id; ts.upload_proj_id = p.proj_id; ts.upload_parent_id = p.proj_id;
-            ts.uploadCommonFile(paths);
+            OnUi(() => ts.uploadCommonFile(paths));
         }
 
         private JObject Named(string name)
