@@ -309,8 +309,8 @@ namespace TorreLor.Client.Util
 
                 var fileSecurity = fi.GetAccessControl();
                 logger.Error("fileSecurity：" + fileSecurity+ "------------------------" + fileSecurity + "------------------------");
-                fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("Everyone", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
-                fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("Users", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                // Full control goes to the signed-in account alone, so the check widens no other user's access.
+                fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().Name, System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
                 fi.SetAccessControl(fileSecurity);
                 logger.Error("fileSecurity：------------------------" + fileSecurity + "------------------------");
                 return false;

@@ -97,7 +97,7 @@ namespace Alphaleonis.Win32.Filesystem
 
     /// <summary>
     /// A file's access on this platform: its permission bits. A rule gives (Allow) or takes (Deny) the read, write and execute
-    /// rights it holds from owner, group and others alike, whichever account it names ("Everyone", "Users").
+    /// rights it holds: from owner, group and others alike when it names "Everyone" or "Users", else from the owner alone.
     /// </summary>
     public sealed class FileSecurity
     {
@@ -110,6 +110,8 @@ namespace Alphaleonis.Win32.Filesystem
             if ((r & FileSystemRights.ReadData) != 0) bits |= FileAccessPermissions.UserRead | FileAccessPermissions.GroupRead | FileAccessPermissions.OtherRead;
             if ((r & FileSystemRights.WriteData) != 0) bits |= FileAccessPermissions.UserWrite | FileAccessPermissions.GroupWrite | FileAccessPermissions.OtherWrite;
             if ((r & FileSystemRights.ExecuteFile) != 0) bits |= FileAccessPermissions.UserExecute | FileAccessPermissions.GroupExecute | FileAccessPermissions.OtherExecute;
+            string account = rule.IdentityReference.Value;
+            if (account != "Everyone" && account != "Users") bits &= FileAccessPermissions.UserReadWriteExecute;
             Permissions = rule.AccessControlType == AccessControlType.Allow ? Permissions | bits : Permissions & ~bits;
         }
 

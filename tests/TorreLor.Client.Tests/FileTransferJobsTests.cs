@@ -74,8 +74,11 @@ namespace TorreLor.Client.Tests
         {
             JObject host = Folder("host13.txt");
             lock (s) host["type"] = "1";
-            Picking(Write("t13link.txt", "link"), () => Call("UploadDoc", Id(host), "fileConn", pi, proj));
+            string link = Write("t13link.txt", "link");
+            Picking(link, () => Call("UploadDoc", Id(host), "fileConn", pi, proj));
             WaitFor(() => Call("GetFileConnList", pi, proj, Id(host)).Contains("t13link.txt"));
+            // The permission check before the upload gives no other user write access to the file.
+            Assert.False(new Mono.Unix.UnixFileInfo(link).FileAccessPermissions.HasFlag(Mono.Unix.FileAccessPermissions.OtherWrite));
         }
 
         [Fact]
