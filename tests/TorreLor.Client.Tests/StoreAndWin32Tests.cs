@@ -61,6 +61,7 @@ namespace TorreLor.Client.Tests
 
             var down = new List<int>();
             store.onReportProgress = p => { lock (down) down.Add(p); };
+            store.glo_down_SizeChunk = 512 * 1024; // 11 chunks, joined in chunk order whatever order the folder lists them in
             string dst = src + ".down";
             Assert.True(store.DownLoadFile("pi1", Store.DownLoad, new Dictionary<string, object> {
                 { "filePath", (string)res["path"] }, { "localPath", dst }, { "size", bytes.Length }, { "rev", (string)res["rev"] } }));
@@ -87,6 +88,34 @@ namespace TorreLor.Client.Tests
                 Assert.Empty(db.Query<File_upload>());
                 File.Delete(Path.Combine(Root, "dms", key));
             }
+        }
+
+        [Fact]
+        public void AnUploadOrADownloadWhoseStoredDataGoesAwayMidwayFailsAfterItsRetries()
+        {
+            var store = NewStore(new List<int>());
+            string src = TempFile(new byte[4 * 1024 * 1024 + 7]), key = "rdcustom/pi1/p1/g.bin/g.bin";
+            var oss = new OssClient("", "", "");
+            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId;
+            using (var fs = File.OpenRead(src)) oss.UploadPart(new UploadPartRequest("dms", key, live) { InputStream = fs, PartSize = 4 * 1024 * 1024, PartNumber = 1 });
+            TestClient.Main.PersonalDB.Insert(new File_upload { hashcode = ToolUtils.MD5Encode(HashFileUtil.HashFile(src, HashFileUtil.Md5Type) + ToolUtils.MD5Encode(src)), objectName = key, uploadId = live });
+            // The recorded upload is taken up; once its first part is counted, the upload is gone from the store.
+            store.onReportProgress = p => { if (p > 0 && Directory.Exists(Path.Combine(Root, ".multipart", live))) Directory.Delete(Path.Combine(Root, ".multipart", live), true); };
+            var up = System.Threading.Tasks.Task.Run(() => store.UploadFile("pi1", Store.UpLoad, new Dictionary<string, object> { { "localpath", src }, { "proj_id", "p1" } }));
+            Assert.True(up.Wait(TimeSpan.FromSeconds(60)));
+            Assert.Equal("failed", (string)JObject.Parse(up.Result)["result"]);
+
+            var res = JObject.Parse(store.UploadFile("pi1", Store.UpLoad, new Dictionary<string, object> { { "localpath", src }, { "proj_id", "p1" } }));
+            string obj = Path.Combine(Root, "dms", (string)res["path"] + "/" + (string)res["rev"] + ".bin"), dst = src + ".down";
+            // One chunk at a time; once the first has come, the object is removed.
+            store.glo_down_MaxThread = 1;
+            store.onReportProgress = p => File.Delete(obj);
+            File.Delete(dst);
+            var down = System.Threading.Tasks.Task.Run(() => store.DownLoadFile("pi1", Store.DownLoad, new Dictionary<string, object> {
+                { "filePath", (string)res["path"] }, { "localPath", dst }, { "size", 4 * 1024 * 1024 + 7 }, { "rev", (string)res["rev"] } }));
+            Assert.True(down.Wait(TimeSpan.FromSeconds(60)));
+            Assert.False(down.Result);
+            Assert.False(File.Exists(dst));
         }
 
         [Fact]

@@ -662,11 +662,10 @@ namespace TorreLor.Client.Common.store
                                 uploadPartRequest.Md5Digest = md5Signature;
                                 int retryCountMax = 5;
                                 // The retry policy depends on the error. RequestTimeTooSkewed
-                                // aborts at once. InvalidDigest is retried with one-second pauses
-                                // until the counter goes below 0, which allows 6 retries after the
-                                // first failure. Any other OssException, and any WebException, is
-                                // retried without limit. Cancel is checked at the start of every
-                                // attempt.
+                                // aborts at once. Any other OssException, and any WebException, is
+                                // retried with one-second pauses until the counter goes below 0,
+                                // which allows 6 retries after the first failure. Cancel is
+                                // checked at the start of every attempt.
                                 while (true)
                                 {
                                     try
@@ -707,11 +706,22 @@ namespace TorreLor.Client.Common.store
                                         }
                                         else
                                         {
+                                            if (retryCountMax-- < 0)
+                                            {
+                                                bError = true;
+                                                return;
+                                            }
                                             Thread.Sleep(1000);
                                         }
                                     }
                                     catch (WebException netEx)
                                     {
+                                        if (retryCountMax-- < 0)
+                                        {
+                                            job = catchWebUploadException(netEx, loaclFilepath, objectKey);
+                                            bError = true;
+                                            return;
+                                        }
                                         Thread.Sleep(1000);//这判断异常  对应着回拉网络上传速度
                                         continue;
                                     }
@@ -1550,10 +1560,9 @@ namespace TorreLor.Client.Common.store
                     {
                         if (glo_down_iscancel)
                             return false;
-                        // Chunk threads report no failure here, because each one keeps retrying
-                        // until it succeeds or is cancelled. A finished pool therefore means every
-                        // queued chunk was written.
-                        return true;
+                        // A chunk that gave up left no file, so the download succeeded only when
+                        // every chunk is in savefold.
+                        return Alphaleonis.Win32.Filesystem.Directory.GetFiles(savefold).Length == partCount;
                     }
                 }
             }
@@ -1833,13 +1842,14 @@ namespace TorreLor.Client.Common.store
 
             long from_byte = long.Parse(fromByte);
             long to_byte = long.Parse(toByte);
-            // Retries the same range with a one-second pause for as long as getObject returns
-            // ErrorInfo, with no attempt limit. The loop ends only on "true" or "cancel".
-            // Cancelling makes getObject return "cancel" at its next read.
+            // Retries the same range with a one-second pause while getObject returns ErrorInfo,
+            // 5 times at most; a chunk that still fails leaves no file. Cancelling makes
+            // getObject return "cancel" at its next read.
+            int retryCountMax = 5;
             while (true)
             {
                 string downRet = getObject(from_byte, to_byte, temppath, bucketName, objectKey);
-                if (downRet.Equals(ErrorInfo))
+                if (downRet.Equals(ErrorInfo) && retryCountMax-- > 0)
                 {
                     Thread.Sleep(1000);
                 }
@@ -2023,6 +2033,7 @@ namespace TorreLor.Client.Common.store
             {
                 return "";
             }
+            Array.Sort(ls, StringComparer.Ordinal);
             FileStream fc = null;
             try
             {
@@ -2030,7 +2041,7 @@ namespace TorreLor.Client.Common.store
                 // overwritten, not appended to.
                 fc = Alphaleonis.Win32.Filesystem.File.Create(saveas);
                 String temppath = "";
-                // Chunks are appended in the order GetFiles returns them. Every file at the top
+                // Chunks are appended in name order, which is chunk order. Every file at the top
                 // level of the folder is merged, so the folder must hold only this download's
                 // chunk files, named by parseNames. Any other file would end up inside the result.
                 foreach (String f in ls)//按顺序将每一个文件的大小合并成大文件

@@ -906,8 +906,9 @@ namespace TorreLor.Client.model.filetrans
                                 fc.path = path;
                                 fc.size = size + "";
                                 fc.version = rev;
-                                // S301 from addFileConn is retried every 2 seconds with no limit;
-                                // only cancelling the upload or another status ends the loop.
+                                // S301 from addFileConn is retried every 2 seconds, 5 times at most;
+                                // cancelling the upload, another status or a sixth S301 ends the loop.
+                                int retryCountMax = 5;
                                 do
                                 {
                                     if (sp.IsCancel)
@@ -918,7 +919,7 @@ namespace TorreLor.Client.model.filetrans
                                   
                                     string result = fc.addFileConn();
                                     string status = ToolUtils.getJson(result, ConstOperation.KeyOfStatus);
-                                    if (ServerResultStatus.S301.Equals(status))
+                                    if (ServerResultStatus.S301.Equals(status) && retryCountMax-- > 0)
                                     {
                                         System.Threading.Thread.Sleep(2000);
                                         Application.DoEvents();
