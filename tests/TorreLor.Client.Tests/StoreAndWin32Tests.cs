@@ -76,7 +76,7 @@ namespace TorreLor.Client.Tests
             var store = NewStore(new List<int>());
             string src = TempFile(new byte[] { 1, 2, 3 }), key = "rdcustom/pi1/p1/r.bin/r.bin";
             var oss = new OssClient("", "", "");
-            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId;
+            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId, liveDir = Path.Combine(Root, ".multipart", live);
             using (var fs = File.OpenRead(src)) oss.UploadPart(new UploadPartRequest("dms", key, live) { InputStream = fs, PartSize = 3, PartNumber = 1 });
             foreach (string id in new[] { live, "gone" })
             {
@@ -96,11 +96,11 @@ namespace TorreLor.Client.Tests
             var store = NewStore(new List<int>());
             string src = TempFile(new byte[4 * 1024 * 1024 + 7]), key = "rdcustom/pi1/p1/g.bin/g.bin";
             var oss = new OssClient("", "", "");
-            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId;
+            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId, liveDir = Path.Combine(Root, ".multipart", live);
             using (var fs = File.OpenRead(src)) oss.UploadPart(new UploadPartRequest("dms", key, live) { InputStream = fs, PartSize = 4 * 1024 * 1024, PartNumber = 1 });
             TestClient.Main.PersonalDB.Insert(new File_upload { hashcode = ToolUtils.MD5Encode(HashFileUtil.HashFile(src, HashFileUtil.Md5Type) + ToolUtils.MD5Encode(src)), objectName = key, uploadId = live });
             // The recorded upload is taken up; once its first part is counted, the upload is gone from the store.
-            store.onReportProgress = p => { if (p > 0 && Directory.Exists(Path.Combine(Root, ".multipart", live))) Directory.Delete(Path.Combine(Root, ".multipart", live), true); };
+            store.onReportProgress = p => { if (p > 0 && Directory.Exists(liveDir)) Directory.Delete(liveDir, true); };
             var up = System.Threading.Tasks.Task.Run(() => store.UploadFile("pi1", Store.UpLoad, new Dictionary<string, object> { { "localpath", src }, { "proj_id", "p1" } }));
             Assert.True(up.Wait(TimeSpan.FromSeconds(60)));
             Assert.Equal("failed", (string)JObject.Parse(up.Result)["result"]);

@@ -694,25 +694,13 @@ namespace TorreLor.Client.Common.store
                                             bError = true;
                                             return;
                                         }
-                                        if (ossEx.ErrorCode.Equals("InvalidDigest"))
+                                        if (retryCountMax < 0)
                                         {
-                                            if (retryCountMax < 0)
-                                            {
-                                                bError = true;
-                                                return;
-                                            }
-                                            Thread.Sleep(1000);
-                                            retryCountMax--;
+                                            bError = true;
+                                            return;
                                         }
-                                        else
-                                        {
-                                            if (retryCountMax-- < 0)
-                                            {
-                                                bError = true;
-                                                return;
-                                            }
-                                            Thread.Sleep(1000);
-                                        }
+                                        Thread.Sleep(1000);
+                                        retryCountMax--;
                                     }
                                     catch (WebException netEx)
                                     {
