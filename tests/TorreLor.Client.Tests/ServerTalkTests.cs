@@ -40,6 +40,7 @@ namespace TorreLor.Client.Tests
         [Fact]
         public void CreateDefaultPiProjShowsTheNetworkMessageWhenTheServerDoesNotAnswer()
         {
+            TestClient.Start(); // before the client is pointed at the closed port
             var host = TestServer.Host;
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

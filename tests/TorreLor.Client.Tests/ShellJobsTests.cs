@@ -22,6 +22,8 @@ namespace TorreLor.Client.Tests
         static string Dir { get { return Application.StartupPath; } }
         static string Web { get { return "http://127.0.0.1:" + TestServer.Host.Port; } }
         static string Id() { return Guid.NewGuid().ToString("N"); }
+        // The start sets the shell's values (the ads among them) from the server: it runs before a test sets its own.
+        public ShellJobsTests() { TestClient.Start(); }
         static string M(params string[] a) { return TestClient.Call("", a[0], a.Skip(1).ToArray()); }
         static Form[] Forms() { return (Form[])TestClient.Main.Invoke(new Func<Form[]>(() => Application.OpenForms.Cast<Form>().ToArray())); }
 
