@@ -76,7 +76,7 @@ namespace TorreLor.Client.Tests
             var store = NewStore(new List<int>());
             string src = TempFile(new byte[] { 1, 2, 3 }), key = "rdcustom/pi1/p1/r.bin/r.bin";
             var oss = new OssClient("", "", "");
-            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId, liveDir = Path.Combine(Root, ".multipart", live);
+            string live = oss.InitiateMultipartUpload(new InitiateMultipartUploadRequest("dms", key)).UploadId;
             using (var fs = File.OpenRead(src)) oss.UploadPart(new UploadPartRequest("dms", key, live) { InputStream = fs, PartSize = 3, PartNumber = 1 });
             foreach (string id in new[] { live, "gone" })
             {
